@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Globalization;
+
+namespace Assets.PeltaLor.utils
+{
+    public class EmojiUtils
+    {
+        public static string Convert2Utf16(string src)
+        {
+            string[] emojis = src.Split(' ');
+            StringBuilder sb = new StringBuilder();
+
+            foreach (string emoji in emojis)
+            {
+                if (emoji.Contains("U+"))
+                {
+                    try
+                    {
+                        // Takes exactly five hex digits after '+', e.g. "U+1F600" gives 0x1F600;
+                        // shorter codes such as "U+263A" throw and are dropped.
+                        string emojiCode = emoji.Split('+')[1].Substring(0, 5);
+                        int utf32 = int.Parse(emojiCode, NumberStyles.HexNumber);
+                        string emojiData = Char.ConvertFromUtf32(utf32);
+                        sb.Append(emojiData);
+                    }
+                    catch (Exception)
+                    {
+                        //Ignore values that cant be formatted correctly
+                    }
+                }
+                else
+                {
+                    sb.Append(emoji);
+                }
+                // Every token, even a dropped one, gets a space, so the result always ends with
+                // one.
+                sb.Append(" ");
+            }
+            return sb.ToString();
+        }
+    }
+}

@@ -1,0 +1,5 @@
+/// <summary>
+/// Empty type with no members.
+/// </summary>
+public class ProbabilityOfSuccess {
+}
