@@ -6,7 +6,6 @@ using Assets.Scripts.GamePlay.CardArea.Animation;
 using Assets.Scripts.GamePlay.CardArea.CardEnum;
 using Assets.Scripts.GamePlay.CardArea.CardInfos;
 using Assets.Scripts.UIController;
-using Assets.Scripts.Utility;
 using DG.Tweening;
 using Framework;
 using Framework.Config;

@@ -2,7 +2,6 @@ using System;
 using Assets.PeltaLor.utils;
 using Assets.Scripts.Card_Logic;
 using Assets.Scripts.define;
-using Assets.Scripts.Level;
 using Assets.Scripts.UIController;
 using Framework.SQLite3;
 using UnityEngine;

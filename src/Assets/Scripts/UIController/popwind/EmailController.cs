@@ -1,5 +1,3 @@
-using Assets.Framework.SQLite3;
-using Assets.Framework.Tools;
 using Assets.PeltaLor.Analysis;
 using Assets.Scripts.UIController.mainFront;
 using Assets.Scripts.Utils;

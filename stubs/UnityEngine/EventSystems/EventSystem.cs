@@ -1,0 +1,100 @@
+// Stand-in for UnityEngine.EventSystems: the handler interfaces, event data, EventTrigger, and the
+// pointer click that the host delivers to an object (Click), as Unity's event system would.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+
+        public bool used { get; private set; }
+        public void Use() { used = true; }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public Vector2 delta { get; set; }
+        public int clickCount { get; set; } = 1;
+        public float clickTime { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerDrag { get; set; }
+        public bool dragging { get; set; }
+    }
+
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
+
+    public class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void OnDisable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDestroy() { }
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get; set; }
+
+        /// <summary>
+        /// A pointer click on the object: the first object from it up the hierarchy that has
+        /// IPointerClickHandlers gets OnPointerClick on each of them (a Button invokes onClick).
+        /// </summary>
+        public static bool Click(GameObject target)
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                var handlers = t.gameObject.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+                if (handlers.Count == 0) continue;
+                var data = new PointerEventData(current) { position = Input.mousePosition, clickTime = Time.unscaledTime, pointerPress = t.gameObject };
+                foreach (IPointerClickHandler h in handlers) h.OnPointerClick(data);
+                return true;
+            }
+            return false;
+        }
+    }
+
+    public class EventTrigger : MonoBehaviour, IPointerClickHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        List<Entry> entries;
+
+        public List<Entry> triggers
+        {
+            get { return entries ?? (entries = new List<Entry>()); }
+            set { entries = value; }
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            foreach (Entry e in triggers.Where(e => e.eventID == EventTriggerType.PointerClick).ToList()) e.callback.Invoke(eventData);
+        }
+    }
+}

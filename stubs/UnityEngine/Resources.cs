@@ -1,0 +1,192 @@
+// Stand-in for UnityEngine.Resources and the asset types. Prefabs are one blank template object
+// per path; Sprite, Texture, AudioClip, Material and other art are blank placeholders; a TextAsset
+// is the file under src/Assets/Resources; a ScriptableObject is read from
+// src/Assets/Resources/<path>.json with the JsonUtility rules, or null when there is none.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            return (ScriptableObject)Activator.CreateInstance(type, true);
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] data;
+
+        public TextAsset() : this("")
+        {
+        }
+
+        public TextAsset(string text)
+        {
+            data = System.Text.Encoding.UTF8.GetBytes(text);
+        }
+
+        internal TextAsset(byte[] bytes)
+        {
+            data = bytes;
+        }
+
+        public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
+        public byte[] bytes { get { return data; } }
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; set; } = 64;
+        public int height { get; set; } = 64;
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D()
+        {
+        }
+
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+    }
+
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; internal set; } = new Texture2D();
+        public Rect rect { get { return new Rect(0, 0, texture.width, texture.height); } }
+        public Vector2 pivot { get { return new Vector2(texture.width / 2f, texture.height / 2f); } }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture };
+        }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length { get { return 1f; } }
+    }
+
+    public class Material : Object
+    {
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class Font : Object
+    {
+    }
+
+    public static class Resources
+    {
+        static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".sql", ".html", ".yaml" };
+        static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+        internal static void Clear()
+        {
+            loaded.Clear();
+        }
+
+        static string FindFile(string path, params string[] extensions)
+        {
+            string basePath = Path.Combine(Application.dataPath, "Resources", path);
+            return extensions.Select(e => basePath + e).FirstOrDefault(File.Exists);
+        }
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string key = systemTypeInstance.FullName + ":" + path;
+            if (loaded.TryGetValue(key, out Object cached) && cached) return cached;
+            Object asset = LoadNew(path, systemTypeInstance);
+            if (asset != null) loaded[key] = asset;
+            return asset;
+        }
+
+        static Object LoadNew(string path, Type type)
+        {
+            string name = path.Split('/').Last();
+            if (type == typeof(TextAsset))
+            {
+                string file = FindFile(path, textExtensions);
+                return file == null ? null : new TextAsset(File.ReadAllBytes(file)) { name = name };
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && type.Assembly != typeof(Object).Assembly)
+            {
+                string file = FindFile(path, ".json");
+                if (file == null) return null;
+                var so = ScriptableObject.CreateInstance(type);
+                JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+                so.name = name;
+                return so;
+            }
+            if (type == typeof(Object) || type == typeof(GameObject))
+            {
+                bool asset = Engine.creatingAsset;
+                Engine.creatingAsset = true;
+                var template = new GameObject(name);
+                Engine.creatingAsset = asset;
+                return template;
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return ((GameObject)Load(path, typeof(GameObject))).GetComponent(type);
+            }
+            return Placeholder(type, name);
+        }
+
+        /// <summary>
+        /// A blank art asset (Sprite, Texture, AudioClip, Material, SkeletonDataAsset, ...) where
+        /// the project held one; the game's own asset types have no placeholder.
+        /// </summary>
+        internal static Object Placeholder(Type type, string name)
+        {
+            if (type.IsAbstract || type.Assembly != typeof(Object).Assembly) return null;
+            var asset = (Object)Activator.CreateInstance(type, true);
+            asset.name = name;
+            return asset;
+        }
+
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            return new T[0];
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+        }
+
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            return new AsyncOperation();
+        }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone { get { return true; } }
+        public float progress { get { return 1f; } }
+        public bool allowSceneActivation { get; set; } = true;
+    }
+}

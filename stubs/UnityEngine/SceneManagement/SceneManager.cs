@@ -1,0 +1,88 @@
+// Stand-in for UnityEngine.SceneManagement. Scene content is not written: LoadScene destroys the
+// roots not kept by DontDestroyOnLoad and creates the scene's root objects from the table the host
+// registers (scene name -> root object names with the MonoBehaviour types the code finds on them).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene
+    {
+        public string name { get; internal set; }
+        public int buildIndex { get; internal set; }
+        public bool isLoaded { get { return name != null; } }
+
+        public GameObject[] GetRootGameObjects()
+        {
+            return Engine.rootTransforms.Where(t => !t.destroyed && !t.gameObject.dontDestroyOnLoad).Select(t => t.gameObject).ToArray();
+        }
+    }
+
+    public static class SceneManager
+    {
+        static readonly Dictionary<string, List<KeyValuePair<string, Type[]>>> table = new Dictionary<string, List<KeyValuePair<string, Type[]>>>();
+        static Scene active = new Scene { name = "", buildIndex = -1 };
+
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+        /// <summary>Registers a root object of a scene with the components the scene gives it.</summary>
+        public static void Register(string scene, string rootName, params Type[] components)
+        {
+            if (!table.ContainsKey(scene)) table[scene] = new List<KeyValuePair<string, Type[]>>();
+            table[scene].Add(new KeyValuePair<string, Type[]>(rootName, components));
+        }
+
+        public static Scene GetActiveScene()
+        {
+            return active;
+        }
+
+        /// <summary>Loads at the end of the current frame, as Unity does.</summary>
+        public static void LoadScene(string sceneName)
+        {
+            Engine.pendingScene = sceneName;
+        }
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        {
+            LoadScene(sceneName);
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            LoadScene(sceneName);
+            return new AsyncOperation();
+        }
+
+        internal static void Load()
+        {
+            string sceneName = Engine.pendingScene;
+            Engine.pendingScene = null;
+            if (!table.ContainsKey(sceneName))
+            {
+                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
+            foreach (Transform t in Engine.rootTransforms.ToList())
+            {
+                if (!t.gameObject.dontDestroyOnLoad) Engine.DestroyNow(t.gameObject);
+            }
+            active = new Scene { name = sceneName, buildIndex = table.Keys.ToList().IndexOf(sceneName) };
+            Engine.levelLoadTime = Time.time;
+            var roots = new List<GameObject>();
+            foreach (var entry in table[sceneName])
+            {
+                var go = new GameObject(entry.Key);
+                go.activeSelfValue = false;
+                foreach (Type type in entry.Value) go.AddComponent(type);
+                roots.Add(go);
+            }
+            foreach (GameObject go in roots) go.SetActive(true);
+            sceneLoaded?.Invoke(active, LoadSceneMode.Single);
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Starts the game as the host does, on a fresh data folder: the engine's objects are destroyed
+    /// and the game's singletons dropped, so that each test begins from a new start.
+    /// </summary>
+    public abstract class Play : IDisposable
+    {
+        protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+        protected Play()
+        {
+            Engine.Reset();
+            foreach (Type type in typeof(Framework.SQLite3.DynamicData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!f.IsInitOnly && !f.IsLiteral && f.FieldType.Assembly == type.Assembly && f.FieldType.IsClass) f.SetValue(null, null);
+                }
+            }
+            Program.Start(DataPath);
+        }
+
+        protected static void Wait(float seconds)
+        {
+            Program.Wait(seconds);
+        }
+
+        protected static GameObject At(string path)
+        {
+            return Program.At(path);
+        }
+
+        protected static void Do(string command)
+        {
+            Assert.True(Program.Run(command, Console.Out));
+        }
+
+        public void Dispose()
+        {
+            Engine.Quit();
+            Engine.Reset();
+        }
+    }
+}
