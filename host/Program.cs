@@ -37,8 +37,7 @@ public static class Program
     /// <summary>Registers the scenes; a root whose class is not in the build yet waits until it is.</summary>
     public static void RegisterScenes()
     {
-        var assemblies = new[] { typeof(Program).Assembly, typeof(GameObject).Assembly }
-            .Concat(AppDomain.CurrentDomain.GetAssemblies()).Distinct().ToList();
+        var assemblies = new[] { typeof(GameManager).Assembly, typeof(GameObject).Assembly };
         foreach (string[] row in Scenes)
         {
             var types = row.Skip(2).Select(n => assemblies.Select(a => a.GetType(n)).FirstOrDefault(t => t != null)).ToArray();

@@ -1,4 +1,3 @@
-using Framework.Audio;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

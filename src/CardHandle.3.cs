@@ -1,16 +1,9 @@
-using Assets.Scripts.DataCenterController;
 using Assets.Scripts.define;
-using Assets.Scripts.GamePlay.Algorithm;
-using Assets.Scripts.GamePlay.CardArea;
-using Assets.Scripts.GamePlay.CardArea.Animation;
-using Assets.Scripts.GamePlay.CardArea.CardEnum;
-using Assets.Scripts.GamePlay.CardArea.CardInfos;
 using Assets.Scripts.UIController;
 using DG.Tweening;
 using Framework;
-using Framework.Config;
 using Framework.SQLite3;
-using Framework.Tools.TimeUtility;
+using HourMeter = Framework.Tools.TimeUtility.HourMeter;
 using System;
 using System.Collections.Generic;
 using System.Linq;

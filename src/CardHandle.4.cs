@@ -4,27 +4,16 @@ using System.Linq;
 using UnityEngine;
 using Card.UI;
 using Assets.Scripts.define;
-using Assets.Scripts.Sound.SoundController;
 using Framework.SQLite3;
 using Assets.Scripts.Data;
-using Card.Misc;
 using Assets.Scripts.UIController;
 using Framework.Define;
-using Assets.Scripts.GameLogic;
-using Valvaza.Analytics;
-using Assets.Scripts.define.Constants;
 using Spine;
 using Spine.Unity;
-using Assets.Scripts.LocalNotificationController;
 using DG.Tweening;
 using Framework.Tools;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Framework.Log;
-using ValvazaFramework.Core;
-using RecorderNamespace;
-using Framework.OfflineData;
-using Framework.Androth;
 
 public partial class CardHandle : MonoBehaviour
 {
@@ -213,7 +202,7 @@ public partial class CardHandle : MonoBehaviour
     /// <param name="InScale"></param>
     /// <param name="InRotation"></param>
     /// <param name="InSiblingIndex"></param>
-    private CardPoolItem CreateCardGameObject(Transform InParent, CardType InType, Vector3 InPos, Vector3 InScale, Quaternion InRotation, int InSiblingIndex)
+    private CardPoolItem CreateCardGameObject(Transform InParent, CardType InType, Vector3 InPos, Vector3 InScale, Quaternion InRotation, int InSiblingIndex = -1)
     {
         var item = MonoSingleton<CardPools>.Instance.GetPoolItem(InType);
         UGUITools.AddChild(item.GameObj, InParent, InPos, InScale, InRotation, InSiblingIndex);

@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using DG.Tweening;
 using Framework.SQLite3;
 using Framework.Tools;
-using Framework.Unity.Audio;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
-using EventMgr = MonoSingleton<EventManager>;
 using Utility = Framework.Tools.Utility;
 
 public partial class CardHandle : MonoBehaviour
@@ -18,7 +16,7 @@ public partial class CardHandle : MonoBehaviour
 	/// Gathers the sub range from splitUpperAndSubIndex through splitSubAndMainIndex inclusive onto
 	/// the sub head, staggered 0.04s apart, then moves the split card to the main stack.
 	/// </summary>
-	private IEnumerator CollectSubCardsEnumerator()
+	private IEnumerator SubAndMainCardAnimEnumerator()
 	{
 		SetShadowActivity(true);
 		var num = 0.8f;
@@ -42,7 +40,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator GetGoldEnumerator(int tmpGold, bool isWild, int InIndex)
+	private IEnumerator AddGoldIEnumerator(int tmpGold, int InIndex, bool isWild = false)
 	{
 		var poolItem = CardPools.Instance.GetPoolItem(CardType.CardGetCoin);
 		poolItem.Trans.Find("coin/fnt").GetComponent<Text>().text = string.Concat(
@@ -100,7 +98,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator HitMatchCardMainEnumerator()
+	private IEnumerator MoveSubToHeadEnumerator()
 	{
 		// Returns with no effect when the head index is below the tail index.
 		if (subCardInfosHead < subCardInfosTail)
@@ -128,7 +126,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator MoveCardToMainHeadEnumerator(CardNode InNode)
+	private IEnumerator MoveUpperToMainHeadEnumerator(CardNode InNode)
 	{
 		var num = 0.3f;
 		SetShadowCanvasEnable(true);
@@ -176,7 +174,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator SecondBrokenMainEnumerator(CardNode InNode)
+	private IEnumerator ClearSecondEliminationCardEnumerator(CardNode InNode)
 	{
 		SetShadowActivity(true);
 		var num = 0.6f;
@@ -233,7 +231,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator ContinueNumberIncreaseEnumerator(int InIndex, bool InAddCoin)
+	private IEnumerator ShowContinueEffect(int InIndex, bool InAddCoin)
 	{
 		var poolItem = CardPools.Instance.GetPoolItem(CardType.ContinueEffect);
 		poolItem.Trans.Find("Streak/streak").GetComponent<Text>().text = string.Concat(
@@ -269,7 +267,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator AddSubEnumerator(int InAddCount)
+	private IEnumerator AddCard(int InAddCount)
 	{
 		Pause(true);
 		SetShadowActivity(true);
@@ -328,7 +326,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator MoveAndTurnOverEnumerator()
+	private IEnumerator MoveHeadToSubEnumerator()
 	{
 		var num = 0.3f;
 		SetShadowActivity(true);
@@ -346,7 +344,7 @@ public partial class CardHandle : MonoBehaviour
 		rectTransform.DORotate(Vector3.up * 90f, num, RotateMode.FastBeyond360);
 		rectTransform.DOLocalMoveX(x, num);
 		yield return waitForSeconds;
-		var cardNode = TurnNode(index);
+		var cardNode = TurnNode(index, false);
 		rectTransform = cardNode.RectTrans;
 		rectTransform.SetParent(subParent);
 		rectTransform.DORotate(Vector3.zero, num, RotateMode.FastBeyond360);
@@ -368,7 +366,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator AddSubCardEnumerator()
+	private IEnumerator MoveHeadToUpperEnumerator()
 	{
 		var num = 0.25f;
 		SetShadowActivity(true);
@@ -425,7 +423,7 @@ public partial class CardHandle : MonoBehaviour
 		yield break;
 	}
 
-	private IEnumerator IgniteTheBombTimeEnumerator(int InTime, Image InImg)
+	private IEnumerator BombTimerEnumerator(int InTime, Image InImg)
 	{
 		var waitForSeconds = new WaitForSeconds(1f);
 		var num = 1f;

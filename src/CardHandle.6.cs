@@ -15,7 +15,7 @@ using Spine.Unity;
 
 public partial class CardHandle : MonoBehaviour
 {
-	private IEnumerator ShowBombEnumerator()
+	private IEnumerator IgniteTheBombEnumerator()
 	{
 		SetShadowActivity(true);
 		float interval = 0.3f;
@@ -47,7 +47,7 @@ public partial class CardHandle : MonoBehaviour
 		SetShadowActivity(false);
 	}
 
-	private IEnumerator GameOverEnumerator(bool InIsSucceed, Constants.QuitWind quitType)
+	public IEnumerator GameOverEnumerator(bool InIsSucceed, Constants.QuitWind quitType)
 	{
 		SetShadowActivity(true);
 		// Captured before scoring, because the hand-scoring coroutine drains usableCardNum to
@@ -238,7 +238,7 @@ public partial class CardHandle : MonoBehaviour
 		SetShadowActivity(false);
 	}
 
-	private IEnumerator ClearAllLaser(int InRemoveCount, bool InIsSubCard = false)
+	private IEnumerator UseLaserGunPropsEnumerator(int InRemoveCount, bool InIsSubCard = false)
 	{
 		GameObject animGameObj = null;
 		SetShadowActivity(true);
@@ -352,7 +352,7 @@ public partial class CardHandle : MonoBehaviour
 		SetShadowActivity(false);
 	}
 
-	private IEnumerator ShuffleAnimation()
+	private IEnumerator ShuffleTheCards()
 	{
 		SetShadowActivity(true);
 		if (isNotUseShowAllCardProps)
@@ -409,7 +409,7 @@ public partial class CardHandle : MonoBehaviour
 		}
 	}
 
-	private IEnumerator AddCardAndMoveSubToHeadEnumerator(int InAddCount)
+	private IEnumerator AddCardEnumerator(int InAddCount)
 	{
 		SetShadowActivity(true);
 		// Cards must finish being added before the hand moves to the head.

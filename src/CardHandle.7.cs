@@ -7,16 +7,13 @@ using Framework.Tools;
 using DG.Tweening;
 using Assets.Scripts.Data;
 using Assets.Scripts.UIController;
-using Assets.Scripts.CustomForm;
 using Assets.Scripts.define;
-using Assets.Scripts.Props;
 using Framework.SQLite3;
-using UnityEngine;
 
 public partial class CardHandle : MonoBehaviour
 {   
 
-    public IEnumerator TurnEnumerator(int InIndex, bool InIsTurnBack)
+    public IEnumerator MoveAndRotateTransEnumerator(int InIndex, bool InIsTurnBack)
     {
         float time_v = 0.1f;
 
@@ -238,9 +235,10 @@ public partial class CardHandle : MonoBehaviour
 
     /// <summary>
     /// Deals InCount reward cards onto the draw pile one at a time; type 2 gives skip cards dealt
-    /// as Normal, any other value gives shuffle cards dealt as Almighty.
+    /// as Normal, any other value gives shuffle cards dealt as Almighty. The cards start at
+    /// rewardPos, where rewardPath begins, so InPos is not used.
     /// </summary>
-    private IEnumerator GetMoreCards(int InCount, int InRewardType)
+    public IEnumerator AddRewardCard(int InRewardType, int InCount, Vector3 InPos)
     {
         float time_v = 0.8f;
         SetShadowActivity(true);

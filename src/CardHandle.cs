@@ -3,9 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Card.UI;
+using DG.Tweening;
 using Framework.SQLite3;
 using Framework.Tools;
-using Framework.TrackClass;
 using Pathfinding;
 using Spine.Unity;
 using UnityEngine;
@@ -225,6 +225,10 @@ public partial class CardHandle : MonoBehaviour {
     /// 计时器状态
     /// </summary>
     private TimerState timerState;
+    /// <summary>
+    /// 当前关卡ID
+    /// </summary>
+    private int levelId;
 
     /// <summary>
     /// 实例
@@ -429,6 +433,10 @@ public partial class CardHandle : MonoBehaviour {
     /// </summary>
     private bool isPause;
     /// <summary>
+    /// 暂停状态（发牌动画等待）
+    /// </summary>
+    private bool PausePlayer { get { return isPause; } }
+    /// <summary>
     /// 是否使用减速道具
     /// </summary>
     private bool isNotUseFrezeProp;
@@ -451,7 +459,7 @@ public partial class CardHandle : MonoBehaviour {
     /// <summary>
     /// 第一次进入游戏标记
     /// </summary>
-    private bool isFirstPlay;
+    private bool isFirstPlay = true;
     /// <summary>
     /// 最终副堆堆叠剩余数目
     /// </summary>
@@ -647,6 +655,10 @@ public partial class CardHandle : MonoBehaviour {
     /// </summary>
     private void InidScene(int InLevelId)
     {
+        levelId = InLevelId;
+        // MainUI sits on the same Canvas object as this handle.
+        mainUI = GetComponent<MainUI>();
+        mainUI.Init(this);
         topCanvas = GameObject.Find("TopCanvas").transform;
         uiAboveTheCard = trans.Find("UIAboveTheCard");
         //后退按钮
@@ -658,12 +670,11 @@ public partial class CardHandle : MonoBehaviour {
         // not clicked in that time.
         StartCoroutine(PlayExitAim());
         if (null != Assets.Scripts.UIController.MainFrontController.Instance)
-            uiAboveTheCard.Find("TopRight/Exit").GetComponent<Button>().onClick.AddListener(delegate { Director.Instance.StartScene(Director.SceneNameNormalLevel); });
+            uiAboveTheCard.Find("TopRight/Exit").GetComponent<Button>().onClick.AddListener(delegate { Assets.Scripts.UIController.MainFrontController.Instance.EnterMap(); });
         //结束游戏按钮
         endGameObj = uiAboveTheCard.Find("BottomLeft/EndGame").gameObject;
         endGameObj.GetComponent<Button>().onClick.AddListener(delegate
         {
-            DynamicHandle.Instance.ClickDifficuty = levelInfo.ClickDifficuty;
             GameOver(true);
         });
         //增补卡片按钮
@@ -751,6 +762,26 @@ public partial class CardHandle : MonoBehaviour {
                 Assets.Scripts.UIController.MainFrontController.Instance.LoadExitBg(uiAboveTheCard);
             }
         }
+    }
+
+    /// <summary>
+    /// 引导动画结束后初始化底部道具并开始关卡
+    /// </summary>
+    private void InitBottomState()
+    {
+        mainUI.InitBottomProps(rabbitJokerSwitch, laserGunSwitch);
+        InitData(levelId);
+    }
+
+    /// <summary>
+    /// 结束游戏
+    /// </summary>
+    /// <param name="InIsEndGame">玩家点击结束游戏按钮</param>
+    private void GameOver(bool InIsEndGame)
+    {
+        // Ending a stuck level is a loss; the buttons go away so it cannot end twice.
+        SetEndGameAndMoreCardBtnActivity(false);
+        StartCoroutine(GameOverEnumerator(false, InIsEndGame ? Assets.Scripts.define.Constants.QuitWind.EndGame : Assets.Scripts.define.Constants.QuitWind.Normal));
     }
 
     /// <summary>
@@ -868,9 +899,9 @@ public partial class CardHandle : MonoBehaviour {
                 //时间
                 levelTime = currentLevelData.CountdownTime;
                 leftTime = levelTime;
-                // A countdown of 0 leaves the timer waiting. It starts after the deal finishes or
-                // when the first two side cards share a suit.
-                timerState = 0 == levelTime ? TimerState.Waiting : TimerState.Running;
+                // A countdown of 0 means an untimed level. Otherwise the timer waits and starts
+                // when the upper deal finishes.
+                timerState = 0 == levelTime ? TimerState.Unused : TimerState.Waiting;
                 mainUI.InitTimer(timerState == TimerState.Waiting);
                 //道具
                 isNotUseShowAllCardProps = true;
@@ -1069,252 +1100,26 @@ public partial class CardHandle : MonoBehaviour {
     /// <returns></returns>
     IEnumerator UpperCardAnimEnumerator(IList<int> InDeal, IDictionary<int, Vector3[]> InAnimPath)
     {
-        while (true)
+        //激活上层卡片
+        // InDeal is the deal order of the upper card indexes; each card flies along its path
+        // into its place.
+        for (int i = 0; i < InDeal.Count; i++)
         {
-            if (0 != InDeal.Count)
-            {
-                //按10张卡片一秒计算
-                yield return new WaitForSecondsRealtime(InDeal[0] * 1.0f / (100 - Player.Instance.DealSpeed * 10));
-                yield return new WaitWhile(() => PausePlayer);
-                //激活上层卡片
-                using (IEnumerator<int> enumerator = allUpperCardDict.Keys.GetEnumerator())
-                {
-                    // Upper cards are activated in dictionary key order, InDeal[0] cards per pass.
-                    // The finishing block runs only when InDeal[0] exceeds the number of upper
-                    // cards.
-                    for (int i = 0; i < InDeal[0]; i++)
-                    {
-                        if (enumerator.MoveNext())
-                        {
-                            poolItems[enumerator.Current].CardGameObject.SetActive(true);
-                            allNodes[enumerator.Current].StartAnimation("", InAnimPath[enumerator.Current]);
-                        }
-                        else
-                        {
-                            // 播放底板发牌缩放动画
-                            mainUI.PlayDealFadeMoveAnimation();
-                            //发牌
-                            yield return new WaitForSecondsRealtime(2.3f);
-                            if (timerState == TimerState.Waiting)
-                                timerState = TimerState.Running;
-
-                            //发牌后公告
-                            TipControl.GetInstance().ShowTipAfterSending();
-
-                            //发牌后剔除故事
-                            switch (Player.Instance.Level)
-                            {
-                                case 10010001:
-                                case 10010002:
-                                case 10010003:
-                                case 10010004:
-                                case 10010005:
-                                case 10010011:
-                                    if (StoryModule.TutorialControl.GetInstance().GetComponent<UnscaledTimer>() != null)
-                                        StoryModule.TutorialControl.GetInstance().GetComponent<UnscaledTimer>().CutToEnd();
-                                    StartCoroutine(StoryModule.TutorialControl.GetInstance().DelayRemoveTutorial(0.25f));
-                                    break;
-                                default:
-                                    break;
-                            }
-
-                            //发牌后引导事件
-                            switch (Player.Instance.Level)
-                            {
-                                case 10010001:
-                                    GuideModule.GuideControl.GetInstance().Broadcast(GuideModule.GuideTrigger.DealOver);
-                                    break;
-                                default:
-                                    break;
-                            }
-
-                            // This break leaves the activation loop once the keys run out.
-                            break;
-                        }
-                    }
-                }
-
-                //刷新点击难度值
-                DynamicHandle.Instance.RefreshDifficuty();
-            }
-
-            // The while loop runs at most one pass; this yield break always ends the coroutine.
-            yield break;
-        }
-    }
-
-    /// <summary>
-    /// 主副堆卡牌队列
-    /// </summary>
-    /// <returns></returns>
-    IEnumerator SubAndMainCardAnimEnumerator()
-    {
-        // Dealing runs only when the main pile extends above the side head. Otherwise the top side
-        // card is shown directly, with no backup card.
-        if (mainCardInfosHead > subCardInfosHead)
-        {
-            yield return new WaitForSecondsRealtime(0.8f);
+            //按10张卡片一秒计算
+            yield return new WaitForSecondsRealtime(10.0f / (100 - Player.Instance.DealSpeed * 10));
             yield return new WaitWhile(() => PausePlayer);
-            Vector3 headPos = allCardInfos[subCardInfosHead].LocalPosition;
-            // Cards from the main head down to subCardInfosHead - 2 are stacked at the side head
-            // position, with 0.03 s between cards.
-            for (int i = mainCardInfosHead, len = subCardInfosHead - 2; i >= len; i--)
-            {
-                allNodes[i].StopAnimation();
-                allNodes[i].transform.localPosition = headPos;
-                allNodes[i].SetArbiterStatus(ArbiterStatus.Arbiter);
-                allNodes[i].SetScale(allCardInfos[subCardInfosHead].LocalScale);
-                // 增加开牌声
-                SoundManager.PlaySfxCommon(SoundManager.ECommonSfx.OPEN_CARD);
-                yield return new WaitForSecondsRealtime(0.03f);
-                yield return new WaitWhile(() => PausePlayer);
-                //播放屏幕特效
-                if (0 == subCardInfosHead % 5)
-                {
-                    // The screen is kept awake during the camera effects and restored to the
-                    // system setting after the stacking loop.
-                    Screen.sleepTimeout = SleepTimeout.NeverSleep;
-                    StartCoroutine(CameraEffectHandle.Instance.PlayAspect(new Vector2(0.12f, 0.01f), (20 - Player.Instance.DealSpeed) * 1.0f / 8f));
-                    StartCoroutine(CameraEffectHandle.Instance.PlayOrthographicSize(-0.015f,0.025f));
-                    StartCoroutine(CameraEffectHandle.Instance.PlayZoom(0.005f));
-                }
-            }
-            Screen.sleepTimeout = SleepTimeout.SystemSetting;
-            // This flip loop repeats until the main head falls below the side head. Each pass
-            // handles the top cards of the side pile.
-            while (mainCardInfosHead >= subCardInfosHead)
-            {
-                bool noNeedCount = false;
-                // The three cards below the side head are checked for monster and end cards before
-                // they are arranged.
-                for (int i = subCardInfosHead - 1, len = subCardInfosHead - 3; i >= len; i--)
-                {
-                    //因为翻堆时间较长，在此实施机器怪卡牌出现触发器
-                    if (allNodes[i].Info.Type == CardType.MonsterGetCard_Normal || allNodes[i].Info.Type == CardType.MonsterGetCard_Gray)
-                        GuideModule.GuideControl.GetInstance().Broadcast(GuideModule.GuideTrigger.MonsterGetCardState_2);
-                    if (allNodes[i].Info.Type == CardType.End)
-                        noNeedCount = true;
-                    ArrangeSubCard(i - 1);
-                }
-
-                yield return new WaitForSecondsRealtime(0.5f);
-                yield return new WaitWhile(() => PausePlayer);
-
-                bool hasBomb = false;
-                bool hasProp = false;
-
-                //t1一律设置为弹出状态
-                for (int i = mainCardInfosHead; i >= subCardInfosHead - 1; i--)
-                {
-                    allNodes[i].SetT0(false);
-                    allNodes[i].SetT1(true);
-                    if (allNodes[i].Info.Type == CardType.BombProp)
-                    {
-                        hasBomb = true;
-                    }
-                    else if (allNodes[i].Info.Type == CardType.MatchBackElimination
-                        || allNodes[i].Info.Type == CardType.MatchFrontElimination
-                        || allNodes[i].Info.Type == CardType.SecondMatchBackElimination
-                        || allNodes[i].Info.Type == CardType.SecondMatchFrontElimination
-                        || allNodes[i].Info.Type == CardType.AlmightyCard
-                        || allNodes[i].Info.Type == CardType.LaserGun
-                        || allNodes[i].Info.Type == CardType.RabbitCard
-                        || allNodes[i].Info.Type == CardType.AddNumCard
-                        || allNodes[i].Info.Type == CardType.GetCard_06
-                        || allNodes[i].Info.Type == CardType.GetCard_15)
-                    {
-                        hasProp = true;
-                    }
-                }
-
-                //触发副堆结束卡牌出现触发器
-                if (noNeedCount)
-                    GuideModule.GuideControl.GetInstance().Broadcast(GuideModule.GuideTrigger.EndState_2);
-
-                //触发炸弹引导
-                if (hasBomb)
-                    GuideModule.GuideControl.GetInstance().Broadcast(GuideModule.GuideTrigger.BombState);
-
-                //触发道具引导
-                if(hasProp)
-                    GuideModule.GuideControl.GetInstance().Broadcast(GuideModule.GuideTrigger.PropState);
-
-                //机器怪的动画要等到两张牌开完准备消除消失的那一刻才能播，因此分两个循环处理
-                for (int i = mainCardInfosHead; i >= subCardInfosHead - 1; i--)
-                {
-                    if (allNodes[i].Info.Type == CardType.MonsterGetCard_Normal || allNodes[i].Info.Type == CardType.MonsterGetCard_Gray)
-                    {
-                        CStatusMonsterGetCard cStatus = allNodes[i].CardRenderer.CurrentStatus as CStatusMonsterGetCard;
-                        cStatus.isShowDesLogo = true;
-                        allNodes[i].CardRenderer.ChangeStatus(CStatusEnum.MonsterGetCard);
-                    }
-                }
-
-                yield return new WaitWhile(() => PausePlayer);
-                // When the two top side cards share a suit, the board is stuck on them, so a
-                // waiting timer starts here.
-                if (CardUtility.IsInSameSuit(allCardInfos[subCardInfosHead - 1].Suit, allCardInfos[subCardInfosHead - 2].Suit))
-                {
-                    //牌堆arbiter终止：压死牌，开始读秒
-                    if (timerState == TimerState.Waiting)
-                        timerState = TimerState.Running;
-                }
-
-                // The flag starts true each pass. The code that clears it is outside this method.
-                isSingleColor = true;//翻开的三张牌是否同花色
-                //正在自动翻牌
-                for (int i = mainCardInfosHead; i >= subCardInfosHead - 1; i--)
-                {
-                    allNodes[i].SetArbiterStatus(ArbiterStatus.Normal);
-                    allNodes[i].RefreshState();
-                    //临时解决第一张翻牌是1点的问题
-                    if (i == mainCardInfosHead && allNodes[i].Info.Num == 1)
-                    {
-                        // Num % 9 + 1 maps 1 to 2, so the first flipped card never shows a 1.
-                        while (allNodes[i].Info.Num == 1)
-                        {
-                            allNodes[i].ChangeNum(allNodes[i].Info.Num % 9 + 1);
-                        }
-                    }
-                    yield return new WaitForSecondsRealtime(0.3f);
-                    yield return new WaitWhile(() => PausePlayer);
-                    // 增加开牌声
-                    SoundManager.PlaySfxCommon(SoundManager.ECommonSfx.OPEN_CARD); 
-                    allNodes[i].PlayerFlipCardAnimation();
-                }
-                // Collision is refreshed only after all cards in the pass have flipped.
-                SetCollision();
-
-                yield return new WaitWhile(() => PausePlayer);
-                // A top card whose Des is "d", in any letter case, turns every gray upper card
-                // into a normal card.
-                if (string.Equals("d", allCardInfos[subCardInfosHead - 1].Des, StringComparison.CurrentCultureIgnoreCase))
-                {
-                    foreach (var value in allUpperCardDict.Keys)
-                    {
-                        if (allCardInfos[value].Type == CardType.Normal_Gray)
-                        {
-                            allCardInfos[value].Type = CardType.Normal_Normal;
-                            allNodes[value].CardRenderer.ChangeStatus(CStatusEnum.Normal);
-                        }
-                    }
-                }
-                if(isSingleColor)
-                    GuideModule.GuideControl.GetInstance().Broadcast(GuideModule.GuideTrigger.SameColorState_2);
-
-            }//end while
-
-            // After dealing, a backup card is present, so move-back can use it.
-            isBackupEmpty = false;
+            poolItems[InDeal[i]].GameObj.SetActive(true);
+            allNodes[InDeal[i]].Trans.DOLocalPath(InAnimPath[InDeal[i]], 0.8f);
+            allNodes[InDeal[i]].Trans.DOLocalRotateQuaternion(allCardInfos[InDeal[i]].LocalRotation, 0.8f);
         }
-        else
+        //发牌
+        yield return new WaitForSecondsRealtime(2.3f);
+        // A timed level starts its countdown once the deal is over.
+        if (timerState == TimerState.Waiting)
         {
-            isBackupEmpty = true;
-            OnPlaySubCardTop(subCardInfosHead - 1);
+            timerState = TimerState.Running;
+            mainUI.StartCountdown(levelTime);
         }
-
-        // The deal timing is recorded on both branches.
-        TimeCostClick();
     }
 
     /// <summary>

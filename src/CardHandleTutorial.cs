@@ -590,6 +590,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
                             backStepCount++;
                             // 移动时更新连连看计数，超过3次播连击特效
+                            continueTime++;
                             if (continueTime > 2)
                             {
                                 StartCoroutine(ShowContinueEffect(InNode.Index));
@@ -847,6 +848,11 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
             case CardType.LaserGun:
                 backStepCount = 0;
                 break;
+            case CardType.OpenBackAlmighty:
+                // The open-back joker is a joker that also brings the level's extra cards.
+                allCardInfos[InIndex].Type = CardType.AlmightyCard;
+                StartCoroutine(AddCard(autoAddCardCount));
+                goto case CardType.AlmightyCard;
             case CardType.AlmightyCard:
                 backStepCount = 0;
                 allNodes[InIndex].PlayAnim(AnimClip.AlmightyAppear, true);

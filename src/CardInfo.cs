@@ -65,11 +65,12 @@ public class CardInfo
 
     /// <summary>
     /// Deep-copies both node lists so that editing the clone's links leaves this info's lists
-    /// unchanged. Level is not copied.
+    /// unchanged.
     /// </summary>
     public CardInfo Clone()
     {
         CardInfo newInfo = new CardInfo(IsShow, Type, LocalPosition, LocalRotation, LocalScale, SiblingIndex);
+        newInfo.Level = Level;
         newInfo.UpperNodes = Utility.CloneListSerializable(UpperNodes);
         newInfo.SubNodes = Utility.CloneListSerializable(SubNodes);
         return newInfo;

@@ -438,7 +438,7 @@ public class CardNode : MonoBehaviour, IPointerClickHandler
     /// <summary>
     /// 播放抖动动画
     /// </summary>
-    public void PlayShakeAnim(System.Action InComplete)
+    public void PlayShakeAnim(System.Action InComplete = null)
     {
         float duration = 0.6f;
         Vector3 strength = Vector3.forward * 30f;

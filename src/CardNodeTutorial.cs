@@ -173,6 +173,7 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
             case CardType.GetCard:
             case CardType.LaserGun:
             case CardType.AlmightyCard:
+            case CardType.OpenBackAlmighty:
                 skeletonAnim = SetDetailsWithoutNum(InInfo.Type);
                 break;
         }
@@ -422,6 +423,7 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
                         child = UGUITools.AddChild(MonoSingleton<GameObjectPools>.Instance.GetGameObject(ObjectType.Card_Props, "Prefab/Card/LaserGun"), Trans).transform;
                         break;
                     case CardType.AlmightyCard:
+                    case CardType.OpenBackAlmighty:
                         child = UGUITools.AddChild(MonoSingleton<GameObjectPools>.Instance.GetGameObject(ObjectType.Card_Props, "Prefab/Card/Almighty"), Trans).transform;
                         break;
                 }

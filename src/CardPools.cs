@@ -100,7 +100,7 @@ public class CardPools : MonoSingleton<CardPools> {
     /// The release action runs before the item is reparented and its transform reset, so it still
     /// sees the item's last state.
     /// </summary>
-    public void BackGameObject(CardPoolItem InItem, Action<CardPoolItem> InReleaseAction) {
+    public void BackGameObject(CardPoolItem InItem, Action<CardPoolItem> InReleaseAction = null) {
         if (null != InItem) {
             InReleaseAction?.Invoke(InItem);
 

@@ -19,7 +19,7 @@ public class DynamicCardCell
     /// 可选项的配置数据
     /// </summary>
     //配置数据
-    public int[] OpenTrigger;
+    public OpenEvent[] OpenTrigger;
     //比较旗帜
     public CompareFlag[] OpenCpFlag;
     public int[] OpenNum;
@@ -44,7 +44,7 @@ public class DynamicCardCell
         // OpenCpFlag and OpenNum are treated as parallel to OpenTrigger and must be at least as
         // long.
         length = OpenTrigger.Length;
-        cell.OpenTrigger = new int[length];
+        cell.OpenTrigger = new OpenEvent[length];
         cell.OpenCpFlag = new CompareFlag[length];
         cell.OpenNum = new int[length];
         for (int i = 0; i < length; i++)
@@ -66,13 +66,13 @@ public class DynamicCardCell
         //是否可重复
         public bool IsRepate;
         //条件-ID
-        public int TriggerEvent;
+        public TriggerEvent TriggerEvent;
         //条件-比较旗帜
         public CompareFlag TriggerCpFlag;
         //条件-Num
         public int TriggerNum;
         //结果-ID
-        public int EndEvent;
+        public EndEvent EndEvent;
         //结果-比较旗帜
         public CompareFlag EndCpFlag;
         //结果-Num

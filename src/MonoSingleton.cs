@@ -31,6 +31,10 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
         }
     }
 
+    protected virtual void Awake()
+    {
+    }
+
     protected virtual void OnEnable()
     {
     }

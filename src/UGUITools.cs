@@ -12,7 +12,7 @@ public static class UGUITools
     /// <param name="InObj"></param>
     /// <param name="InParent"></param>
     /// <returns></returns>
-    public static GameObject AddChild(Object InObj, Transform InParent)
+    public static GameObject AddChild(this Object InObj, Transform InParent)
     {
         if (null != InObj)
         {
@@ -42,7 +42,7 @@ public static class UGUITools
     /// <param name="InGo"></param>
     /// <param name="InParent"></param>
     /// <returns></returns>
-    public static GameObject AddChild(GameObject InGo, Transform InParent)
+    public static GameObject AddChild(this GameObject InGo, Transform InParent)
     {
         if (null != InGo)
         {

@@ -75,6 +75,15 @@ namespace UnityEngine
         }
     }
 
+    public static class WWW
+    {
+        /// <summary>URL-encodes text as Unity does, a space becoming '+'.</summary>
+        public static string EscapeURL(string s)
+        {
+            return Uri.EscapeDataString(s).Replace("%20", "+");
+        }
+    }
+
     public static class Screen
     {
         public static int width { get; set; } = 1920;

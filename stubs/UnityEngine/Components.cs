@@ -70,6 +70,7 @@ namespace UnityEngine
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public readonly List<string> Played = new List<string>();
         public float speed { get; set; } = 1f;
+        public bool isInitialized { get { return isActiveAndEnabled; } }
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
@@ -179,4 +180,10 @@ namespace UnityEngine
     }
 
     public sealed class GUILayoutOption { }
+
+    /// <summary>The clipboard, kept in memory.</summary>
+    public static class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
+    }
 }

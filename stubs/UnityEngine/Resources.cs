@@ -67,6 +67,7 @@ namespace UnityEngine
     {
         public Texture2D texture { get; internal set; } = new Texture2D();
         public Rect rect { get { return new Rect(0, 0, texture.width, texture.height); } }
+        public Rect textureRect { get { return rect; } }
         public Vector2 pivot { get { return new Vector2(texture.width / 2f, texture.height / 2f); } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)

@@ -691,6 +691,17 @@ namespace Card.UI {
     }
 
     /// <summary>
+    /// Ends a prop show: the prop flies to its anchor in the bottom bar, then the show is removed
+    /// and InOnFinished runs.
+    /// </summary>
+    public void PlayCameraAnim(Transform InTrans, Vector3 InPos, Action InOnFinished) {
+      InTrans.DOLocalMove(InPos, 0.5f).OnComplete(() => {
+        Destroy(InTrans.parent.gameObject);
+        InOnFinished();
+      });
+    }
+
+    /// <summary>
     /// When the same prop list comes back, the existing buttons are kept: they are made usable
     /// again, and any prop stored with a nonzero State is used again. Otherwise the buttons are
     /// rebuilt from scratch.
@@ -820,7 +831,7 @@ namespace Card.UI {
         var item = new PropItem();
         // Buttons stack downward 200 units apart, starting at y 250.
         item.BtnItem = UGUITools.AddChild(propPrefab, propsRoot,
-          new Vector3(415, 250 - index * 200, 0)).transform;
+          new Vector3(415, 250 - index * 200, 0), Vector3.one, Quaternion.identity).transform;
         item.BtnItem.Find("Fontground").GetComponent<Image>().sprite =
           Resources.Load<Sprite>("Texture/UI/" +
                                  StaticData.GetInstance().GetItemById(id).Icon);

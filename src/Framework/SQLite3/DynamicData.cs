@@ -8,9 +8,7 @@ using Assets.Scripts.SDKController;
 using Assets.Scripts.UIController;
 using System.Linq;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Gm;
 using System.Text;
-using Assets.Scripts.View;
 using Assets.Scripts.SQLite3;
 
 namespace Framework.SQLite3

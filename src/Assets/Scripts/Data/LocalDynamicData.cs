@@ -1,5 +1,6 @@
 using Assets.Scripts.Data.BeanMap;
 using Assets.Scripts.Utils;
+using Framework.SQLite3;
 using UnityEngine;
 
 namespace Assets.Scripts.Data
@@ -114,6 +115,11 @@ namespace Assets.Scripts.Data
                 PlayerPrefs.SetString("TIME_COST", timeCost);
             }
         }
+
+        /// <summary>
+        /// 本局是否点击过退出（不保存）
+        /// </summary>
+        public bool ClickExit { get; set; }
 
         public int IsFirstToday
         {

@@ -4,7 +4,6 @@ using Framework.SQLite3;
 using Assets.Scripts;
 using Assets.Scripts.UIController;
 using Spine.Unity;
-using Assets.Scripts.Homeland;
 using DG.Tweening;
 
 namespace Assets.Scripts.Gamelogic

@@ -4,8 +4,6 @@ using Assets.PeltaLor.Analysis;
 using Assets.PeltaLor.FireBaseManager;
 using Assets.PeltaLor.support;
 using Assets.PeltaLor.utils;
-using Assets.PeltaLor.View;
-using Assets.Scripts.Controller;
 using Assets.Scripts.Data;
 using Assets.Scripts.define;
 using Assets.Scripts.SDKController;
@@ -313,9 +311,9 @@ namespace Assets.Scripts.Gamelogic
             DynamicData.GetInstance();
             StaticData.GetInstance();
 
-            // Players who finished the tutorial or are past level 10010001 go to planet choice;
-            // everyone else starts in battle.
-            GameSceneManager.Instance.LoadScene(PlayerPrefs.GetInt("IsPlayedTutorial", 0) != 0 || Player.Instance.Level > 10010001 ? Constants.Scene.PlanetChose : Constants.Scene.Battle);
+            // Players who finished the tutorial or are past level 10010001 go to the planet map
+            // (Lobby); everyone else starts in the tutorial.
+            GameSceneManager.Instance.LoadScene(PlayerPrefs.GetInt("IsPlayedTutorial", 0) != 0 || Player.Instance.Level > 10010001 ? Constants.Scene.Lobby : Constants.Scene.Tutorial);
         }
 
         void Update()

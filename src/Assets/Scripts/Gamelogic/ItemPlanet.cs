@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using Assets.PeltaLor.Analysis;
-using Assets.Scripts.Const;
 using Assets.Scripts.Data;
 using Assets.Scripts.define;
 using Assets.Scripts.SDKController;
@@ -107,7 +106,7 @@ namespace Assets.Scripts.Gamelogic
         IEnumerator WaitOpen()
         {
             yield return new WaitForSeconds(0.5f);
-            PlanetChoseController.Instance.PlayBtnClickMusic();
+            GlobalController.Instance.PlayBtnClickMusic();
             MainFrontController.Instance.ShowBorderTop(true);
             ballAnimation.state.SetAnimation(0, "animation_black2light" , false);
             transform.GetComponent<Button>().enabled = false;

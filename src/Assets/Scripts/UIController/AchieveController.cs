@@ -1,17 +1,13 @@
 namespace Assets.Scripts.UIController
 {
     using DG.Tweening;
-    using Assets.Scripts.business;
-    using Assets.Scripts.Controller;
     using Assets.Scripts.define;
-    using Assets.Scripts.GameLogic;
     using Framework.SQLite3;
     using Framework.Tools;
     using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
-    using UI;
     using UnityEngine;
     using UnityEngine.UI;
     using Assets.PeltaLor.Analysis;
@@ -137,9 +133,9 @@ namespace Assets.Scripts.UIController
             //再次点击固定位置，不变化
             Debug.Log("tab:"+tab);
             Debug.Log("isMoving:"+isMoving);
-            // While the scroll tween runs, every call returns without rebuilding, whatever tab or
-            // flag is passed.
-            if (isMoving)
+            // While the scroll tween runs, a tab click returns without rebuilding; the rebuild after
+            // a claim (isMove) still runs, so the claimed row cannot be claimed again.
+            if (isMoving && !isMove)
                 return;
 
             currentTab = tab;

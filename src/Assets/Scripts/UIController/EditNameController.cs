@@ -103,7 +103,7 @@ namespace Assets.Scripts.UIController
 
         private void OnWinClose()
         {
-            PopWinManager.Instance.HideWind(base.gameObject, isFlyIn: false);
+            PopWinManager.Instance.HideWind(base.gameObject, isAbove: false);
         }
     }
 }

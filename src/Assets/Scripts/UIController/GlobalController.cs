@@ -15,6 +15,7 @@ namespace Assets.Scripts.UIController
 {
     public class GlobalController : MonoBehaviour
     {
+        public static GlobalController Instance;
         public float MoveSpeed;
 
         private ScrollRect scroller;
@@ -35,6 +36,7 @@ namespace Assets.Scripts.UIController
         private bool isEntering = false;
         void Awake()
         {
+            Instance = this;
             mapCanvas = transform.Find("MapCanvas");
             scroller = transform.Find("PlanetScroll").GetComponent<ScrollRect>();
             panel = transform.Find("PlanetScroll").Find("Panel");
@@ -128,6 +130,11 @@ namespace Assets.Scripts.UIController
         public void RefreshMailStone()
         {
             mapCanvas.GetComponent<MapController>().RefreshMailStone();
+        }
+
+        public void PlayBtnClickMusic()
+        {
+            MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.BTNClick);
         }
 
         IEnumerator OpenNewPlanet()

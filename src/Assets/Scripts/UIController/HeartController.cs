@@ -6,6 +6,7 @@ using Assets.Scripts.Utils;
 using Framework.SQLite3;
 using Framework.Tools;
 using Assets.PeltaLor.utils;
+using Assets.PeltaLor.Analysis;
 
 namespace Assets.Scripts.UIController
 {

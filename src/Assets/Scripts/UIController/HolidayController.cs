@@ -6,7 +6,6 @@ using Spine.Unity;
 using System;
 using Framework.SQLite3;
 using System.Resources;
-using Assets.Scripts.UIModule.ShopModel.ItemSource;
 using Framework.Tools;
 using Assets.Scripts.Data;
 using Assets.Scripts.Utils;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Framework.UI.animator;
 
 namespace Assets.Scripts.UIController
 {

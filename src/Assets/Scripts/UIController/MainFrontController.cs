@@ -6,7 +6,6 @@ using Assets.PeltaLor.support;
 using Assets.PeltaLor.utils;
 using Assets.Scripts.Data;
 using Assets.Scripts.define;
-using Assets.Scripts.FireBaseManager;
 using Assets.Scripts.SDKController;
 using Assets.Scripts.UIController.popwind;
 using Assets.Scripts.Utils;
@@ -643,7 +642,7 @@ namespace Assets.Scripts.UIController
                         for (int i = 0; i < eventList.Count; i++)
                         {
                             ChristmasEvent ce = eventList[i];
-                            Framework.SQLite3.Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(ce.Planet);
+                            Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(ce.Planet);
                             if (festival != null)
                             {
                                 if (festival.IsFinish == 0) {
@@ -1971,6 +1970,34 @@ namespace Assets.Scripts.UIController
         public void PurchaseBundle(System.Action<int> purchaseCallback = null)
         {
             ShopController.Instance.OnBundleClick(purchaseCallback);
+        }
+
+        /// <summary>
+        /// 退出提示：退出按钮上的提示手势
+        /// </summary>
+        public void LoadExitNoh(Transform inParent)
+        {
+            LoadExitHint(inParent, "prefab/UI/ExitNoh");
+        }
+
+        /// <summary>
+        /// 退出提示：提示背景
+        /// </summary>
+        public void LoadExitBg(Transform inParent)
+        {
+            LoadExitHint(inParent, "prefab/UI/ExitBg");
+        }
+
+        private void LoadExitHint(Transform inParent, string resPath)
+        {
+            GameObject prefab = Resources.Load(resPath) as GameObject;
+            if (null == prefab)
+            {
+                return;
+            }
+            GameObject hint = Instantiate(prefab);
+            hint.name = prefab.name;
+            hint.transform.SetParent(inParent, false);
         }
 
         public void PlayEffect(string inName, Transform inStartTrans)

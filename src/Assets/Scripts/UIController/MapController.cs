@@ -1,7 +1,6 @@
 using Facebook.Unity;
 using Assets.PeltaLor.support;
 using Assets.PeltaLor.utils;
-using Framework.Event;
 using Spine.Unity;
 using System;
 using System.Collections;
@@ -9,13 +8,10 @@ using System.Collections.Generic;
 using Assets.Scripts.define;
 using Assets.Scripts.Gamelogic;
 using Assets.Scripts.Data;
-using Assets.Scripts.Audio;
 using Assets.Scripts.Utils;
 using Framework.SQLite3;
 using Framework.Tools;
 using DG.Tweening;
-using Framework.Event.Enum;
-using Assets.Scripts.Gamelogic.gift;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -43,9 +43,9 @@ namespace Assets.Scripts.UIController
             this.transform.Find("Button/skeletonRoot/root/All/button/5/Button_5email").GetComponent<Button>().onClick.AddListener(OnContactUsClick);
 
             this.mask = this.transform.Find("Mask").gameObject;
-            // Mask_top lives under MainFrontController, so that instance must exist before this
+            // MaskTop lives under MainFrontController, so that instance must exist before this
             // Start runs.
-            this.maskTop = MainFrontController.Instance.transform.Find("Mask_top").gameObject;
+            this.maskTop = MainFrontController.Instance.transform.Find("MaskTop").gameObject;
             this.mask.transform.GetComponent<Button>().onClick.AddListener(this.CloseSet);
             this.mask.SetActive(false);
             this.maskTop.transform.GetComponent<Button>().onClick.AddListener(this.CloseSet);

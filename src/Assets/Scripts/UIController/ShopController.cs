@@ -118,6 +118,11 @@ namespace Assets.Scripts.UIController
             subData = StaticData.Handle.SelectTByIndex<Subscription>(0);
         }
 
+        void DelayCheckSub()
+        {
+            inappSup.CheckSubcription();
+        }
+
         public void Init(System.Action callAction = null)
         {
             subData = StaticData.Handle.SelectTByIndex<Subscription>(0);
@@ -374,6 +379,7 @@ namespace Assets.Scripts.UIController
             goldTransform.Find("coin_icon").GetComponent<Image>().sprite = sprite;
             goldTransform.Find("coin_icon").GetComponent<RectTransform>().sizeDelta = sprite.textureRect.size;
 
+            goldTransform.Find("Button").GetComponent<Button>().onClick.RemoveAllListeners();
             goldTransform.Find("Button").GetComponent<Button>().onClick.AddListener(() => OnGoldItemClick(itembuy, goldTransform));
         }
 
@@ -529,7 +535,8 @@ namespace Assets.Scripts.UIController
                     }
                     else if (callback != null)
                     {
-                        callback(curItem.ID);
+                        // A bundle has no single item.
+                        callback(0);
                     }
 
                 }

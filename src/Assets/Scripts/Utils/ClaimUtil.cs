@@ -1,6 +1,5 @@
 using System;
 using Assets.PeltaLor.utils;
-using Assets.Scripts.Card_Logic;
 using Assets.Scripts.define;
 using Assets.Scripts.UIController;
 using Framework.SQLite3;
@@ -180,8 +179,13 @@ namespace Assets.Scripts.Utils
                 if (overAdd > 0)
                 {
                     string time = "test";
-                    var email = new Email(0, time, "Send you Space Battery", 20000011 + string.Empty, count + string.Empty, string.Empty, string.Empty+ TimeUtil.GetTimeStamp(), time);
+                    // Email identity is ID, so the mail takes the next free one.
+                    int id = 1;
+                    foreach (Email mail in DynamicData.GetInstance().GetEmailDatas())
+                        id = Mathf.Max(id, mail.ID + 1);
+                    var email = new Email(id, time, "Send you Space Battery", 20000011 + string.Empty, count + string.Empty, string.Empty, string.Empty+ TimeUtil.GetTimeStamp(), time);
                     DynamicData.GetInstance().Insert(email);
+                    DynamicData.GetInstance().ReloadEmails();
                 }
                 else
                 {

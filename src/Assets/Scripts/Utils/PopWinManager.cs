@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Assets.Scripts.UIController;
 using Assets.Scripts.UIController.popwind;
+using Framework.SQLite3;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,7 +29,7 @@ namespace Assets.Scripts.Utils
             windStack = new Stack<GameObject>();
             // 设置当前缩放匹配方式
             float designRatio = 1.7777778f; // 默认16：9
-            float ratio = Screen.width / Screen.height;
+            float ratio = (float)Screen.width / Screen.height;
             // 1 makes each popup's CanvasScaler match height and 0 makes it match width. ShowWind
             // applies this to every popup it touches.
             _matchMode = (ratio > designRatio) ? 1 : 0;

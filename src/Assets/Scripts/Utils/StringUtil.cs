@@ -1,11 +1,11 @@
 namespace Assets.Scripts.Utils
 {
-    class StringUtil
+    static class StringUtil
     {
         /// <summary>
         /// Strings that are not whole numbers come back unchanged.
         /// </summary>
-        public static string ProcessNumOver3(string numstr)
+        public static string ProcessNumOver3(this string numstr)
         {
             int num;
             if (int.TryParse(numstr, out num))

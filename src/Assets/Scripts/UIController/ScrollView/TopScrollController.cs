@@ -1,5 +1,6 @@
-using Assets.Scripts.Items;
+using Assets.Scripts.define;
 using DG.Tweening;
+using Framework.SQLite3;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -227,7 +228,7 @@ namespace Assets.Scripts.UIController.ScrollView
         {
             nodeTransform.gameObject.SetActive(true);
 
-            if (code.Equals((int)ItemManager.ETopItemType.kHoliday))
+            if (code.Equals((int)Constants.TopItem.Holiday))
             {
                 if (nodeTransform.Find("topTime") == null)
                 {
@@ -387,7 +388,7 @@ namespace Assets.Scripts.UIController.ScrollView
             // blank timer.
             if (string.Empty.Equals(newStr.ToString()))
             {
-                this.ChangeItem((int)ItemManager.ETopItemType.kHoliday, false);
+                this.ChangeItem((int)Constants.TopItem.Holiday, false);
             }
             else
             {
@@ -438,7 +439,7 @@ namespace Assets.Scripts.UIController.ScrollView
 
                         // Turning off the subscription badge also shows a cover over that slot,
                         // when the cover exists.
-                        if (!isActive && code == (int)ItemManager.ETopItemType.kSub)
+                        if (!isActive && code == (int)Constants.TopItem.Subscription)
                         {
                             if (this.currentContent.Find($"Panel/{i + 1}/Image/cover") != null)
                             {
@@ -489,15 +490,15 @@ namespace Assets.Scripts.UIController.ScrollView
 
             switch (code)
             {
-                case (int)ItemManager.ETopItemType.kEmail:
+                case (int)Constants.TopItem.Mail:
                     MainFrontController.Instance.OnEmailClick(null);
                     break;
 
-                case (int)ItemManager.ETopItemType.kHoliday:
+                case (int)Constants.TopItem.Holiday:
                     MainFrontController.Instance.OnHolidayClick(null);
                     break;
 
-                case (int)ItemManager.ETopItemType.kSub:
+                case (int)Constants.TopItem.Subscription:
                     // The reward popup opens only while the subscription badge is lit.
                     if (this.iconState.ContainsKey(code) && this.iconState[code])
                     {

@@ -87,7 +87,7 @@ namespace Assets.Scripts.UIController.popwind
 			// centring then shifts it left by half, to -384.
 			sizeDelta.x = bundlePanel.childCount * 192;
 			bundlePanel.GetComponent<RectTransform>().sizeDelta = sizeDelta;
-			bundlePanel.localPosition = new Vector3((0f - sizeDelta.x) / 2f, bundlePanel.localPosition.y, bundlePanel.localPosition.y);
+			bundlePanel.localPosition = new Vector3((0f - sizeDelta.x) / 2f, bundlePanel.localPosition.y, bundlePanel.localPosition.z);
 			// Up to five entries the scroll view shrinks to fit; beyond that it keeps its own
 			// width and scrolls.
 			if (bundlePanel.childCount <= 5)
@@ -100,7 +100,7 @@ namespace Assets.Scripts.UIController.popwind
 		{
 			CancelInvoke("OnCloseClick");
 			mask.SetActive(false);
-			PopWinManager.Instance.HideWind(base.gameObject, isFlyIn: true);
+			PopWinManager.Instance.HideWind(base.gameObject, isAbove: true);
 			if (closeCallback != null)
 			{
 				closeCallback();

@@ -1,6 +1,8 @@
 using Assets.PeltaLor.Analysis;
-using Assets.Scripts.UIController.mainFront;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
+using Framework.SQLite3;
+using Framework.Tools;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -173,7 +175,7 @@ namespace Assets.Scripts.UIController.popwind
 			{
 				emailIcon.SetActive(false);
 				if (!dailyIcon.activeSelf)
-					MainFrontController.Instance.SetTopIconActive((int)TopPart.Email, false);
+					MainFrontController.Instance.SetTopIconActive((int)Constants.TopItem.Mail, false);
 			}
 		}
 
@@ -512,8 +514,7 @@ namespace Assets.Scripts.UIController.popwind
 					Animator anim = trans.GetComponent<Animator>();
 
 					trans.Find("Text").GetComponent<Text>().text = "DAY " + (i + 1);
-					// A listener is added on every rebuild and none are removed, so each visit to
-					// the tab adds another handler.
+					trans.GetComponent<Button>().onClick.RemoveAllListeners();
 					trans.GetComponent<Button>().onClick.AddListener(() => { OnDailyClick(index, item); });
 
 					if (datas[i].ItemID == 20300001 || datas[i].ItemID == 20300002 || datas[i].ItemID >= 20500001)
@@ -643,7 +644,7 @@ namespace Assets.Scripts.UIController.popwind
 				Player.Instance.DailyTime = TimeUtil.GetTimeStamp().ToString();
 				dailyIcon.SetActive(false);
 				if (!emailIcon.activeSelf)
-					MainFrontController.Instance.SetTopIconActive((int)TopPart.Email, false);
+					MainFrontController.Instance.SetTopIconActive((int)Constants.TopItem.Mail, false);
 				AutoCloseWindow();
 				if (isNewUser)
 					StartCoroutine(MainFrontController.Instance.JumpPlanet());

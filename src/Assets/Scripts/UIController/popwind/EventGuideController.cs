@@ -1,4 +1,3 @@
-using Assets.Scripts.UIController.mainFront;
 using Assets.Scripts.Utils;
 using System;
 using UnityEngine;

@@ -5,7 +5,6 @@ using Assets.Scripts.Utils;
 using Assets.Scripts.Data;
 using System;
 using Assets.Scripts.define;
-using Framework.UI.animator;
 using Framework.Tools;
 using DG.Tweening;
 

@@ -9,7 +9,6 @@ using Facebook.Unity;
 using Assets.PeltaLor.support;
 using Assets.PeltaLor.utils;
 using Assets.PeltaLor.FireBaseManager;
-using Assets.Scripts.Managers;
 using DG.Tweening;
 using Assets.PeltaLor.Analysis;
 

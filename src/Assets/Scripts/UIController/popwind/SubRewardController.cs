@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
+using Framework.SQLite3;
 namespace Assets.Scripts.UIController.popwind
 {
     public class SubRewardController : MonoBehaviour
@@ -28,7 +30,7 @@ namespace Assets.Scripts.UIController.popwind
             StartCoroutine(MainFrontController.Instance.ScrollGold(coins));
             Player.Instance.SubCltNums += 1;
             Player.Instance.SubscribeTime = TimeUtil.GetTimeStamp().ToString();
-            MainFrontController.Instance.SetTopIconActive((int)Consts.TOP_ICON.SUBSCRIPTION, false);
+            MainFrontController.Instance.SetTopIconActive((int)Constants.TopItem.Subscription, false);
             PopWinManager.Instance.HideWind(gameObject, false);
             chest.SetActive(false);
         }

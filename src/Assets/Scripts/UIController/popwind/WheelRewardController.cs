@@ -4,7 +4,6 @@ using Framework.SQLite3;
 using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Data;
-using Assets.Scripts.Handle;
 
 namespace Assets.Scripts.UIController.popwind { 
 /// <summary>
