@@ -19,6 +19,18 @@ namespace Game.Tests
 
         protected Play()
         {
+            Boot();
+        }
+
+        /// <summary>Quits the running game and starts it again on the same data folder.</summary>
+        protected void Restart()
+        {
+            Engine.Quit();
+            Boot();
+        }
+
+        void Boot()
+        {
             Engine.Reset();
             foreach (Type type in typeof(Framework.SQLite3.DynamicData).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             {

@@ -32,7 +32,13 @@ namespace Framework.SQLite3
         {
             // Opens the file under persistentDataPath, creating it if absent. The upgrade runs
             // here, before any other member can use the handle.
+            bool isNew = !System.IO.File.Exists(Application.persistentDataPath + "/" + LOCAL_DB_PATH);
             handle = new SQLite3Handle(Application.persistentDataPath + "/" + LOCAL_DB_PATH, SQLite3OpenFlags.ReadWrite | SQLite3OpenFlags.Create);
+            if (isNew)
+            {
+                // A new file gets the tables and seed rows of the shipped script.
+                handle.Exec(Resources.Load<TextAsset>(ASSET_DB_PATH).text);
+            }
             UpgradeDatabase mUpgradeDatabase = new UpgradeDatabase();
             mUpgradeDatabase.OnDatabaseOpen(handle);
         }

@@ -17,7 +17,13 @@ namespace Framework.SQLite3
 
         public StaticData()
         {
+            bool isNew = !System.IO.File.Exists(Application.persistentDataPath + "/" + LOCAL_DB_PATH);
             handle = new SQLite3Handle(Application.persistentDataPath + "/" + LOCAL_DB_PATH, SQLite3OpenFlags.ReadWrite | SQLite3OpenFlags.Create);
+            if (isNew)
+            {
+                // A new file gets the tables and rows of the shipped script.
+                handle.Exec(Resources.Load<TextAsset>(ASSET_DB_PATH).text);
+            }
         }
 
         public static StaticData GetInstance()

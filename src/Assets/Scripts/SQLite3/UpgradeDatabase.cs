@@ -35,9 +35,7 @@ namespace Assets.Scripts.SQLite3
             string json = "{\"target\":[{\"id\":1,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":2,\"ItemID\":20300002,\"ItemName\":\"Rabbit Joker\",\"ItemNum\":1},{\"id\":3,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":4,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":40},{\"id\":5,\"ItemID\":20300001,\"ItemName\":\"Laser Gun\",\"ItemNum\":1},{\"id\":6,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":7,\"ItemID\":20500009,\"ItemName\":\"Moon Card Back\",\"ItemNum\":1}]}";
             List<DailyLoginMap> maps = JsonUtility.FromJson<Serialization<DailyLoginMap>>(json).ToList();
             List<DailyLogin> list = maps.ConvertAll(x => new DailyLogin(x));
-            // Seeding goes through DynamicData rather than the handle passed in, so that instance
-            // must target the same database.
-            DynamicData.GetInstance().InsertAll<DailyLogin>(list);
+            handle.InsertAllT(list);
 
             Debug.Log("UpgradeDailyLogin");
         }
