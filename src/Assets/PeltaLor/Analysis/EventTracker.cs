@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.Text;
+using Firebase.Analytics;
 using UnityEngine;
 
 namespace Assets.PeltaLor.Analysis
 {
     /// <summary>
     /// Analytics events. Add collects the parameters of the next event; LogEvent sends them under
-    /// the event name and starts a new list. There is no analytics service here, so an event goes
-    /// to the log.
+    /// the event name to Firebase Analytics and starts a new list.
     /// </summary>
     public class EventTracker
     {
@@ -19,7 +19,7 @@ namespace Assets.PeltaLor.Analysis
         /// </summary>
         public static StringBuilder FopEnvQuequeStr = new StringBuilder();
 
-        private readonly List<string> parameters = new List<string>();
+        private readonly List<Parameter> parameters = new List<Parameter>();
 
         public static EventTracker Instance()
         {
@@ -32,7 +32,7 @@ namespace Assets.PeltaLor.Analysis
 
         public EventTracker Add(string key, string value)
         {
-            parameters.Add(key + "=" + value);
+            parameters.Add(new Parameter(key, value));
             return this;
         }
 
@@ -52,7 +52,7 @@ namespace Assets.PeltaLor.Analysis
             {
                 FopEnvQuequeStr.Append(eventName).Append(',');
             }
-            Debug.Log("LogEvent " + eventName + " {" + string.Join(", ", parameters) + "}");
+            FirebaseAnalytics.LogEvent(eventName, parameters.ToArray());
             parameters.Clear();
         }
     }
