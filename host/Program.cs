@@ -27,6 +27,7 @@ public static class Program
         new[] { "Splash", "InitDontDestroyGo", "InitDontDestroyGo" },
         new[] { "Init", "Init", "Assets.Scripts.Gamelogic.Init" },
         new[] { "Tutorial", "Canvas", "CardHandleTutorial" },
+        new[] { "Lobby", "Shop", "Assets.Scripts.UIController.ShopController" },
         new[] { "Lobby", "CommonFront", "Assets.Scripts.UIController.MainFrontController" },
         new[] { "Lobby", "Planet", "Assets.Scripts.UIController.GlobalController" },
         new[] { "Lobby", "MapCanvas", "Assets.Scripts.UIController.MapController" },

@@ -274,10 +274,10 @@ public partial class CardHandle : MonoBehaviour
 		var num = 0.15f;
 		var waitForSeconds = new WaitForSeconds(num);
 		yield return waitForSeconds;
-		// New cards are appended after every existing info, so the sub range restarts at the
-		// current count.
+		// New cards are appended after every existing info and go on top of what is left of the
+		// sub pile: the first of them links to the old head.
+		var nextIndex = subCardInfosHead;
 		subCardInfosHead = allCardInfos.Count;
-		subCardInfosTail = subCardInfosHead;
 		var i = subCardInfosHead;
 		var num2 = 0;
 		while (num2 < InAddCount)
@@ -292,9 +292,10 @@ public partial class CardHandle : MonoBehaviour
 					Vector3.one,
 					new Quaternion(0f, 0f, 0.7f, 0.7f)));
 			allNodes.Add(poolItems[i].Node);
-			// Each new node links to the one before it (i - 1), so the last card added is the head
-			// of the chain.
-			allNodes[i].Init(i, int.MinValue, allCardInfos[i], CardPlace.Sub, this, i - 1);
+			// Each new node links to the one before it, so the last card added is the head of the
+			// chain.
+			allNodes[i].Init(i, int.MinValue, allCardInfos[i], CardPlace.Sub, this, nextIndex);
+			nextIndex = i;
 			allNodes[i].Trans.DOLocalPath(
 				path,
 				num,

@@ -615,10 +615,10 @@ public partial class CardHandle : MonoBehaviour {
             if (null != AstarPath.active)
             {
                 int operatedLevel = Player.Instance.OperatedLevel;
-                // An OperatedLevel of 0 means no level was chosen explicitly, so the player's
-                // current level is used.
+                // An OperatedLevel of 0 means no level was chosen explicitly, so the level chosen
+                // on the map is used.
                 if (0 == operatedLevel)
-                    operatedLevel = Player.Instance.Level;
+                    operatedLevel = Assets.Scripts.Data.LocalDynamicData.GetInstance().CurrentLevel;
                 InidScene(operatedLevel);
                 yield break;
             }

@@ -324,6 +324,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                 isUseTooltipProps = false;
                 
                 CreateNode(collection.CardInfos, propsIndex, collection.DealCards);
+                usableCardNum = currentLevelData.UsableCardNum;
                 ShowBomb();
             }
             else

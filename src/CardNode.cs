@@ -415,7 +415,7 @@ public class CardNode : MonoBehaviour, IPointerClickHandler
         // positive delta does the reverse.
         content.localPosition = InDelta <= 0 ? upContentPos : downContentPos;
         DestroyImmediate(newFront.gameObject);
-        string suitStr = Suit == CardSuit.Spade || Suit == CardSuit.Diamond ? "/Red_" : "/Black_";
+        string suitStr = Suit == CardSuit.Heart || Suit == CardSuit.Diamond ? "/Red_" : "/Black_";
         bigNumParent = content.Find("BigNum");
         UGUITools.AddChild(MonoSingleton<GameObjectPools>.Instance.GetGameObject(
             type, "ImagePrefab/" + type + suitStr + "Big (" + Card + ")"), bigNumParent);
@@ -511,7 +511,7 @@ public class CardNode : MonoBehaviour, IPointerClickHandler
         if (Info.IsShow)
         {
             ObjectType InType = Handle.Type;
-            string suitStr = InSuit == CardSuit.Spade || InSuit == CardSuit.Diamond ? "/Red_" : "/Black_";
+            string suitStr = InSuit == CardSuit.Heart || InSuit == CardSuit.Diamond ? "/Red_" : "/Black_";
             if (null != bigNumParent)
             {
                 if (0 < bigNumParent.childCount)
@@ -744,7 +744,7 @@ public class CardNode : MonoBehaviour, IPointerClickHandler
         child.SetAsFirstSibling();
 
         //牌面数字
-        string suitStr = Suit == CardSuit.Spade || Suit == CardSuit.Diamond ? "/Red_" : "/Black_";
+        string suitStr = Suit == CardSuit.Heart || Suit == CardSuit.Diamond ? "/Red_" : "/Black_";
         if (null == bigNumParent)
         {
             bigNumParent = content.Find("BigNum");

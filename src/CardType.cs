@@ -27,10 +27,11 @@ public enum CardType
 
     FrontMatch,
     OpenBackAlmighty,
-    GetCard_06,
-    GetCard_15,
 
-    // Other names the card handle uses for the values above.
+    // Other names the card handle uses for the values above (the envelope cards in the stock are
+    // get-card cards).
+    GetCard_06 = GetCard,
+    GetCard_15 = GetCard,
     Normal_Normal = Normal,
     ElementCard = Normal,
     FrontBack = BackCard,

@@ -16,6 +16,13 @@ namespace Billing
             approved.Add(productId);
         }
 
+        /// <summary>For tests: forgets every approval and purchase.</summary>
+        public static void Reset()
+        {
+            approved.Clear();
+            owned.Clear();
+        }
+
         /// <summary>True when the purchase was paid.</summary>
         public static bool Purchase(string productId)
         {

@@ -63,13 +63,14 @@ namespace UnityEngine
             Broadcast("LateUpdate");
             Broadcast("OnGUI");
             RunCoroutines(true);
+            Input.EndFrame();
+            if (pendingScene != null) SceneManagement.SceneManager.Load();
+            // After the load, so that an object a new scene's Awake destroys is gone before its Start.
             foreach (var d in pendingDestroys.Where(d => d.Value <= Time.time).ToList())
             {
                 pendingDestroys.Remove(d);
                 DestroyNow(d.Key);
             }
-            Input.EndFrame();
-            if (pendingScene != null) SceneManagement.SceneManager.Load();
         }
 
         /// <summary>Sends OnApplicationQuit to every live MonoBehaviour, as Unity does on exit.</summary>

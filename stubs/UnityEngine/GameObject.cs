@@ -13,6 +13,8 @@ namespace UnityEngine
         internal bool activeSelfValue = true;
         internal bool isAsset;
         internal bool dontDestroyOnLoad;
+        /// <summary>Made by Transform.Find and not used yet: a test against null finds nothing there (Object.Absent).</summary>
+        internal bool provisional;
 
         public GameObject() : this("New Game Object")
         {
@@ -30,7 +32,7 @@ namespace UnityEngine
             this.components.Add(transform);
             isAsset = Engine.creatingAsset;
             if (!isAsset) Engine.rootTransforms.Add(transform);
-            foreach (Type t in components) AddComponent(t);
+            foreach (Type t in components) AddComponent(t, true);
         }
 
         public Transform transform { get; private set; }
@@ -62,6 +64,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            provisional = false;
             if (activeSelfValue == value) return;
             bool parentActive = transform.parent == null || transform.parent.gameObject.activeInHierarchy;
             activeSelfValue = value;
@@ -77,10 +80,17 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
+            return AddComponent(componentType, false);
+        }
+
+        /// <summary>fill: the component stands in for one the scene or prefab carries, so its null fields get what the prefab would hold; one the code adds keeps them null, as in Unity.</summary>
+        internal Component AddComponent(Type componentType, bool fill)
+        {
+            provisional = false;
             var c = (Component)Activator.CreateInstance(componentType, true);
             c.gameObjectRef = this;
             components.Add(c);
-            Engine.FillSerializedFields(c);
+            if (fill) Engine.FillSerializedFields(c);
             if (activeInHierarchy) Engine.Awaken(c);
             return c;
         }
@@ -92,11 +102,12 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
+            provisional = false;
             foreach (Component c in components)
             {
                 if (type.IsInstanceOfType(c) && !c.destroyed) return c;
             }
-            if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !destroyed) return AddComponent(type);
+            if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !destroyed) return AddComponent(type, true);
             return null;
         }
 

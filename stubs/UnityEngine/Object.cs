@@ -4,6 +4,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -39,21 +41,53 @@ namespace UnityEngine
             return ReferenceEquals(o, null) || o.destroyed;
         }
 
+        static bool Unused(Object o)
+        {
+            return o is Transform t && t.gameObjectRef.provisional && ReferenceEquals(t, Transform.lastFound) && Time.frameCount == Transform.lastFoundFrame;
+        }
+
+        /// <summary>
+        /// A blank that the latest Transform.Find made, tested against null by the game's code in
+        /// the same frame before any use (an existence test: null == t.Find(name)), was never in
+        /// the scene or prefab: it goes, and the test finds nothing. A reference kept and tested
+        /// later (a cache check) keeps it.
+        /// </summary>
+        static bool Absent(Object o, Assembly caller)
+        {
+            if (caller.GetName().Name != "Game") return false;
+            ((Transform)o).gameObjectRef.provisional = false;
+            Engine.DestroyNow(((Transform)o).gameObjectRef);
+            return true;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool operator ==(Object a, Object b)
         {
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+            {
+                Object o = ReferenceEquals(a, null) ? b : a;
+                return IsNull(o) || Unused(o) && Absent(o, Assembly.GetCallingAssembly());
+            }
             bool an = IsNull(a), bn = IsNull(b);
             if (an || bn) return an && bn;
             return ReferenceEquals(a, b);
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool operator !=(Object a, Object b)
         {
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+            {
+                Object o = ReferenceEquals(a, null) ? b : a;
+                return !(IsNull(o) || Unused(o) && Absent(o, Assembly.GetCallingAssembly()));
+            }
             return !(a == b);
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static implicit operator bool(Object o)
         {
-            return !IsNull(o);
+            return !(IsNull(o) || Unused(o) && Absent(o, Assembly.GetCallingAssembly()));
         }
 
         public override bool Equals(object other)

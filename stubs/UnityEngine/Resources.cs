@@ -95,9 +95,17 @@ namespace UnityEngine
         static readonly string[] textExtensions = { ".txt", ".json", ".bytes", ".xml", ".csv", ".sql", ".html", ".yaml" };
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
+        static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
+
         internal static void Clear()
         {
             loaded.Clear();
+        }
+
+        /// <summary>Names the components a prefab carries (the host registers them as it does scene roots).</summary>
+        public static void Register(string path, params Type[] components)
+        {
+            prefabs[path] = components;
         }
 
         static string FindFile(string path, params string[] extensions)
@@ -147,6 +155,7 @@ namespace UnityEngine
                 bool asset = Engine.creatingAsset;
                 Engine.creatingAsset = true;
                 var template = new GameObject(name);
+                if (prefabs.TryGetValue(path, out Type[] types)) foreach (Type t in types) template.AddComponent(t, true);
                 Engine.creatingAsset = asset;
                 return template;
             }

@@ -42,6 +42,8 @@ namespace UnityEngine
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            if (!ReferenceEquals(p, null)) p.gameObjectRef.provisional = false;
+            gameObjectRef.provisional = false;
             if (p == parentValue) return;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;
@@ -119,20 +121,29 @@ namespace UnityEngine
         /// A descendant by path ("A/B/C"); a blank active object is created on first request where
         /// the scene or prefab would have held one.
         /// </summary>
+        /// <summary>The blank the latest Find made at the end of its path, and in which frame.</summary>
+        internal static Transform lastFound;
+        internal static int lastFoundFrame;
+
         public Transform Find(string n)
         {
             Transform t = this;
             foreach (string part in n.Split('/'))
             {
                 if (part.Length == 0) continue;
+                t.gameObjectRef.provisional = false;
+                lastFound = null;
                 Transform next = t.children.Find(c => !c.destroyed && c.name == part);
-                if (next == null)
+                if (ReferenceEquals(next, null))
                 {
                     bool asset = Engine.creatingAsset;
                     Engine.creatingAsset = t.gameObject.isAsset;
                     next = new GameObject(part).transform;
                     Engine.creatingAsset = asset;
                     next.SetParent(t, false);
+                    next.gameObjectRef.provisional = true;
+                    lastFound = next;
+                    lastFoundFrame = Time.frameCount;
                 }
                 t = next;
             }

@@ -248,9 +248,13 @@ namespace Framework.SQLite3
         public int DealSpeed { get; set; }
 
         /// <summary>
-        /// The level chosen to play, 0 for none.
+        /// The level chosen to play: the one the map and the level windows store as the current level.
         /// </summary>
-        public int OperatedLevel { get; set; }
+        public int OperatedLevel
+        {
+            get { return Assets.Scripts.Data.LocalDynamicData.GetInstance().CurrentLevel; }
+            set { Assets.Scripts.Data.LocalDynamicData.GetInstance().CurrentLevel = value; }
+        }
         #endregion
 
         public void Register(PlayerEnum InKey, Action<object, object> InCallback)

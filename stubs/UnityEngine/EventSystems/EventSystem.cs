@@ -72,6 +72,33 @@ namespace UnityEngine.EventSystems
             }
             return false;
         }
+
+        /// <summary>
+        /// A drag from one screen point to another in steps: the first object from the target up
+        /// the hierarchy that has IDragHandlers gets OnDrag at each step's point (the press point
+        /// itself sends none), then OnEndDrag on its IEndDragHandlers, as Unity sends them to the
+        /// drag object.
+        /// </summary>
+        public static bool Drag(GameObject target, Vector2 from, Vector2 to, int steps)
+        {
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                var handlers = t.gameObject.GetComponents<IDragHandler>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
+                if (handlers.Count == 0) continue;
+                var data = new PointerEventData(current) { pressPosition = from, position = from, pointerDrag = t.gameObject, dragging = true };
+                for (int i = 1; i <= steps; i++)
+                {
+                    Vector2 p = from + (to - from) * ((float)i / steps);
+                    data.delta = p - data.position;
+                    data.position = p;
+                    foreach (IDragHandler h in handlers) h.OnDrag(data);
+                }
+                data.dragging = false;
+                foreach (IEndDragHandler h in t.gameObject.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+                return true;
+            }
+            return false;
+        }
     }
 
     public class EventTrigger : MonoBehaviour, IPointerClickHandler

@@ -33,6 +33,7 @@ namespace UnityEngine.SceneManagement
         public static void Register(string scene, string rootName, params Type[] components)
         {
             if (!table.ContainsKey(scene)) table[scene] = new List<KeyValuePair<string, Type[]>>();
+            table[scene].RemoveAll(e => e.Key == rootName);
             table[scene].Add(new KeyValuePair<string, Type[]>(rootName, components));
         }
 
@@ -76,12 +77,17 @@ namespace UnityEngine.SceneManagement
             var roots = new List<GameObject>();
             foreach (var entry in table[sceneName])
             {
-                var go = new GameObject(entry.Key);
-                go.activeSelfValue = false;
-                foreach (Type type in entry.Value) go.AddComponent(type);
-                roots.Add(go);
+                // "Root/Child" names an object inside a root registered before it.
+                int slash = entry.Key.IndexOf('/');
+                GameObject go = slash < 0 ? new GameObject(entry.Key)
+                    : roots.First(r => r.name == entry.Key.Substring(0, slash)).transform.Find(entry.Key.Substring(slash + 1)).gameObject;
+                if (slash < 0) go.activeSelfValue = false;
+                foreach (Type type in entry.Value) go.AddComponent(type, true);
+                if (slash < 0) roots.Add(go);
             }
-            foreach (GameObject go in roots) go.SetActive(true);
+            // Every root of the scene is active before the first Awake runs, so Awake's lookups find them.
+            foreach (GameObject go in roots) go.activeSelfValue = true;
+            foreach (GameObject go in roots) Engine.Activate(go);
             sceneLoaded?.Invoke(active, LoadSceneMode.Single);
         }
     }

@@ -1,0 +1,297 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Data;
+using Assets.Scripts.UIController;
+using Framework.SQLite3;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>A level of planet 1 played in the Main scene, reached from the Lobby as the level-start window's Play does.</summary>
+    public class LevelPlayTests : Play
+    {
+        const string UI = "Canvas/UIAboveTheCard/";
+        readonly List<object[]> results = new List<object[]>();
+
+        static CardHandle H { get { return CardHandle.Instance; } }
+
+        static T F<T>(string name)
+        {
+            return (T)typeof(CardHandle).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(H);
+        }
+
+        static List<CardNode> Nodes { get { return F<List<CardNode>>("allNodes"); } }
+        static Stack<int> Pile { get { return F<Stack<int>>("mainCardStack"); } }
+        static CardNode Top { get { return Nodes[Pile.Peek()]; } }
+        static CardNode StockHead { get { return Nodes[F<int>("subCardInfosHead")]; } }
+        static List<CardNode> Playable { get { return F<Dictionary<int, int>>("frontUpperCardDict").Keys.Select(i => Nodes[i]).Where(n => n.CanBeEliminated()).ToList(); } }
+        static CardNode Match { get { return Playable.FirstOrDefault(n => Top.Info.Type == CardType.AlmightyCard || CardUtility.IsMatch(n.Card, Top.Card)); } }
+        static string Text(string path) { return At(UI + path).GetComponent<Text>().text; }
+        static int Gold { get { return Player.Instance.Gold; } }
+
+        void Deal(int level)
+        {
+            Wait(1);
+            SceneManager.LoadScene("Lobby");
+            Wait(2);
+            Random.InitState(7);
+            LocalDynamicData.GetInstance().CurrentLevel = level;
+            MainFrontController.Instance.EnterGame();
+            Wait(0.1f);
+            // The host's scene table names the root's component "AstarPath"; the stand-in is Pathfinding.AstarPath.
+            if (!Pathfinding.AstarPath.active) new GameObject("AstarPath").AddComponent<Pathfinding.AstarPath>();
+            Wait(5);
+            CardHandle.GameOverCallback += (win, score, gold) => results.Add(new object[] { win, score, gold });
+        }
+
+        static void Click(CardNode node)
+        {
+            EventSystem.Click(node.gameObject);
+            Wait(0.6f);
+        }
+
+        static void Click(string path)
+        {
+            Do("click " + UI + path);
+            Wait(0.6f);
+        }
+
+        static void Draw()
+        {
+            Click(StockHead);
+        }
+
+        static void DrawUntilAMatch()
+        {
+            for (int i = 0; i < 40 && Match == null; i++) Draw();
+        }
+
+        static void EmptyTheStock()
+        {
+            for (int i = 0; i < 40 && H.SubCardCount > 0; i++) Draw();
+        }
+
+        [Fact]
+        public void DealingLaysOutTheUpperCardsTheStockAndTheFirstCardOfTheMainPile()
+        {
+            Deal(10010001);
+            Assert.Equal(10, H.UpperCardCount);
+            Assert.Equal(new[] { 6, 7, 8, 9 }, Playable.Select(n => n.Index));
+            Assert.All(Playable, n => Assert.InRange(n.Card, 1, 13));
+            Assert.Equal(6, At("Canvas/Card/CardsRoot(Clone)/Upper").transform.Cast<Transform>().Count(t => t.name == "CardBack(Clone)"));
+            Assert.Equal("20", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.Single(Pile);
+            Assert.True(Top.Info.IsShow);
+            Assert.Equal("0", Text("TopCenter/Score/ScoreText"));
+            Assert.Null(At(UI + "BottomCenter/Back"));
+            Assert.Null(At(UI + "BottomLeft/EndGame"));
+            Assert.Null(At(UI + "BottomLeft/MoreCards"));
+            Assert.Null(At(UI + "TopCenter/Time"));
+        }
+
+        [Fact]
+        public void ATimedLevelStartsItsCountdownAfterTheDeal()
+        {
+            Deal(10010011);
+            Assert.Equal(19, H.UpperCardCount);
+            string shown = Text("TopCenter/Time/Text");
+            Wait(3);
+            Assert.NotEqual(shown, Text("TopCenter/Time/Text"));
+            Assert.InRange(H.LeftTime, 170, 178);
+        }
+
+        [Fact]
+        public void AMatchingCardGoesToTheMainPileScoresAndUncoversTheCardsBelow()
+        {
+            Deal(10010001);
+            DrawUntilAMatch();
+            CardNode card = Match;
+            int stock = H.SubCardCount;
+            Click(card);
+            Assert.Same(card, Top);
+            Assert.Equal(9, H.UpperCardCount);
+            Assert.Equal(stock, H.SubCardCount);
+            Assert.NotEqual("0", Text("TopCenter/Score/ScoreText"));
+            Assert.Equal(1, H.ContinueTime);
+            // Play on until a covered card has lost both covers: it turns face up and can be played.
+            for (int i = 0; i < 60 && Playable.Count(n => n.Index < 6) == 0; i++) { if (Match != null) Click(Match); else Draw(); }
+            Assert.All(Playable, n => Assert.True(n.Info.IsShow && n.Info.UpperNodes.Count == 0));
+        }
+
+        [Fact]
+        public void ACardThatDoesNotMatchShakesAndChangesNothing()
+        {
+            Deal(10010001);
+            CardNode card = Playable.First(n => !CardUtility.IsMatch(n.Card, Top.Card));
+            CardNode top = Top;
+            EventSystem.Click(card.gameObject);
+            Wait(0.1f);
+            Assert.NotEqual(0f, card.Trans.localEulerAngles.z);
+            Wait(1);
+            Assert.Same(top, Top);
+            Assert.Equal(10, H.UpperCardCount);
+            Assert.Equal("0", Text("TopCenter/Score/ScoreText"));
+            Assert.True(card.RaycastEnable);
+            Assert.Null(At(UI + "BottomCenter/Back"));
+        }
+
+        [Fact]
+        public void ATapOnTheStockTurnsItsTopCardOntoTheMainPileAndAnEmptyStockOffersEndGameAndMoreCards()
+        {
+            Deal(10010001);
+            int head = StockHead.Index;
+            Draw();
+            Assert.Equal(head, Top.Index);
+            Assert.True(Top.Info.IsShow);
+            Assert.InRange(Top.Card, 1, 13);
+            Assert.Equal("19", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.Null(At(UI + "BottomLeft/EndGame"));
+            EmptyTheStock();
+            Assert.Equal("0", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.NotNull(At(UI + "BottomLeft/EndGame"));
+            Assert.Equal("100", Text("BottomLeft/MoreCards/Coast/Text"));
+        }
+
+        [Fact]
+        public void BackReturnsTheLastMoveForGoldAndItsCostGrowsByItsIntervalUpToItsThreshold()
+        {
+            Deal(10010001);
+            DrawUntilAMatch();
+            CardNode card = Match, top = Top;
+            int score = int.Parse(Text("TopCenter/Score/ScoreText"));
+            Click(card);
+            Assert.Equal("20", Text("BottomCenter/Back/Coast/Text"));
+            int gold = Gold;
+            Click("BottomCenter/Back");
+            Assert.Equal(gold - 20, Gold);
+            Assert.Same(top, Top);
+            Assert.Equal(10, H.UpperCardCount);
+            Assert.Contains(card, Playable);
+            Assert.Equal(score.ToString(), Text("TopCenter/Score/ScoreText"));
+            // Each further undo of a draw costs 10 more, up to 100.
+            var costs = new List<int>();
+            for (int i = 0; i < 9; i++)
+            {
+                int stock = H.SubCardCount;
+                Draw();
+                gold = Gold;
+                Click("BottomCenter/Back");
+                costs.Add(gold - Gold);
+                Assert.Equal(stock, H.SubCardCount);
+            }
+            Assert.Equal(new[] { 30, 40, 50, 60, 70, 80, 90, 100, 100 }, costs);
+            Assert.Equal("100", Text("BottomCenter/Back/Coast/Text"));
+        }
+
+        [Fact]
+        public void MoreCardsBuysFiveStockCardsForGoldAtARisingPriceOrOpensTheNeedGoldWindow()
+        {
+            Deal(10010001);
+            EmptyTheStock();
+            int gold = Gold;
+            Click("BottomLeft/MoreCards");
+            Wait(2);
+            Assert.Equal(gold - 100, Gold);
+            Assert.Equal(5, H.SubCardCount);
+            Assert.Null(At(UI + "BottomLeft/MoreCards"));
+            EmptyTheStock();
+            Assert.Equal("150", Text("BottomLeft/MoreCards/Coast/Text"));
+            Player.Instance.Gold = 149;
+            Click("BottomLeft/MoreCards");
+            Assert.Equal(149, Gold);
+            Assert.Equal(0, H.SubCardCount);
+            Assert.NotNull(Object.FindObjectOfType<Assets.Scripts.UIController.popwind.NeedGoldController>());
+        }
+
+        [Fact]
+        public void ClearingTheUpperCardsWinsAndSavesTheResult()
+        {
+            Deal(10010001);
+            for (int i = 0; i < 100 && H.UpperCardCount > 0; i++)
+            {
+                if (Match != null) Click(Match);
+                else if (H.SubCardCount > 0) Draw();
+                else H.UseAlmightyCard();
+            }
+            int stock = H.SubCardCount;
+            Wait(15);
+            Assert.Single(results);
+            Assert.True((bool)results[0][0]);
+            int score = (int)results[0][1];
+            Assert.True(score >= 10 * 100 + stock * 100, "score " + score);
+            LevelInfo info = DynamicData.Handle.SelectTByID<LevelInfo>(10010001);
+            Assert.Equal(1, info.SuccessTime);
+            Assert.Equal(0, info.FailTime);
+            Assert.Equal(score, DynamicData.GetInstance().GetHighScorceById(HighscoreEnum.stage_id, 10010001).highscore);
+            Assert.Equal(20 - stock, DynamicData.GetInstance().GetAchievementDataByIndex(11).Count);
+        }
+
+        [Fact]
+        public void EndGameOnAnEmptyStockLosesAndCountsAFailure()
+        {
+            Deal(10010001);
+            EmptyTheStock();
+            Click("BottomLeft/EndGame");
+            Wait(2);
+            Assert.Single(results);
+            Assert.False((bool)results[0][0]);
+            Assert.Equal(0, (int)results[0][1]);
+            Assert.Equal(1, DynamicData.Handle.SelectTByID<LevelInfo>(10010001).FailTime);
+        }
+    
+
+        [Fact]
+        public void AnEnvelopeCardInTheStockAddsCardsOnTopOfWhatIsLeftOfIt()
+        {
+            Deal(10010008);
+            for (int i = 0; i < 30 && StockHead.Info.Type != CardType.GetCard; i++) Draw();
+            int next = StockHead.NextIndex, stock = H.SubCardCount;
+            int added = StaticData.GetInstance().GetItemSkill(40000001).Num;
+            Draw();
+            Wait(3);
+            // One of the added cards is turned at once; the others lie on the rest of the stock.
+            Assert.Equal(stock - 1 + added - 1, H.SubCardCount);
+            CardNode node = StockHead;
+            for (int i = 1; i < added; i++) node = Nodes[node.NextIndex];
+            Assert.Equal(next, node.Index);
+        }
+
+        [Fact]
+        public void AnOwnedPropIsUsedAndCountedDownAndAnUnownedOneOpensThePropsWindow()
+        {
+            Deal(10010001);
+            DynamicData.GetInstance().UpdateItemData(20300012, 1, false);
+            var answers = new List<int>();
+            H.UseProp(20300012, (ok, count) => answers.Add(count));
+            Wait(2);
+            Assert.Equal(new[] { 0 }, answers);
+            Assert.Equal(0, DynamicData.GetInstance().GetItemData(20300012).Count);
+            Assert.All(Nodes.Take(10), n => Assert.True(n.Info.IsShow));
+            H.UseProp(20300012, (ok, count) => answers.Add(count));
+            Wait(1);
+            Assert.Single(answers);
+            Assert.NotNull(Object.FindObjectOfType<PropsController>());
+        }
+
+        [Fact]
+        public void AnOpenWindowPausesTheCountdownAndExitReturnsToTheMap()
+        {
+            Deal(10010011);
+            H.IsUIActive(true);
+            int left = H.LeftTime;
+            Wait(3);
+            Assert.Equal(left, H.LeftTime);
+            H.IsUIActive(false);
+            Wait(3);
+            Assert.True(H.LeftTime < left);
+            Click("TopRight/Exit");
+            Wait(3);
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+        }
+    }
+}

@@ -1,0 +1,326 @@
+using System.Linq;
+using Assets.Scripts.Data;
+using Assets.Scripts.UIController;
+using Assets.Scripts.Utils;
+using Framework.SQLite3;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class RewardsTests : Play
+    {
+        const string Mail = "EmailBox/animator/root/";
+
+        /// <summary>Starts past the tutorial into the Lobby; a running festival is stored first when asked.</summary>
+        void ToLobby(bool festival = false)
+        {
+            PlayerPrefs.SetInt("IsPlayedTutorial", 1);
+            if (festival)
+            {
+                long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                PlayerPrefsUtility.SetT(new FestivalTime((now - 86400).ToString(), (now + 7 * 86400).ToString(), (now + 8 * 86400).ToString()));
+            }
+            Wait(7);
+            Do("tap");
+            for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Lobby"; i++) Wait(1f / 30);
+            // The scene's "Shop" object carries its controller.
+            GameObject.Find("Shop").GetComponent<ShopController>();
+            Wait(1);
+        }
+
+        static string Text(string path)
+        {
+            return At(path).GetComponent<Text>().text;
+        }
+
+        static int Count(int itemId)
+        {
+            return DynamicData.GetInstance().GetItemData(itemId).Count;
+        }
+
+        [Fact]
+        public void MailboxListsSavedMailAndAClaimGrantsItsItemsOnce()
+        {
+            ToLobby();
+            // The stored festival window (2017) is over: no event guide.
+            Assert.Null(At("Holiday"));
+            Do("click " + Mail + "Tab_email");
+            Assert.Equal("Festival news", Text(Mail + "Email/EmailScroll/Panel/Global_0/Text_title"));
+            Assert.Equal("Welcome aboard", Text(Mail + "Email/EmailScroll/Panel/Email_0/Text_title"));
+
+            Do("click " + Mail + "Email/EmailScroll/Panel/Email_0");
+            Do("click " + Mail + "Email/Email_content/Button");
+            Assert.Equal(25500, Player.Instance.Gold);
+            Assert.Equal(1, Count(20300002));
+            Assert.False(string.IsNullOrEmpty(DynamicData.GetInstance().GetEmailDatas()[0].ReceiveTime));
+            Assert.Null(At(Mail + "Email/Email_content/Button"));
+
+            Do("click " + Mail + "Email/EmailScroll/Panel/Global_0");
+            Do("click " + Mail + "Email/Email_content/Button");
+            Assert.Equal("festival_news", Player.Instance.EmailKey);
+            Assert.Equal(1, Count(20300001));
+            Assert.Equal("x1", Text("Collection/animator/root/BundleScroll/Panel/Item_collect(Clone)/Text_count"));
+
+            // Opened again, both mails are claimed: no claim button, nothing granted twice.
+            MainFrontController.Instance.OnEmailClick();
+            Do("click " + Mail + "Tab_email");
+            Do("click " + Mail + "Email/EmailScroll/Panel/Email_0");
+            Assert.Null(At(Mail + "Email/Email_content/Button"));
+            Assert.Null(At(Mail + "emailMsg"));
+            Assert.Equal(25500, Player.Instance.Gold);
+        }
+
+        [Fact]
+        public void BatteriesBeyondFullLivesArriveAsANewMailBesideTheSavedOne()
+        {
+            ToLobby();
+            MainFrontController.Instance.testMission();
+            Assert.Equal(5, Player.Instance.Life);
+            Assert.Equal(new[] { 1, 2 }, DynamicData.GetInstance().GetEmailDatas().Select(e => e.ID));
+            MainFrontController.Instance.OnEmailClick();
+            Do("click " + Mail + "Tab_email");
+            Do("click " + Mail + "Email/EmailScroll/Panel/Email_1");
+            Do("click " + Mail + "Email/Email_content/Button");
+            Assert.Equal(7, Player.Instance.Life);
+        }
+
+        [Fact]
+        public void DailyLoginShowsSevenDaysAndTodaysGiftIsClaimedOnce()
+        {
+            ToLobby();
+            // The seven day tiles are the prefab's children of the calendar panel.
+            Transform panel = At(Mail + "DailyGift/Panel").transform;
+            for (int d = 1; d <= 7; d++) new GameObject("Day" + d).transform.SetParent(panel, false);
+            Do("click " + Mail + "Tab_daily");
+            Assert.Equal(Enumerable.Range(1, 7).Select(d => "DAY " + d), Enumerable.Range(1, 7).Select(d => Text(Mail + "DailyGift/Panel/Day" + d + "/Text")));
+            Assert.Equal("20", Text(Mail + "DailyGift/Panel/Day1/Text_count"));
+            Assert.Equal("1 Rabbit Joker", Text(Mail + "DailyGift/Panel/Day2/Text_card"));
+
+            Do("click " + Mail + "DailyGift/Panel/Day2");
+            Assert.Equal(0, Player.Instance.GiftDays);
+            Do("click " + Mail + "DailyGift/Panel/Day1");
+            Assert.Equal(1, Player.Instance.GiftDays);
+            Assert.Equal(2, Player.Instance.DailyId);
+            Assert.True(TimeUtil.IsSameDay(Player.Instance.DailyTime));
+            Assert.Equal(25020, Player.Instance.Gold);
+            Assert.Null(At(Mail + "Tab_daily"));
+
+            // The same day the next tile is refused.
+            MainFrontController.Instance.OnEmailClick();
+            Assert.True(At(Mail + "DailyGift/Panel/Day1/Image_check").activeSelf);
+            Do("click " + Mail + "DailyGift/Panel/Day2");
+            Assert.Equal(1, Player.Instance.GiftDays);
+            Assert.Equal(2, Player.Instance.DailyId);
+            Assert.Equal(25020, Player.Instance.Gold);
+            Assert.Equal(0, Count(20300002));
+        }
+
+        [Fact]
+        public void AchievementRaisedByAWonLevelIsClaimedOnceAndTabsShowEachType()
+        {
+            ToLobby();
+            // A won level stores its score as CardHandle's SaveHighScore does.
+            DynamicData.GetInstance().InsertHighScore(new Highscore(0, 10010001, 20000, 60f));
+            DynamicData.GetInstance().calculateStars();
+            MainFrontController.Instance.OnAchievementClick();
+            Transform panel = At("Achieve/animator/root/AchiScroll/Panel").transform;
+            Transform row = panel.GetChild(4);
+            Assert.Equal("Score 20000 points in total", row.Find("Text_des").GetComponent<Text>().text);
+            Assert.Equal("20000/20000", row.Find("Text_process").GetComponent<Text>().text);
+            Assert.False(panel.GetChild(0).Find("Button_claim").gameObject.activeSelf);
+
+            // Claimed while the list still scrolls to the row: paid once, and the row moves on.
+            int gold = Player.Instance.Gold;
+            EventSystem.Click(row.Find("Button_claim").gameObject);
+            Wait(0.1f);
+            Assert.Equal(gold + 100, Player.Instance.Gold);
+            Assert.Equal(1, DynamicData.GetInstance().GetAchievementDataById(5).Level);
+            row = panel.GetChild(4);
+            Assert.Equal("Score 100000 points in total", row.Find("Text_des").GetComponent<Text>().text);
+            Assert.False(row.Find("Button_claim").gameObject.activeSelf);
+
+            Wait(1);
+            Do("click Achieve/animator/root/Tab_2");
+            Wait(0.1f);
+            Assert.Equal(new[] { "Reach a streak of 5", "Clear a timed level in 90 seconds", "Clear a level using 15 cards" },
+                panel.Cast<Transform>().Select(t => t.Find("Text_des").GetComponent<Text>().text));
+        }
+
+        const string Task = "HolidayPanel/animator/TaskPanel/TaskScroll/Panel/GoldItem0/";
+
+        /// <summary>Plays the festival's levels to the end as CardHandle's level end does, won or lost.</summary>
+        static void PlayFestivalLevels(params bool[] won)
+        {
+            string[] levels = DynamicData.GetInstance().GetFestivalByPlanet(10010000).Levels.Split('|');
+            for (int i = 0; i < won.Length; i++)
+            {
+                LocalDynamicData.GetInstance().CurrentLevel = int.Parse(levels[i]);
+                DynamicData.GetInstance().ProcessFestival(won[i]);
+            }
+        }
+
+        [Fact]
+        public void RunningFestivalShowsItsGuideAndTasksAndWonLevelsFillABoxOpenedOnce()
+        {
+            ToLobby(true);
+            Assert.NotNull(At("CommonFront/ScorllList/Content2/Panel/2/Image/topTime/Text_timer"));
+            Do("click Holiday/animator/root/Button_go");
+            Assert.Equal("0/3", Text(Task + "Text_process"));
+            Assert.Equal("200", Text(Task + "Button_reset/Text_cost"));
+
+            PlayFestivalLevels(true, true, true);
+            Assert.Equal(3, Count(20600001));
+            MainFrontController.Instance.OnHolidayClick();
+            Wait(0.1f);
+            Assert.Equal("3/3", Text(Task + "Text_process"));
+            int gold = Player.Instance.Gold;
+            Do("click HolidayPanel/animator/Button_1");
+            Do("click HolidayPanel/animator/Button_1");
+            Assert.Equal(gold + 500, Player.Instance.Gold);
+            Assert.Equal(2, Count(20300003));
+            Assert.Equal(1, DynamicData.GetInstance().GetFestivalByPlanet(10010000).IsFinish);
+
+            // Every box is open, so the Santa gift follows.
+            Wait(4);
+            Assert.Equal(gold + 2500, Player.Instance.Gold);
+            Assert.Equal(1, Count(20500008));
+            Assert.Equal(1, Count(30000001));
+        }
+
+        [Fact]
+        public void FestivalLevelsPlayedOutShortOfToolsShowTheSideBannerAndThePaidResetCostsGold()
+        {
+            ToLobby(true);
+            Do("click Holiday/animator/root/Button_go");
+            PopWinManager.Instance.ClearAllWind();
+            PlayFestivalLevels(false, true, true);
+            // The banner waits for the tool's collection window to close.
+            Wait(3.5f);
+            Assert.Equal("2/3", Text("BroadSide/root/Text_process"));
+            Assert.Equal("200", Text("BroadSide/root/Button_reset/Text_coin"));
+
+            MainFrontController.Instance.OnHolidayClick();
+            Wait(0.1f);
+            Assert.Null(At(Task + "Button_go"));
+            int gold = Player.Instance.Gold;
+            Do("click " + Task + "Button_reset");
+            Do("click Reset/animator/root/Button_ok");
+            Wait(0.1f);
+            Assert.Equal(gold - 200, Player.Instance.Gold);
+            Assert.Equal("0|0|0", DynamicData.GetInstance().GetFestivalByPlanet(10010000).State);
+            Assert.Equal(2, Count(20600001));
+            Assert.NotNull(At(Task + "Button_go"));
+        }
+
+        [Fact]
+        public void SubscriberChestPaysOncePerDayAndTheFacebookRewardStaysLockedWhileNotSignedIn()
+        {
+            // A paid weekly subscription: the store owns it and the game has stored it.
+            Billing.Store.Approve("tripeaks.subscription.weekly");
+            Billing.Store.Purchase("tripeaks.subscription.weekly");
+            PlayerPrefs.SetInt("IS_SUBSCRIBER", 1);
+            try
+            {
+                Subscribed();
+            }
+            finally
+            {
+                Billing.Store.Reset();
+            }
+        }
+
+        void Subscribed()
+        {
+            ToLobby();
+            Player.Instance.Level = 10020010;
+            Do("click " + Mail + "Button_close");
+            Assert.Equal(new[] { "x500", "x2" }, At("FBReward/animator/root/BundleScroll/Panel").transform.Cast<Transform>().Select(t => t.Find("Text_count").GetComponent<Text>().text));
+            Assert.Null(At("FBReward/animator/root/Button_collect"));
+            int gold = Player.Instance.Gold;
+            Do("click FBReward/animator/root/Button_connect");
+            Wait(0.5f);
+            Assert.NotNull(At("NetworkLost"));
+            Assert.Equal(0, Player.Instance.EverBindFB);
+            Assert.Equal(gold, Player.Instance.Gold);
+
+            Wait(0.1f);
+            Do("click CommonFront/ScorllList/Content2/Panel/2/Image");
+            Assert.Equal("300", Text("SubReward/Text_coin"));
+            Do("click SubReward/Button_ok");
+            Wait(1);
+            Assert.Equal(gold + 300, Player.Instance.Gold);
+            Assert.Equal(1, Player.Instance.SubCltNums);
+            Assert.True(TimeUtil.IsSameDay(Player.Instance.SubscribeTime));
+            Wait(0.1f);
+            Do("click CommonFront/ScorllList/Content2/Panel/2/Image");
+            Assert.Null(At("SubReward/chest"));
+        }
+
+        [Fact]
+        public void FriendsBoardListsSavedFriendsAndAnUnsentInviteGivesNoLives()
+        {
+            ToLobby();
+            PopWinManager.Instance.ClearAllWind();
+            // Not signed in to Facebook: the board's button asks for a login instead.
+            MainFrontController.Instance.OnFacebookRequestClick();
+            Assert.Null(At("Friends"));
+
+            // Friends as the Facebook friend sync stores them; the board as a signed-in player opens it.
+            DynamicData.Handle.Exec("INSERT INTO FriendAll VALUES ($p0, $p1, $p2)", 1, "1001", 0);
+            DynamicData.Handle.Exec("INSERT INTO FriendAll VALUES ($p0, $p1, $p2)", 2, "1002", 0);
+            GameObject board = Object.Instantiate(Resources.Load("prefab/UI/Friends") as GameObject);
+            board.name = "Friends";
+            board.AddComponent<FriendBoradController>().Init();
+            Assert.Equal(2, At("Friends/animator/ListScroll/Panel").transform.childCount);
+
+            int life = Player.Instance.Life;
+            Do("click Friends/animator/Button_select");
+            Do("click Friends/animator/Button_inviteall");
+            Assert.Equal(life, Player.Instance.Life);
+        }
+
+        /// <summary>A milestone marker of planet 1 as the level map builds it, its tap opening the wheel.</summary>
+        static GameObject Stone(int index)
+        {
+            GameObject stone = Object.Instantiate(Resources.Load("Prefab/Item_stone") as GameObject);
+            stone.GetComponent<Assets.Scripts.Gamelogic.ItemStone>().InitData(index, 10010000, (i, ms) => MainFrontController.Instance.OnWheelClick(ms));
+            return stone;
+        }
+
+        [Fact]
+        public void AReachedMilestoneOffersOneSpinWhosePrizeIsGrantedAndADuplicatePaidAsGold()
+        {
+            ToLobby();
+            PopWinManager.Instance.ClearAllWind();
+            Player.Instance.Level = 10010010;
+            EventSystem.Click(Stone(2));
+            Assert.Null(At("Wheel"));
+
+            EventSystem.Click(Stone(0));
+            Assert.Equal("50", Text("Wheel/Wheel/1/Text"));
+            // Seed 35 draws slot 8, the Explorer avatar (weight 5 of 100).
+            Random.InitState(35);
+            Do("click Wheel/Button_spin");
+            Wait(3.2f);
+            Assert.Equal(1, Count(20400003));
+            // Spun once: the marker built again takes no tap, so the wheel is not set up anew.
+            EventSystem.Click(Stone(0));
+            Assert.False(At("Wheel/Button_spin").GetComponent<Button>().interactable);
+
+            // The next milestone draws the avatar again: owned, so half its price is paid in gold.
+            int gold = Player.Instance.Gold;
+            EventSystem.Click(Stone(1));
+            Random.InitState(35);
+            Do("click Wheel/Button_spin");
+            Wait(3.2f);
+            Assert.Equal("250", Text("WheelReward/Text_coin"));
+            Do("click WheelReward/Button_ok");
+            Assert.Equal(gold + 250, Player.Instance.Gold);
+            Assert.Equal(1, Count(20400003));
+        }
+    }
+}

@@ -1,0 +1,206 @@
+using System;
+using System.Linq;
+using Assets.Scripts.UIController.ScrollView;
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The top board of the lobby (CommonFront/ScorllList) and its widgets. No code attaches them:
+    /// the prefab does, so each test attaches them as the prefab would hold them: the pull tab
+    /// (DragUpDownMonoHandler) on Content1/Arrow with its UP and DOWN markers beside it, the panel
+    /// that follows it (OnDragMonoHandler) on Content1/Panel, the board closer on Bg.
+    /// </summary>
+    public class WidgetTests : Play
+    {
+        /// <summary>The object's T (added when the scene table does not put one there), wired as the scene holds it.</summary>
+        static T Attach<T>(GameObject go, Action<T> wire) where T : Component
+        {
+            T c = go.GetComponents<T>().FirstOrDefault() ?? go.AddComponent<T>();
+            wire(c);
+            return c;
+        }
+
+        static GameObject Child(Transform parent, string name, float y = 0)
+        {
+            Transform t = parent.Find(name);
+            t.localPosition = new Vector3(0, y, 0);
+            return t.gameObject;
+        }
+
+        static void Lobby()
+        {
+            Wait(7);
+            PlayerPrefs.SetInt("IsPlayedTutorial", 1);
+            Do("tap");
+            Wait(3);
+        }
+
+        /// <summary>The pull tab and its panel under ScorllList/Content1, version 3; UP at 0, DOWN at -300.</summary>
+        static DragUpDownMonoHandler3 PullTab(out OnDragMonoHandler3 panel)
+        {
+            Transform top = At("CommonFront/ScorllList").transform;
+            Transform content = top.Find("Content1");
+            var follower = Attach<OnDragMonoHandler3>(content.Find("Panel").gameObject, p => p.distance = 300);
+            panel = follower;
+            return Attach<DragUpDownMonoHandler3>(Child(content, "Arrow"), d =>
+            {
+                d.drag = follower;
+                d.topScrollController = top.GetComponent<TopScrollController>();
+                d.UP = Child(content, "UP");
+                d.DOWN = Child(content, "DOWN", -300);
+                d.Board = top.Find("Board").gameObject;
+                d.Bg = top.Find("Bg").gameObject;
+            });
+        }
+
+        [Fact]
+        public void PullingTheTopBoardDownShowsItAndAClickOnItsBackdropPutsTheTabBack()
+        {
+            Lobby();
+            Transform top = At("CommonFront/ScorllList").transform;
+            top.Find("Board").gameObject.SetActive(false);
+            top.Find("Bg").gameObject.SetActive(false);
+            DragUpDownMonoHandler3 tab = PullTab(out _);
+            Attach<BoardClickMonoHandler>(top.Find("Bg").gameObject, b => b.topScrollController = top.GetComponent<TopScrollController>());
+            Wait(0.1f);
+
+            Assert.True(EventSystem.Drag(At("CommonFront/ScorllList/Content1/Arrow"), new Vector2(960, 900), new Vector2(960, 400), 10));
+            Assert.Equal("shake", top.Find("Board").GetComponent<SkeletonAnimation>().AnimationName);
+            Assert.NotNull(At("CommonFront/ScorllList/Board"));
+            Assert.NotNull(At("CommonFront/ScorllList/Bg"));
+            Assert.Null(At("CommonFront/ScorllList/Content1/Arrow"));
+            Assert.Null(At("CommonFront/ScorllList/Content1/Panel"));
+            Assert.Equal(0f, tab.transform.localPosition.y);
+
+            Do("click CommonFront/ScorllList/Bg");
+            Assert.Equal("back", top.Find("Board").GetComponent<SkeletonAnimation>().AnimationName);
+            Wait(0.6f);
+            Assert.Null(At("CommonFront/ScorllList/Board"));
+            Assert.NotNull(At("CommonFront/ScorllList/Content1/Arrow"));
+            Assert.NotNull(At("CommonFront/ScorllList/Content1/Panel"));
+        }
+
+        [Fact]
+        public void AShortDragMovesThePanelByTheRatioAndSpringsBackToUpWithoutTheBoard()
+        {
+            Wait(1);   // in Init, which stays for seconds: the scene change from Splash is behind
+            var root = new GameObject("Top");
+            var follower = Attach<OnDragMonoHandler2>(new GameObject("Panel"), p => p.distance = 600);
+            follower.transform.SetParent(root.transform, false);
+            var tab = Attach<DragUpDownMonoHandler2>(Child(root.transform, "Arrow"), d =>
+            {
+                d.drag = follower;
+                d.UP = Child(root.transform, "UP");
+                d.DOWN = Child(root.transform, "DOWN", -300);
+            });
+            Wait(0.1f);
+
+            // The first drag event only seeds the start point: 450 -> 400 moves the tab 50 down.
+            EventSystem.Drag(tab.gameObject, new Vector2(0, 500), new Vector2(0, 400), 2);
+            Assert.Equal(-50f, tab.transform.localPosition.y, 3);
+            Assert.Equal(-100f, follower.transform.localPosition.y, 3);
+
+            Wait(0.2f);
+            Assert.Equal(0f, tab.transform.localPosition.y, 3);
+            Assert.Equal(0f, follower.transform.localPosition.y, 3);
+            Assert.True(tab.gameObject.activeSelf);
+
+            // A tap on the tab closes it at once, as a pull to DOWN does.
+            tab.topScrollController = root.AddComponent<TopScrollController>();
+            Do("click Top/Arrow");
+            Assert.False(tab.gameObject.activeSelf);
+            Assert.False(follower.gameObject.activeSelf);
+            Assert.True(root.transform.Find("Board").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void AVerticalDragIsRefusedWhileThePanelMovesSidewaysAndOtherwiseStopsIt()
+        {
+            Lobby();
+            DragUpDownMonoHandler3 tab = PullTab(out OnDragMonoHandler3 panel);
+            Wait(0.1f);
+            float restX = panel.transform.localPosition.x;
+
+            ((IDragHandler)panel).OnDrag(new PointerEventData(null) { delta = new Vector2(80, 0) });
+            Assert.True(panel.move_x);
+            EventSystem.Drag(tab.gameObject, new Vector2(0, 500), new Vector2(0, 300), 4);
+            Assert.Equal(0f, tab.transform.localPosition.y);
+            Assert.Equal(restX + 80, panel.transform.localPosition.x, 3);
+
+            ((IEndDragHandler)panel).OnEndDrag(new PointerEventData(null));
+            Wait(0.2f);
+            Assert.Equal(restX, panel.transform.localPosition.x, 3);
+
+            // Sideways again and let go: while it slides back a vertical drag snaps it home and
+            // moves the tab.
+            ((IDragHandler)panel).OnDrag(new PointerEventData(null) { delta = new Vector2(80, 0) });
+            ((IEndDragHandler)panel).OnEndDrag(new PointerEventData(null));
+            EventSystem.Drag(tab.gameObject, new Vector2(0, 500), new Vector2(0, 300), 4);
+            Assert.Equal(restX, panel.transform.localPosition.x, 3);
+            Assert.Equal(-150f, tab.transform.localPosition.y, 3);
+            Assert.False(panel.move_y);
+        }
+
+        [Fact]
+        public void AnchorsSpreadBySizePowerAndTheRunnerIsPlacedFromTheRightWhenBothSidesAreSet()
+        {
+            Wait(1);
+            var go = new GameObject("Anchor");
+            var anchor = Attach<AnchorMonoHander3>(go, a =>
+            {
+                a.size_power = 1.5f;
+                a.inversion_left = true;
+                a.inversion_right = true;
+                a.L = (RectTransform)Child(go.transform, "L").transform;
+                a.R = (RectTransform)Child(go.transform, "R").transform;
+                a.anchor_run = (RectTransform)Child(go.transform, "Run").transform;
+            });
+            anchor.L.localPosition = new Vector3(-100, 10, 0);
+            anchor.R.localPosition = new Vector3(200, 10, 0);
+            Wait(0.1f);
+
+            Assert.Equal(-150f, anchor.L.localPosition.x, 3);
+            Assert.Equal(300f, anchor.R.localPosition.x, 3);
+            // total_width is 0: the right placement (0 - 300 + 150) overwrites the left (450).
+            Assert.Equal(-150f, anchor.anchor_run.localPosition.x, 3);
+            Assert.Equal(150f, anchor.distance_left, 3);
+            Assert.Equal(300f, anchor.distance_right, 3);
+        }
+
+        [Fact]
+        public void TheBoardButtonPlaysBackThenHidesTheBoardAndShowsTheThreePanels()
+        {
+            Wait(1);   // in Init, which stays for seconds: the scene change from Splash is behind
+            var root = new GameObject("Top");
+            var board = Attach<BoardMonoHandler>(Child(root.transform, "Board"), b =>
+            {
+                foreach (string name in new[] { "panel", "arrow", "panel2", "arrow2", "panel3", "arrow3", "Bg" })
+                {
+                    GameObject o = Child(root.transform, name);
+                    o.SetActive(name == "Bg");
+                    typeof(BoardMonoHandler).GetField(name).SetValue(b, o);
+                }
+                b.image1 = Child(b.transform, "1").GetComponent<Image>();
+                b.image2 = Child(b.transform, "2").GetComponent<Image>();
+                b.image3 = Child(b.transform, "3").GetComponent<Image>();
+            });
+            board.GetComponent<Button>().onClick.AddListener(board.OnPointerClick);
+
+            Do("click Top/Board");
+            Assert.Equal("back", board.GetComponent<SkeletonAnimation>().AnimationName);
+            Assert.False(board.image1.enabled || board.image2.enabled || board.image3.enabled);
+            Assert.NotNull(At("Top/Board"));
+
+            Wait(0.6f);
+            Assert.Null(At("Top/Board"));
+            Assert.Null(At("Top/Bg"));
+            foreach (string name in new[] { "panel", "arrow", "panel2", "arrow2", "panel3", "arrow3" })
+                Assert.NotNull(At("Top/" + name));
+        }
+    }
+}
