@@ -8,6 +8,7 @@
 //   show [PATH]     print the active hierarchy under PATH (all roots without one)
 //   quit            OnApplicationQuit, then exit (the end of input does the same)
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -19,7 +20,10 @@ public static class Program
 {
     public const float FrameTime = 1f / 30f;
 
-    /// <summary>Scene name -> root objects, each with the MonoBehaviour types the code finds on it.</summary>
+    /// <summary>
+    /// Scene name -> root objects (or "Root/Child" objects inside them), each with the
+    /// MonoBehaviour types the code finds on it.
+    /// </summary>
     static readonly string[][] Scenes =
     {
         new[] { "Splash", "Splash", "Assets.Scripts.Gamelogic.Splash" },
@@ -29,21 +33,31 @@ public static class Program
         new[] { "Tutorial", "Canvas", "CardHandleTutorial" },
         new[] { "Lobby", "Shop", "Assets.Scripts.UIController.ShopController" },
         new[] { "Lobby", "CommonFront", "Assets.Scripts.UIController.MainFrontController" },
+        new[] { "Lobby", "CommonFront/Menu/Set", "Assets.Scripts.UIController.SetBool" },
         new[] { "Lobby", "Planet", "Assets.Scripts.UIController.GlobalController" },
-        new[] { "Lobby", "MapCanvas", "Assets.Scripts.UIController.MapController" },
+        new[] { "Lobby", "Planet/MapCanvas", "Assets.Scripts.UIController.MapController" },
         new[] { "Main", "Canvas", "CardHandle" },
-        new[] { "Main", "AstarPath", "AstarPath" },
+        new[] { "Main", "AstarPath", "Pathfinding.AstarPath" },
+    };
+
+    /// <summary>Prefab path -> the MonoBehaviour types that only the prefab carries (no code adds them).</summary>
+    static readonly string[][] Prefabs =
+    {
+        new[] { "prefab/UI/Guide", "Assets.Scripts.UIController.GuideController" },
+        new[] { "prefab/UI/ContactUs", "Assets.Scripts.UIController.ContactUsController" },
     };
 
     /// <summary>Registers the scenes; a root whose class is not in the build yet waits until it is.</summary>
     public static void RegisterScenes()
     {
         var assemblies = new[] { typeof(GameManager).Assembly, typeof(GameObject).Assembly };
+        Func<IEnumerable<string>, Type[]> types = names => names.Select(n => assemblies.Select(a => a.GetType(n)).FirstOrDefault(t => t != null)).ToArray();
         foreach (string[] row in Scenes)
         {
-            var types = row.Skip(2).Select(n => assemblies.Select(a => a.GetType(n)).FirstOrDefault(t => t != null)).ToArray();
-            if (types.All(t => t != null)) SceneManager.Register(row[0], row[1], types);
+            Type[] found = types(row.Skip(2));
+            if (found.All(t => t != null)) SceneManager.Register(row[0], row[1], found);
         }
+        foreach (string[] row in Prefabs) Resources.Register(row[0], types(row.Skip(1)));
     }
 
     /// <summary>Sets the data folder, registers the scenes and loads Splash.</summary>

@@ -927,6 +927,8 @@ public partial class CardHandle : MonoBehaviour {
                     InitReward();
                     mainUI.InitReward();
                 }
+                // The strip shows the first streak reward to play for.
+                InitRewardUIData();
                 ShowBomb();
             }
             else

@@ -282,6 +282,7 @@ namespace Game.Tests
         public void AnOpenWindowPausesTheCountdownAndExitReturnsToTheMap()
         {
             Deal(10010011);
+            Wait(2);
             H.IsUIActive(true);
             int left = H.LeftTime;
             Wait(3);
@@ -292,6 +293,68 @@ namespace Game.Tests
             Click("TopRight/Exit");
             Wait(3);
             Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+        }
+    
+
+        [Fact]
+        public void ATimeCardPlayedOnTheRabbitJokerAddsSecondsAndTheJellyPropTurnsJellyCardsNormal()
+        {
+            Deal(10010011);
+            Assert.Equal(CardType.TimeCard, Nodes[15].Info.Type);
+            H.UseAlmightyCard();
+            Wait(0.5f);
+            int left = H.LeftTime;
+            Click(Nodes[15]);
+            Wait(3);
+            Assert.InRange(H.LeftTime, left + 5 - 4, left + 15);
+            Assert.Equal(18, H.UpperCardCount);
+            Assert.Equal(CardType.SecondElimination, Nodes[17].Info.Type);
+            DynamicData.GetInstance().UpdateItemData(20300006, 2, false);
+            H.UseProp(20300006, (ok, count) => { });
+            Wait(1);
+            Assert.Equal(CardType.Normal, Nodes[17].Info.Type);
+            Assert.Equal(1, DynamicData.GetInstance().GetItemData(20300006).Count);
+        }
+
+        [Fact]
+        public void RunningOutOfTimeLosesTheLevel()
+        {
+            Deal(10010011);
+            At("Canvas").GetComponent<Card.UI.MainUI>().StartCountdown(180, 2);
+            Wait(6);
+            Assert.Single(results);
+            Assert.False((bool)results[0][0]);
+            Assert.Equal(1, DynamicData.Handle.SelectTByID<LevelInfo>(10010011).FailTime);
+        }
+    
+
+        [Fact]
+        public void AStreakFillsTheRewardStripAndPaysItsReward()
+        {
+            Deal(10010013);
+            int need = F<int>("streakCount"), gold = Gold, stock = H.SubCardCount;
+            StreakBonus bonus = F<StreakBonus>("currentSB");
+            for (int i = 0; i < need; i++)
+            {
+                if (Match == null) { H.UseAlmightyCard(); Wait(0.5f); }
+                Click(Match);
+            }
+            Wait(5);
+            Assert.Equal(need, H.ContinueTime);
+            Assert.Empty(F<Stack<CardSuit>>("continueStack"));
+            // Gold (type 1) or reward cards on the stock (2 and 3).
+            Assert.True(bonus.RewardType == 1 ? Gold > gold : H.SubCardCount > stock);
+        }
+
+        [Fact]
+        public void TheBombOverTheStockBlowsAwayItsBottomCardsWhenItsTimerRunsOut()
+        {
+            Deal(10010013);
+            int stock = H.SubCardCount;
+            Assert.NotNull(At("Canvas/Card/CardsRoot(Clone)/Bomb/Bomb(Clone)"));
+            Wait(18);
+            Assert.Equal(stock - 3, H.SubCardCount);
+            Assert.Null(At("Canvas/Card/CardsRoot(Clone)/Bomb/Bomb(Clone)"));
         }
     }
 }

@@ -12,45 +12,17 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class LobbyTests : Play, IDisposable
+    public class LobbyTests : Play
     {
         const string Maps = "Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/Maps";
 
-        public LobbyTests()
-        {
-            SceneManager.sceneLoaded += DropRootMapCanvas;
-        }
-
-        void IDisposable.Dispose()
-        {
-            SceneManager.sceneLoaded -= DropRootMapCanvas;
-            Dispose();
-        }
-
-        /// <summary>
-        /// The map is "Planet"'s child MapCanvas (GlobalController finds it there); the host's table
-        /// also makes a root "MapCanvas", which the scene does not have.
-        /// </summary>
-        static void DropRootMapCanvas(Scene scene, LoadSceneMode mode)
-        {
-            foreach (GameObject root in scene.GetRootGameObjects())
-            {
-                if (root.name == "MapCanvas") UnityEngine.Object.DestroyImmediate(root);
-            }
-        }
-
-        /// <summary>
-        /// Starts past the tutorial into the Lobby. "Shop" with its ShopController and the settings
-        /// button's SetBool are put where the scene holds them (the host's table has neither yet).
-        /// </summary>
+        /// <summary>Starts past the tutorial into the Lobby.</summary>
         void ToLobby()
         {
             PlayerPrefs.SetInt("IsPlayedTutorial", 1);
             Wait(7);
             Do("tap");
             for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Lobby"; i++) Wait(1f / 30);
-            GameObject.Find("Shop").GetComponent<ShopController>();
-            GameObject.Find("CommonFront/Menu/Set").GetComponent<SetBool>();
             Wait(2);
             PopWinManager.Instance.ClearAllWind();
         }
@@ -108,7 +80,7 @@ namespace Game.Tests
             Wait(1);
             EventSystemClick(panel.GetChild(1).gameObject);
             Wait(2);
-            Assert.Null(At(Maps));
+            Assert.Equal(0, At(Maps).transform.childCount);
 
             EventSystemClick(panel.GetChild(0).gameObject);
             Wait(1);
@@ -148,7 +120,7 @@ namespace Game.Tests
             Assert.Equal("1", TextAt("PlayBoard/animator/Level_Info/Text_Level"));
             Assert.Equal("100", TextAt("PlayBoard/animator/Level_Info/Button_Play/But/gold"));
             Assert.True(At("PlayBoard/Stars1").activeSelf);
-            Assert.False(At("PlayBoard/Stars2") != null);
+            Assert.Null(At("PlayBoard/Stars2"));
 
             Do("click PlayBoard/animator/Level_Info/Button_Play");
             Wait(0.1f);
@@ -294,6 +266,25 @@ namespace Game.Tests
             Assert.Equal(10010002, LocalDynamicData.GetInstance().CurrentLevel);
             // Next continues straight to the new level's board.
             Assert.Equal("2", TextAt("PlayBoard/animator/Level_Info/Text_Level"));
+        }
+
+        [Fact]
+        public void ReplayAfterAWinChargesTheCostAndDealsTheLevelAgainOrAsksForGold()
+        {
+            PlayLevelOne();
+            CardHandle.GameOverCallback(true, 4500, 30);
+            Wait(5);
+            Player.Instance.Gold = 99;
+            Do("click Success/animator/root/Level_Info/Button_Replay");
+            Assert.Equal("NeedGold", PopWinManager.Instance.GetCurrentWind());
+            PopWinManager.Instance.HideWind(At("NeedGold"));
+            Player.Instance.Gold = 1000;
+            Do("click Success/animator/root/Level_Info/Button_Replay");
+            Wait(1);
+            Assert.Equal(900, Player.Instance.Gold);
+            Assert.Equal(0, PopWinManager.Instance.WindCount());
+            Assert.Equal("Main", SceneManager.GetActiveScene().name);
+            Assert.Equal(10010001, typeof(CardHandle).GetField("levelId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CardHandle.Instance));
         }
 
         [Fact]
