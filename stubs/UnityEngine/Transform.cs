@@ -117,14 +117,15 @@ namespace UnityEngine
             foreach (Transform child in children.ToArray()) child.SetParent(null);
         }
 
-        /// <summary>
-        /// A descendant by path ("A/B/C"); a blank active object is created on first request where
-        /// the scene or prefab would have held one.
-        /// </summary>
         /// <summary>The blank the latest Find made at the end of its path, and in which frame.</summary>
         internal static Transform lastFound;
         internal static int lastFoundFrame;
 
+        /// <summary>
+        /// A descendant by path ("A/B/C"); a blank active object is created on first request where
+        /// the scene or prefab would have held one. A blank that the game's code only tests against
+        /// null in the same frame was never there: the test finds nothing (Object's operators).
+        /// </summary>
         public Transform Find(string n)
         {
             Transform t = this;

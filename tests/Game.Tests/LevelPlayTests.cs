@@ -42,9 +42,6 @@ namespace Game.Tests
             Random.InitState(7);
             LocalDynamicData.GetInstance().CurrentLevel = level;
             MainFrontController.Instance.EnterGame();
-            Wait(0.1f);
-            // The host's scene table names the root's component "AstarPath"; the stand-in is Pathfinding.AstarPath.
-            if (!Pathfinding.AstarPath.active) new GameObject("AstarPath").AddComponent<Pathfinding.AstarPath>();
             Wait(5);
             CardHandle.GameOverCallback += (win, score, gold) => results.Add(new object[] { win, score, gold });
         }
