@@ -121,9 +121,11 @@ namespace UnityEngine
             return GetComponentInChildren<T>(false);
         }
 
+        /// <summary>None in the hierarchy: the object itself gets it, as GetComponent gives one.</summary>
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            T found = GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+            return found != null ? found : GetComponent<T>();
         }
 
         public T[] GetComponentsInChildren<T>()
