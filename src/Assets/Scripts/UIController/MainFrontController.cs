@@ -1991,10 +1991,6 @@ namespace Assets.Scripts.UIController
         private void LoadExitHint(Transform inParent, string resPath)
         {
             GameObject prefab = Resources.Load(resPath) as GameObject;
-            if (null == prefab)
-            {
-                return;
-            }
             GameObject hint = Instantiate(prefab);
             hint.name = prefab.name;
             hint.transform.SetParent(inParent, false);
