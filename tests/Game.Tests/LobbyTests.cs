@@ -19,11 +19,7 @@ namespace Game.Tests
         /// <summary>Starts past the tutorial into the Lobby.</summary>
         void ToLobby()
         {
-            PlayerPrefs.SetInt("IsPlayedTutorial", 1);
-            Wait(7);
-            Do("tap");
-            for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Lobby"; i++) Wait(1f / 30);
-            Wait(2);
+            EnterLobby();
             PopWinManager.Instance.ClearAllWind();
         }
 

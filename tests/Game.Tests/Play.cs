@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +41,17 @@ namespace Game.Tests
                 }
             }
             Program.Start(DataPath);
+        }
+
+        /// <summary>Starts past the tutorial into the Lobby; beforeTap runs while the touch icon waits.</summary>
+        protected static void EnterLobby(Action beforeTap = null)
+        {
+            PlayerPrefs.SetInt("IsPlayedTutorial", 1);
+            Wait(7);
+            beforeTap?.Invoke();
+            Do("tap");
+            for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Lobby"; i++) Wait(1f / 30);
+            Wait(2);
         }
 
         protected static void Wait(float seconds)

@@ -18,18 +18,12 @@ namespace Game.Tests
         /// <summary>Starts past the tutorial into the Lobby; a running festival is stored first when asked.</summary>
         void ToLobby(bool festival = false)
         {
-            PlayerPrefs.SetInt("IsPlayedTutorial", 1);
             if (festival)
             {
                 long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 PlayerPrefsUtility.SetT(new FestivalTime((now - 86400).ToString(), (now + 7 * 86400).ToString(), (now + 8 * 86400).ToString()));
             }
-            Wait(7);
-            Do("tap");
-            for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Lobby"; i++) Wait(1f / 30);
-            // The scene's "Shop" object carries its controller.
-            GameObject.Find("Shop").GetComponent<ShopController>();
-            Wait(1);
+            EnterLobby();
         }
 
         static string Text(string path)

@@ -15,18 +15,6 @@ namespace Game.Tests
     {
         const string Gold = "Shop/animator/root/Gold/";
 
-        /// <summary>Starts past the tutorial into the Lobby; the "Shop" scene object carries its controller.</summary>
-        void ToLobby(System.Action beforeTap = null)
-        {
-            PlayerPrefs.SetInt("IsPlayedTutorial", 1);
-            Wait(7);
-            beforeTap?.Invoke();
-            Do("tap");
-            for (int i = 0; i < 600 && SceneManager.GetActiveScene().name != "Lobby"; i++) Wait(1f / 30);
-            GameObject.Find("Shop").GetComponent<ShopController>();
-            Wait(2);
-        }
-
         /// <summary>The store forgets this test's purchases, so that no later start finds them owned.</summary>
         public new void Dispose()
         {
@@ -50,7 +38,7 @@ namespace Game.Tests
         [Fact]
         public void GoldButtonOpensTheShopWithPacksAndSubscriptionFromTheConfig()
         {
-            ToLobby();
+            EnterLobby();
             Do("click CommonFront/Button_Gold");
 
             Assert.True(At(Gold + "GoldScroll").activeInHierarchy);
@@ -68,7 +56,7 @@ namespace Game.Tests
         [Fact]
         public void AnUnpaidPackGrantsNothingAndAPaidOneGrantsItsGoldOnceEvenAfterReopening()
         {
-            ToLobby();
+            EnterLobby();
             int gold = Player.Instance.Gold;
             Do("click CommonFront/Button_Gold");
             Do("click " + Gold + "Shop_gold1/Button");
@@ -88,7 +76,7 @@ namespace Game.Tests
         [Fact]
         public void APaidSubscriptionUnlocksItsCardBackAndALapsedOneTakesItBack()
         {
-            ToLobby();
+            EnterLobby();
             Do("click CommonFront/Button_Gold");
             Do("click Shop/animator/root/Tab_sub");
             Store.Approve("tripeaks.subscription.weekly");
@@ -108,7 +96,7 @@ namespace Game.Tests
         [Fact]
         public void AStoreBoughtPropCountsOnlyWhenPaidAndTellsTheBuyerItsId()
         {
-            ToLobby();
+            EnterLobby();
             int bought = 0;
             MainFrontController.Instance.PurchaseProps(20300001, id => bought = id);
             Assert.Equal(0, DynamicData.GetInstance().GetItemData(20300001).Count);
@@ -123,7 +111,7 @@ namespace Game.Tests
         [Fact]
         public void APropForGoldLowersGoldAndRaisesItsCountOrSendsToTheShopForGold()
         {
-            ToLobby();
+            EnterLobby();
             int gold = Player.Instance.Gold;
             int count = DynamicData.GetInstance().GetItemData(20300003).Count;
             MainFrontController.Instance.PopPropsWind(20300003);
@@ -147,9 +135,9 @@ namespace Game.Tests
         [Fact]
         public void AStoredSaleOpensWithItsCountdownOnTheHudAndOnlyAPaidBundleGrantsItsItemsOnce()
         {
-            ToLobby();
+            EnterLobby();
             Restart();
-            ToLobby(StoreRunningSale);
+            EnterLobby(StoreRunningSale);
             Do("click Shop/animator/root/Button_close");
             Wait(1);
             Assert.Equal("$1.99", Text("Sale/animator/root/Text_price2"));
@@ -183,7 +171,7 @@ namespace Game.Tests
         [Fact]
         public void ARewardedVideoFromTheHudOrTheShopFindsNoAdAndShowsTheNoAdWindow()
         {
-            ToLobby();
+            EnterLobby();
             int gold = Player.Instance.Gold;
             Do("click Planet/Button_ad");
             Assert.True(At("ADLimitPanel/animator/root/Text_noad"));
@@ -202,7 +190,7 @@ namespace Game.Tests
         [Fact]
         public void AfterALevelTheInterstitialIsAskedForAndSkippedThenRestsForTheRulesSpacing()
         {
-            ToLobby();
+            EnterLobby();
             Player.Instance.Level = 10010006;
             int[] asked = new int[4];
             for (int game = 0; game < 4; game++)

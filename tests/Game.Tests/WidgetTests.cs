@@ -32,14 +32,6 @@ namespace Game.Tests
             return t.gameObject;
         }
 
-        static void Lobby()
-        {
-            Wait(7);
-            PlayerPrefs.SetInt("IsPlayedTutorial", 1);
-            Do("tap");
-            Wait(3);
-        }
-
         /// <summary>The pull tab and its panel under ScorllList/Content1, version 3; UP at 0, DOWN at -300.</summary>
         static DragUpDownMonoHandler3 PullTab(out OnDragMonoHandler3 panel)
         {
@@ -61,7 +53,7 @@ namespace Game.Tests
         [Fact]
         public void PullingTheTopBoardDownShowsItAndAClickOnItsBackdropPutsTheTabBack()
         {
-            Lobby();
+            EnterLobby();
             Transform top = At("CommonFront/ScorllList").transform;
             top.Find("Board").gameObject.SetActive(false);
             top.Find("Bg").gameObject.SetActive(false);
@@ -121,7 +113,7 @@ namespace Game.Tests
         [Fact]
         public void AVerticalDragIsRefusedWhileThePanelMovesSidewaysAndOtherwiseStopsIt()
         {
-            Lobby();
+            EnterLobby();
             DragUpDownMonoHandler3 tab = PullTab(out OnDragMonoHandler3 panel);
             Wait(0.1f);
             float restX = panel.transform.localPosition.x;
