@@ -907,6 +907,7 @@ public partial class CardHandle : MonoBehaviour {
                 isNotUseShowAllCardProps = true;
                 isUseClearAllMatchProp = false;
                 isUseTooltipProps = false;
+                StartCoroutine(mainUI.InitRightProps(false, currentLevelData.SelectableTool.Split('|'), rabbitJokerSwitch, laserGunSwitch, null));
                 //生成卡片节点
                 int giftIndex = -1;
                 if (Framework.SQLite3.DynamicData.GetInstance().ContainsFestival(InLevel))

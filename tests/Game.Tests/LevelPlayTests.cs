@@ -33,12 +33,15 @@ namespace Game.Tests
         static CardNode Match { get { return Playable.FirstOrDefault(n => Top.Info.Type == CardType.AlmightyCard || CardUtility.IsMatch(n.Card, Top.Card)); } }
         static string Text(string path) { return At(UI + path).GetComponent<Text>().text; }
         static int Gold { get { return Player.Instance.Gold; } }
+        static void Own(int id, int count) { DynamicData.GetInstance().UpdateItemData(id, count, false); }
+        static int Owned(int id) { return DynamicData.GetInstance().GetItemData(id).Count; }
 
-        void Deal(int level)
+        void Deal(int level, System.Action inLobby = null)
         {
             Wait(1);
             SceneManager.LoadScene("Lobby");
             Wait(2);
+            if (inLobby != null) inLobby();
             Random.InitState(7);
             LocalDynamicData.GetInstance().CurrentLevel = level;
             MainFrontController.Instance.EnterGame();
@@ -66,6 +69,18 @@ namespace Game.Tests
         static void DrawUntilAMatch()
         {
             for (int i = 0; i < 40 && Match == null; i++) Draw();
+        }
+
+        static void PlayToTheEnd()
+        {
+            for (int i = 0; i < 100 && H.UpperCardCount > 0; i++)
+            {
+                if (Match != null) Click(Match);
+                else if (H.SubCardCount > 0) Draw();
+                else H.UseAlmightyCard();
+                // The shadow keeps taps off the cards while they move.
+                for (int j = 0; j < 20 && F<int>("shadowCount") > 0; j++) Wait(0.2f);
+            }
         }
 
         static void EmptyTheStock()
@@ -209,12 +224,7 @@ namespace Game.Tests
         public void ClearingTheUpperCardsWinsAndSavesTheResult()
         {
             Deal(10010001);
-            for (int i = 0; i < 100 && H.UpperCardCount > 0; i++)
-            {
-                if (Match != null) Click(Match);
-                else if (H.SubCardCount > 0) Draw();
-                else H.UseAlmightyCard();
-            }
+            PlayToTheEnd();
             int stock = H.SubCardCount;
             Wait(15);
             Assert.Single(results);
@@ -259,20 +269,178 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnOwnedPropIsUsedAndCountedDownAndAnUnownedOneOpensThePropsWindow()
+        public void APropButtonUsesAnOwnedPropOnceAndAnUnownedOneOpensThePropsWindow()
         {
             Deal(10010001);
-            DynamicData.GetInstance().UpdateItemData(20300012, 1, false);
-            var answers = new List<int>();
-            H.UseProp(20300012, (ok, count) => answers.Add(count));
-            Wait(2);
-            Assert.Equal(new[] { 0 }, answers);
-            Assert.Equal(0, DynamicData.GetInstance().GetItemData(20300012).Count);
+            Assert.Equal(new[] { "20300003", "20300009", "20300012" }, At(UI + "RightCenter").transform.Cast<Transform>().Select(t => t.name).OrderBy(n => n));
+            Own(20300012, 1);
+            Click("RightCenter/20300012");
+            Assert.Equal(0, Owned(20300012));
+            Assert.NotNull(At(UI + "RightCenter/20300012/Add"));
             Assert.All(Nodes.Take(10), n => Assert.True(n.Info.IsShow));
-            H.UseProp(20300012, (ok, count) => answers.Add(count));
-            Wait(1);
-            Assert.Single(answers);
+            // A used button does nothing more in this play.
+            Own(20300012, 1);
+            Click("RightCenter/20300012");
+            Assert.Equal(1, Owned(20300012));
+            Own(20300009, 0);
+            Click("RightCenter/20300009");
             Assert.NotNull(Object.FindObjectOfType<PropsController>());
+        }
+
+        static bool Lit(CardNode n)
+        {
+            return typeof(CardNode).GetField("tooltipItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(n) != null;
+        }
+
+        [Fact]
+        public void TheHintShuffleAndMatchPropsActOnTheUpperCards()
+        {
+            Deal(10010012);
+            foreach (int id in new[] { 20300003, 20300009, 20300010, 20300011 }) Own(id, 1);
+            // Hint: the numbered front cards that match the top card light up.
+            H.UseProp(20300003, (ok, count) => { });
+            Wait(0.5f);
+            Assert.All(new[] { 12, 13, 15 }, i => Assert.Equal(Nodes[i].IsMatch(Top), Lit(Nodes[i])));
+            Assert.Contains(new[] { 12, 13, 15 }, i => Lit(Nodes[i]));
+            // Shuffle: the front numbers are dealt anew, the top card keeps its own.
+            int top = Top.Card;
+            int[] before = new[] { 12, 13, 15 }.Select(i => Nodes[i].Card).ToArray();
+            H.UseProp(20300009, (ok, count) => { });
+            Wait(0.5f);
+            Assert.NotEqual(before, new[] { 12, 13, 15 }.Select(i => Nodes[i].Card).ToArray());
+            Assert.Equal(top, Top.Card);
+            // Clear match: both match cards go; clear second-match: its back card goes, its front card turns normal.
+            H.UseProp(20300011, (ok, count) => { });
+            Wait(1);
+            Assert.Equal(17, H.UpperCardCount);
+            H.UseProp(20300010, (ok, count) => { });
+            Wait(2);
+            Assert.Equal(16, H.UpperCardCount);
+            Assert.Equal(CardType.Normal, Nodes[17].Info.Type);
+            Assert.InRange(Nodes[17].Card, 1, 13);
+            Assert.All(new[] { 20300003, 20300009, 20300010, 20300011 }, id => Assert.Equal(0, Owned(id)));
+        }
+
+        [Fact]
+        public void TheFreezeAndRemoveBombsPropsAndTheRabbitAndLaserButtons()
+        {
+            // Past their guides, the rabbit and the laser gun sit in the bottom bar.
+            PlayerPrefs.SetInt("10010004_Guide", 1);
+            PlayerPrefs.SetInt("10010006_Guide", 1);
+            Deal(10010013);
+            Own(20300004, 1); Own(20300007, 1); Own(20300002, 1); Own(20300001, 1);
+            Wait(2);
+            H.UseProp(20300004, (ok, count) => { });
+            int left = H.LeftTime;
+            H.UseProp(20300007, (ok, count) => { });
+            Wait(18);
+            Assert.Equal(left, H.LeftTime);
+            Assert.Equal(20, H.SubCardCount);
+            Assert.Null(At("Canvas/Card/CardsRoot(Clone)/Bomb/Bomb(Clone)"));
+            Click("RightBottom/RabbitJoker");
+            Assert.Equal(CardType.AlmightyCard, Top.Info.Type);
+            Assert.Equal(0, Owned(20300002));
+            int upper = H.UpperCardCount;
+            Click("RightBottom/LaserGun");
+            Wait(3);
+            Assert.Equal(upper - StaticData.GetInstance().GetItemSkill(40000002).Num, H.UpperCardCount);
+            Assert.Equal(0, Owned(20300001));
+        }
+
+        [Fact]
+        public void NumberCardsStepAfterEachPlayAndMatchCardsClearInPairs()
+        {
+            Deal(10010012);
+            int sub = Nodes[13].Card;
+            H.UseAlmightyCard();
+            Wait(0.5f);
+            Click(Nodes[12]);
+            Wait(1);
+            Assert.Same(Nodes[12], Top);
+            Assert.Equal(sub == 1 ? 13 : sub - 1, Nodes[13].Card);
+            // A tap on a match card removes it with its partner; a second-match front card loses its partner and turns normal.
+            Click(Nodes[14]);
+            Wait(2);
+            Assert.Equal(16, H.UpperCardCount);
+            Click(Nodes[17]);
+            Wait(3);
+            Assert.Equal(15, H.UpperCardCount);
+            Assert.Equal(CardType.Normal, Nodes[17].Info.Type);
+        }
+
+        /// <summary>Deals a level of planet 1's running festival.</summary>
+        void DealFestival(int level)
+        {
+            long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            PlayerPrefsUtility.SetT(new FestivalTime((now - 86400).ToString(), (now + 7 * 86400).ToString(), (now + 8 * 86400).ToString()));
+            Deal(level, () =>
+            {
+                Festival festival = DynamicData.GetInstance().CreateFestival(StaticData.GetInstance().GetChristmasEventByPlanet(10010000));
+                festival.Levels = level + "|10010002|10010003";
+                festival.State = "0|0|0";
+                DynamicData.GetInstance().Insert(festival);
+            });
+        }
+
+        [Fact]
+        public void AFestivalLevelHidesAGiftUnderOneNormalCardThatOpensWhenPlayed()
+        {
+            DealFestival(10010011);
+            int g = Assert.Single(Nodes, n => n.IsGiftCard).Index;
+            Assert.Equal(CardType.Normal, Nodes[g].Info.Type);
+            Assert.InRange(g, 0, 18 - 5);
+            // Play on until the gift card is free; a turned card is a new node that keeps its gift.
+            for (int i = 0; i < 60 && !Nodes[g].CanBeEliminated(); i++) { if (Match != null) Click(Match); else if (H.SubCardCount > 0) Draw(); else H.UseAlmightyCard(); }
+            CardNode gift = Nodes[g];
+            Assert.True(gift.IsGiftCard);
+            H.UseAlmightyCard();
+            Wait(0.5f);
+            var anim = (Spine.Unity.SkeletonAnimation)typeof(CardNode).GetField("giftAnim", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(gift);
+            Click(gift);
+            Assert.Same(gift, Top);
+            Assert.Equal("Card_Candy_Die", typeof(Spine.TrackEntry).GetField("name", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(anim.state.GetCurrent(0)));
+        }
+
+        static Assets.Scripts.UIController.popwind.QuitController QuitWindow()
+        {
+            for (int i = 0; i < 40 && Object.FindObjectOfType<Assets.Scripts.UIController.popwind.QuitController>() == null; i++) Wait(0.25f);
+            return Object.FindObjectOfType<Assets.Scripts.UIController.popwind.QuitController>();
+        }
+
+        [Fact]
+        public void TimeUpOnAFestivalLevelOffersAPaidContinueAndThenLoses()
+        {
+            DealFestival(10010011);
+            var ui = At("Canvas").GetComponent<Card.UI.MainUI>();
+            ui.StartCountdown(180, 2);
+            var quit = QuitWindow();
+            Assert.True(quit.transform.Find("animator/root/TimeUp").gameObject.activeSelf);
+            Assert.Empty(results);
+            Assert.Equal(1, DynamicData.Handle.SelectTByID<LevelInfo>(10010011).FailTime);
+            int gold = Gold;
+            quit.transform.Find("animator/root/Button_ok").GetComponent<Button>().onClick.Invoke();
+            Wait(3);
+            Assert.Equal(gold - 200, Gold);
+            Assert.Empty(results);
+            Assert.InRange(int.Parse(new string(Text("TopCenter/Time/Text").Where(char.IsDigit).ToArray())), 1, 20);
+            Wait(20);
+            quit = QuitWindow();
+            quit.transform.Find("animator/root/Button_cancel").GetComponent<Button>().onClick.Invoke();
+            Wait(3);
+            Assert.Single(results);
+            Assert.False((bool)results[0][0]);
+        }
+
+        [Fact]
+        public void WinningATimedLevelKeepsTheBestTimeInAchievementNine()
+        {
+            Deal(10010014);
+            PlayToTheEnd();
+            int used = 180 - H.LeftTime;
+            // The hand cards, then each second left, are counted into the score.
+            Wait(35);
+            Assert.True((bool)Assert.Single(results)[0]);
+            Assert.Equal(used, DynamicData.GetInstance().GetAchievementDataByIndex(9).Count);
         }
 
         [Fact]
