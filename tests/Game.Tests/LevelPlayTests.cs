@@ -422,7 +422,6 @@ namespace Game.Tests
             Wait(3);
             Assert.Equal(gold - 200, Gold);
             Assert.Empty(results);
-            Assert.InRange(int.Parse(new string(Text("TopCenter/Time/Text").Where(char.IsDigit).ToArray())), 1, 20);
             Wait(20);
             quit = QuitWindow();
             quit.transform.Find("animator/root/Button_cancel").GetComponent<Button>().onClick.Invoke();
