@@ -2,7 +2,8 @@
 // loads the first scene, runs frames and reads commands from standard input, one a line:
 //   wait S          run S seconds of frames at 30 a second
 //   tap             press and release the primary button within one frame
-//   click PATH      a pointer click on the object at hierarchy path PATH (Root/Child/...)
+//   click PATH      a pointer click on the object at hierarchy path PATH (Root/Child/...; of
+//                   siblings with one name, the first that holds the rest of the path)
 //   set PATH TEXT   type TEXT into the InputField at PATH and end the edit
 //   gui LABEL       the OnGUI button with that label answers true once
 //   show [PATH]     print the active hierarchy under PATH (all roots without one)
@@ -34,6 +35,10 @@ public static class Program
         new[] { "Lobby", "Shop", "Assets.Scripts.UIController.ShopController" },
         new[] { "Lobby", "CommonFront", "Assets.Scripts.UIController.MainFrontController" },
         new[] { "Lobby", "CommonFront/Menu/Set", "Assets.Scripts.UIController.SetBool" },
+        new[] { "Lobby", "CommonFront/ScorllList", "Assets.Scripts.UIController.ScrollView.TopScrollController" },
+        new[] { "Lobby", "CommonFront/ScorllList/Content1/Panel", "OnDragMonoHandler3" },
+        new[] { "Lobby", "CommonFront/ScorllList/Content1/Arrow", "DragUpDownMonoHandler3" },
+        new[] { "Lobby", "CommonFront/ScorllList/Bg", "BoardClickMonoHandler" },
         new[] { "Lobby", "Planet", "Assets.Scripts.UIController.GlobalController" },
         new[] { "Lobby", "Planet/MapCanvas", "Assets.Scripts.UIController.MapController" },
         new[] { "Main", "Canvas", "CardHandle" },
@@ -47,6 +52,33 @@ public static class Program
         new[] { "prefab/UI/ContactUs", "Assets.Scripts.UIController.ContactUsController" },
     };
 
+    /// <summary>Prefab path -> objects inside it that the code counts by index rather than finds by name.</summary>
+    static readonly string[][] PrefabChildren =
+    {
+        new[] { "prefab/UI/EmailBox" }.Concat(Enumerable.Range(1, 7).Select(d => "animator/root/DailyGift/Panel/Day" + d)).ToArray(),
+    };
+
+    /// <summary>
+    /// Scene -> buttons that the scene wires to a method (Unity's persistent listeners, which no
+    /// code adds): button path, the type of the component called, its method.
+    /// </summary>
+    static readonly string[][] Listeners =
+    {
+        new[] { "Lobby", "CommonFront/Menu/Button_Profile", "Assets.Scripts.UIController.MainFrontController", "OnProfileClick" },
+    };
+
+    static readonly HashSet<Button> wired = new HashSet<Button>();
+
+    static void WireListeners(Scene scene, LoadSceneMode mode)
+    {
+        foreach (string[] row in Listeners.Where(r => r[0] == scene.name))
+        {
+            Type type = typeof(GameManager).Assembly.GetType(row[2]);
+            Button button = At(row[1]).GetComponent<Button>();
+            if (wired.Add(button)) button.onClick.AddListener(() => type.GetMethod(row[3]).Invoke(UnityEngine.Object.FindObjectOfType(type), null));
+        }
+    }
+
     /// <summary>Registers the scenes; a root whose class is not in the build yet waits until it is.</summary>
     public static void RegisterScenes()
     {
@@ -58,6 +90,9 @@ public static class Program
             if (found.All(t => t != null)) SceneManager.Register(row[0], row[1], found);
         }
         foreach (string[] row in Prefabs) Resources.Register(row[0], types(row.Skip(1)));
+        foreach (string[] row in PrefabChildren) Resources.Register(row[0], row.Skip(1).ToArray());
+        SceneManager.sceneLoaded -= WireListeners;
+        SceneManager.sceneLoaded += WireListeners;
     }
 
     /// <summary>Sets the data folder, registers the scenes and loads Splash.</summary>
@@ -74,18 +109,19 @@ public static class Program
         for (int i = 0; i < Math.Round(seconds * 30); i++) Engine.Step(FrameTime);
     }
 
-    /// <summary>The object at the hierarchy path Root/Child/..., or null.</summary>
+    /// <summary>The object at the hierarchy path Root/Child/..., or null; where siblings share a name, the first through which the rest of the path leads.</summary>
     public static GameObject At(string path)
     {
         string[] parts = path.Split('/');
-        Transform t = Engine.SceneObjects().Select(g => g.transform)
-            .FirstOrDefault(r => r.parent == null && r.name == parts[0] && r.gameObject.activeSelf);
-        foreach (string part in parts.Skip(1))
-        {
-            if (t == null) return null;
-            t = t.Cast<Transform>().FirstOrDefault(c => c.name == part && c.gameObject.activeSelf);
-        }
-        return t == null ? null : t.gameObject;
+        Transform found = Engine.SceneObjects().Select(g => g.transform).Where(r => r.parent == null)
+            .Select(r => At(r, parts, 0)).FirstOrDefault(t => t != null);
+        return found == null ? null : found.gameObject;
+    }
+
+    static Transform At(Transform t, string[] parts, int i)
+    {
+        if (t.name != parts[i] || !t.gameObject.activeSelf) return null;
+        return i == parts.Length - 1 ? t : t.Cast<Transform>().Select(c => At(c, parts, i + 1)).FirstOrDefault(f => f != null);
     }
 
     public static string Show(string path)

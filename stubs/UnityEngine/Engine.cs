@@ -348,7 +348,9 @@ namespace UnityEngine
 
         /// <summary>
         /// Null public and [SerializeField] fields of an Object type get what the prefab would have
-        /// held: a blank child named after the field (arrays: three), or a blank asset.
+        /// held: a component of the game's own type already in the hierarchy, the nearest outward
+        /// from the field's object (a prefab points at its own parts), else a blank child named
+        /// after the field (arrays: three), or a blank asset.
         /// </summary>
         internal static void FillSerializedFields(Component c)
         {
@@ -379,6 +381,11 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract && type != typeof(Component)) return null;
+                for (Transform t = owner.transform; type.Assembly != typeof(Object).Assembly && t != null; t = t.parent)
+                {
+                    var near = t.gameObject.GetComponentsInChildren<Component>(true).FirstOrDefault(c => c != owner && type.IsInstanceOfType(c));
+                    if (near != null) return near;
+                }
                 bool asset = creatingAsset;
                 creatingAsset = owner.gameObject.isAsset;
                 var child = new GameObject(name);

@@ -96,6 +96,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
+        static readonly Dictionary<string, string[]> prefabChildren = new Dictionary<string, string[]>();
 
         internal static void Clear()
         {
@@ -106,6 +107,12 @@ namespace UnityEngine
         public static void Register(string path, params Type[] components)
         {
             prefabs[path] = components;
+        }
+
+        /// <summary>Names objects a prefab holds that the code counts rather than finds ("Child/Grandchild", in sibling order).</summary>
+        public static void Register(string path, string[] children)
+        {
+            prefabChildren[path] = children;
         }
 
         static string FindFile(string path, params string[] extensions)
@@ -155,6 +162,7 @@ namespace UnityEngine
                 bool asset = Engine.creatingAsset;
                 Engine.creatingAsset = true;
                 var template = new GameObject(name);
+                if (prefabChildren.TryGetValue(path, out string[] children)) foreach (string child in children) template.transform.Find(child).gameObject.SetActive(true);
                 if (prefabs.TryGetValue(path, out Type[] types)) foreach (Type t in types) template.AddComponent(t, true);
                 Engine.creatingAsset = asset;
                 return template;

@@ -86,9 +86,6 @@ namespace Game.Tests
         public void DailyLoginShowsSevenDaysAndTodaysGiftIsClaimedOnce()
         {
             ToLobby();
-            // The seven day tiles are the prefab's children of the calendar panel.
-            Transform panel = At(Mail + "DailyGift/Panel").transform;
-            for (int d = 1; d <= 7; d++) new GameObject("Day" + d).transform.SetParent(panel, false);
             Do("click " + Mail + "Tab_daily");
             Assert.Equal(Enumerable.Range(1, 7).Select(d => "DAY " + d), Enumerable.Range(1, 7).Select(d => Text(Mail + "DailyGift/Panel/Day" + d + "/Text")));
             Assert.Equal("20", Text(Mail + "DailyGift/Panel/Day1/Text_count"));

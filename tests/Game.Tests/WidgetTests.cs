@@ -10,10 +10,10 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The top board of the lobby (CommonFront/ScorllList) and its widgets. No code attaches them:
-    /// the prefab does, so each test attaches them as the prefab would hold them: the pull tab
-    /// (DragUpDownMonoHandler) on Content1/Arrow with its UP and DOWN markers beside it, the panel
-    /// that follows it (OnDragMonoHandler) on Content1/Panel, the board closer on Bg.
+    /// The top board of the lobby (CommonFront/ScorllList) and its widgets. The host's scene table
+    /// puts the pull tab (DragUpDownMonoHandler3) on Content1/Arrow, the panel that follows it on
+    /// Content1/Panel and the board closer on Bg; the other widgets no scene of this game holds, so
+    /// those tests attach them as a prefab would.
     /// </summary>
     public class WidgetTests : Play
     {
@@ -32,22 +32,14 @@ namespace Game.Tests
             return t.gameObject;
         }
 
-        /// <summary>The pull tab and its panel under ScorllList/Content1, version 3; UP at 0, DOWN at -300.</summary>
+        /// <summary>The scene's pull tab (Content1/Arrow) and its panel; DOWN at -300, as the prefab places it.</summary>
         static DragUpDownMonoHandler3 PullTab(out OnDragMonoHandler3 panel)
         {
-            Transform top = At("CommonFront/ScorllList").transform;
-            Transform content = top.Find("Content1");
-            var follower = Attach<OnDragMonoHandler3>(content.Find("Panel").gameObject, p => p.distance = 300);
-            panel = follower;
-            return Attach<DragUpDownMonoHandler3>(Child(content, "Arrow"), d =>
-            {
-                d.drag = follower;
-                d.topScrollController = top.GetComponent<TopScrollController>();
-                d.UP = Child(content, "UP");
-                d.DOWN = Child(content, "DOWN", -300);
-                d.Board = top.Find("Board").gameObject;
-                d.Bg = top.Find("Bg").gameObject;
-            });
+            var tab = At("CommonFront/ScorllList/Content1/Arrow").GetComponent<DragUpDownMonoHandler3>();
+            panel = tab.drag;
+            panel.distance = 300;
+            tab.DOWN.transform.localPosition = new Vector3(0, -300, 0);
+            return tab;
         }
 
         [Fact]
@@ -58,7 +50,6 @@ namespace Game.Tests
             top.Find("Board").gameObject.SetActive(false);
             top.Find("Bg").gameObject.SetActive(false);
             DragUpDownMonoHandler3 tab = PullTab(out _);
-            Attach<BoardClickMonoHandler>(top.Find("Bg").gameObject, b => b.topScrollController = top.GetComponent<TopScrollController>());
             Wait(0.1f);
 
             Assert.True(EventSystem.Drag(At("CommonFront/ScorllList/Content1/Arrow"), new Vector2(960, 900), new Vector2(960, 400), 10));
