@@ -69,6 +69,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OpeningTheMailboxPurgesMailClaimedOverAWeekAgoAndGlobalMailPastItsEnd()
+        {
+            ToLobby();
+            Email mail = DynamicData.GetInstance().GetEmailDatas()[0];
+            mail.ReceiveTime = TimeUtil.GetTimeStampByDate(System.DateTime.Now.AddDays(-8)).ToString();
+            DynamicData.GetInstance().UpdateEmail(mail);
+            GlobalEmail news = DynamicData.GetInstance().GetGlobalEmails()[0];
+            news.EndTime = (TimeUtil.GetTimeStamp() - 60).ToString();
+            DynamicData.GetInstance().Update(news);
+            Player.Instance.EmailKey = "festival_news";
+
+            MainFrontController.Instance.OnEmailClick();
+            Assert.Empty(DynamicData.GetInstance().GetEmailDatas());
+            Assert.Empty(DynamicData.GetInstance().GetGlobalEmails());
+            Assert.Equal(string.Empty, Player.Instance.EmailKey);
+        }
+
+        [Fact]
         public void BatteriesBeyondFullLivesArriveAsANewMailBesideTheSavedOne()
         {
             ToLobby();

@@ -124,6 +124,7 @@ namespace Assets.Scripts.UIController.popwind
 		public void Init(Action emailcallback)
 		{
 			callback = emailcallback;
+			DeleteEmails();
 			EmailWind();
 			dailyIcon.SetActive(!TimeUtil.IsSameDay(Player.Instance.DailyTime));
 			InitEmailPanel();
