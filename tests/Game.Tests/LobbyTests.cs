@@ -121,6 +121,7 @@ namespace Game.Tests
             Do("click PlayBoard/animator/Level_Info/Button_Play");
             Wait(0.1f);
             Assert.Equal(24900, Player.Instance.Gold);
+            Assert.Equal(4, Player.Instance.Life);
             Assert.Equal("Main", SceneManager.GetActiveScene().name);
             Assert.Equal(10010001, LocalDynamicData.GetInstance().CurrentLevel);
             // The chosen level is dealt, not the highest one reached (Player.Level is 10010003).
@@ -142,6 +143,32 @@ namespace Game.Tests
             Assert.Equal("NeedGold", PopWinManager.Instance.GetCurrentWind());
             Assert.Equal(50, Player.Instance.Gold);
             Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void PlayWithNoHeartOpensTheHeartWindowAndAHeartRegainedByTimeIsSpent()
+        {
+            ToLobby();
+            OpenMap();
+            Player.Instance.Life = 0;
+            Player.Instance.MaxLifeTime = (Now() - 100).ToString();
+            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
+            Wait(1);
+            Do("click PlayBoard/animator/Level_Info/Button_Play");
+            Wait(0.5f);
+            Assert.Equal("Heart", PopWinManager.Instance.GetCurrentWind());
+            Assert.Equal(25000, Player.Instance.Gold);
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+
+            Do("click Heart/animator/root/Button_close");
+            Player.Instance.MaxLifeTime = (Now() - 1000).ToString();
+            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
+            Wait(1);
+            Do("click PlayBoard/animator/Level_Info/Button_Play");
+            Wait(0.1f);
+            Assert.Equal(0, Player.Instance.Life);
+            Assert.Equal(24900, Player.Instance.Gold);
+            Assert.Equal("Main", SceneManager.GetActiveScene().name);
         }
 
         [Fact]

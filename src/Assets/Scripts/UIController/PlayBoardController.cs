@@ -163,12 +163,21 @@ namespace Assets.Scripts.UIController
             MainFrontController.Instance.HideSettings();
             string status;
             // Gold is only taken when the player has enough. Otherwise the need-gold popup opens
-            // and the level does not start.
+            // and the level does not start. A heart is spent too (hearts regained by time are
+            // counted first); with none the heart window opens instead.
             if (Player.Instance.Gold >= level.StageCostGold)
             {
                 status = "EnterGame";
-                Player.Instance.Gold -= level.StageCostGold;
-                EnterGame();
+                PlayerInfoUtil.CalcLifeByTime();
+                if (PlayerInfoUtil.ConsumeLife())
+                {
+                    Player.Instance.Gold -= level.StageCostGold;
+                    EnterGame();
+                }
+                else
+                {
+                    status = "OnHeartPurchaseClick";
+                }
             }
             else
             {
