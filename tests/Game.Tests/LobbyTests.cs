@@ -56,7 +56,7 @@ namespace Game.Tests
             Assert.Equal("avatar_3", At("CommonFront/Menu/Button_Profile/Image_Face").GetComponent<Image>().sprite.name);
             Assert.True(At("CommonFront/Menu/Button_Profile/redIcon").activeSelf);
 
-            MainFrontController.Instance.OnProfileClick();
+            Do("click CommonFront/Menu/Button_Profile");
             Assert.Equal("Travel", TextAt("Profile/animator/root/Text_name"));
             Player.Instance.Name = "Ace";
             Assert.Equal("Ace", TextAt("Profile/animator/root/Text_name"));
@@ -405,7 +405,8 @@ namespace Game.Tests
         public void EditNameChargesARisingCostAndKeepsSaveCoveredWhileTheNameIsUnchanged()
         {
             ToLobby();
-            MainFrontController.Instance.OnEditNameClick();
+            Do("click CommonFront/Menu/Button_Profile");
+            Do("click Profile/animator/root/Button_edit");
             Assert.Equal("Rename cost:100", TextAt("EditName/animator/root/Text_rename"));
             Assert.True(At("EditName/animator/root/Button_gray").activeSelf);
             Do("set EditName/animator/root/InputField Ace");
@@ -414,7 +415,7 @@ namespace Game.Tests
             Assert.Equal("Ace", Player.Instance.Name);
             Assert.Equal(24900, Player.Instance.Gold);
 
-            MainFrontController.Instance.OnEditNameClick();
+            Do("click Profile/animator/root/Button_edit");
             Assert.Equal("Rename cost:150", TextAt("EditName/animator/root/Text_rename"));
             Do("set EditName/animator/root/InputField Ace");
             Assert.True(At("EditName/animator/root/Button_gray").activeSelf);
@@ -430,7 +431,8 @@ namespace Game.Tests
         public void ProfileChoosesOnlyOwnedAvatarsAndBorders()
         {
             ToLobby();
-            MainFrontController.Instance.OnPhotoClick();
+            Do("click CommonFront/Menu/Button_Profile");
+            Do("click Profile/animator/root/Button_photo");
             Transform photos = At("Photo/animator/root/PhotoScroll/Panel").transform;
             Transform borders = At("Photo/animator/root/BorderScroll/Panel").transform;
             Assert.Equal(4, photos.childCount);
@@ -441,7 +443,8 @@ namespace Game.Tests
 
             DynamicData.GetInstance().UpdateItemData(20400003, 1, false);
             DynamicData.GetInstance().UpdateItemData(20410002, 1, false);
-            MainFrontController.Instance.OnPhotoClick();
+            Do("click Photo/animator/root/Button_close");
+            Do("click Profile/animator/root/Button_photo");
             Wait(0.1f);
             UnityEngine.EventSystems.EventSystem.Click(photos.GetChild(2).gameObject);
             Wait(0.1f);

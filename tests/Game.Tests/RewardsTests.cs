@@ -135,7 +135,8 @@ namespace Game.Tests
             // A won level stores its score as CardHandle's SaveHighScore does.
             DynamicData.GetInstance().InsertHighScore(new Highscore(0, 10010001, 20000, 60f));
             DynamicData.GetInstance().calculateStars();
-            MainFrontController.Instance.OnAchievementClick();
+            Do("click CommonFront/Menu/Button_Profile");
+            Do("click Profile/animator/root/Button_achieve");
             Transform panel = At("Achieve/animator/root/AchiScroll/Panel").transform;
             Transform row = panel.GetChild(4);
             Assert.Equal("Score 20000 points in total", row.Find("Text_des").GetComponent<Text>().text);
