@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Assets.Scripts.UIController.ScrollView;
 using Spine.Unity;
 using UnityEngine;
@@ -17,10 +16,10 @@ namespace Game.Tests
     /// </summary>
     public class WidgetTests : Play
     {
-        /// <summary>The object's T (added when the scene table does not put one there), wired as the scene holds it.</summary>
+        /// <summary>A T added to the object and wired as a prefab would hold it.</summary>
         static T Attach<T>(GameObject go, Action<T> wire) where T : Component
         {
-            T c = go.GetComponents<T>().FirstOrDefault() ?? go.AddComponent<T>();
+            T c = go.AddComponent<T>();
             wire(c);
             return c;
         }
