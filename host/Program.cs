@@ -2,14 +2,18 @@
 // loads the first scene, runs frames and reads commands from standard input, one a line:
 //   wait S          run S seconds of frames at 30 a second
 //   tap             press and release the primary button within one frame
-//   click PATH      a pointer click on the object at hierarchy path PATH (Root/Child/...; of
-//                   siblings with one name, the first that holds the rest of the path)
+//   click PATH      a pointer click on the object at hierarchy path PATH (Root/Child/...; Name#N
+//                   is the Nth active sibling of that name, a plain name the first that holds
+//                   the rest of the path)
+//   drag PATH DX DY a drag on the object at PATH by DX, DY screen units in ten steps, then its end
 //   set PATH TEXT   type TEXT into the InputField at PATH and end the edit
 //   gui LABEL       the OnGUI button with that label answers true once
-//   show [PATH]     print the active hierarchy under PATH (all roots without one)
+//   show [PATH]     print the active hierarchy under PATH (all roots without one), the second
+//                   and later siblings of one name as Name#N
 //   quit            OnApplicationQuit, then exit (the end of input does the same)
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -32,17 +36,33 @@ public static class Program
         new[] { "Splash", "InitDontDestroyGo", "InitDontDestroyGo" },
         new[] { "Init", "Init", "Assets.Scripts.Gamelogic.Init" },
         new[] { "Tutorial", "Canvas", "CardHandleTutorial" },
+        new[] { "Tutorial", "CommonFront", "Assets.Scripts.UIController.MainFrontController" },
+        new[] { "Tutorial", "Shop", "Assets.Scripts.UIController.ShopController" },
         new[] { "Lobby", "CommonFront", "Assets.Scripts.UIController.MainFrontController" },
         new[] { "Lobby", "Shop", "Assets.Scripts.UIController.ShopController" },
         new[] { "Lobby", "CommonFront/Menu/Set", "Assets.Scripts.UIController.SetBool" },
         new[] { "Lobby", "CommonFront/ScorllList", "Assets.Scripts.UIController.ScrollView.TopScrollController" },
         new[] { "Lobby", "CommonFront/ScorllList/Content1/Panel", "OnDragMonoHandler3" },
         new[] { "Lobby", "CommonFront/ScorllList/Content1/Arrow", "DragUpDownMonoHandler3" },
+        new[] { "Lobby", "CommonFront/ScorllList/Content2/Panel", "OnDragMonoHandler3" },
+        new[] { "Lobby", "CommonFront/ScorllList/Content2/Arrow", "DragUpDownMonoHandler3" },
         new[] { "Lobby", "CommonFront/ScorllList/Bg", "BoardClickMonoHandler" },
         new[] { "Lobby", "Planet", "Assets.Scripts.UIController.GlobalController" },
         new[] { "Lobby", "Planet/MapCanvas", "Assets.Scripts.UIController.MapController" },
         new[] { "Main", "Canvas", "CardHandle" },
         new[] { "Main", "AstarPath", "Pathfinding.AstarPath" },
+    };
+
+    /// <summary>
+    /// Scene -> layout values that the scene gives its objects: object path, then "y" (its local
+    /// position's y) or a field of its components, then the value.
+    /// </summary>
+    static readonly string[][] Layout =
+    {
+        new[] { "Lobby", "CommonFront/ScorllList/Content1/Arrow/DOWN", "y", "-300" },
+        new[] { "Lobby", "CommonFront/ScorllList/Content1/Panel", "distance", "300" },
+        new[] { "Lobby", "CommonFront/ScorllList/Content2/Arrow/DOWN", "y", "-300" },
+        new[] { "Lobby", "CommonFront/ScorllList/Content2/Panel", "distance", "300" },
     };
 
     /// <summary>Prefab path -> the MonoBehaviour types that only the prefab carries (no code adds them).</summary>
@@ -69,12 +89,26 @@ public static class Program
 
     static readonly HashSet<Button> wired = new HashSet<Button>();
 
-    static void WireListeners(Scene scene, LoadSceneMode mode)
+    /// <summary>The object at Root/Child/... as the scene holds it, active or not (the first root of that name).</summary>
+    static Transform InScene(string path)
     {
+        int slash = path.IndexOf('/');
+        return Engine.SceneObjects().First(g => g.transform.parent == null && g.name == path.Substring(0, slash)).transform.Find(path.Substring(slash + 1));
+    }
+
+    static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+    {
+        foreach (string[] row in Layout.Where(r => r[0] == scene.name))
+        {
+            Transform t = InScene(row[1]);
+            float value = float.Parse(row[3], CultureInfo.InvariantCulture);
+            if (row[2] == "y") t.localPosition = new Vector3(t.localPosition.x, value, t.localPosition.z);
+            else foreach (Component c in t.GetComponents<Component>()) c.GetType().GetField(row[2])?.SetValue(c, value);
+        }
         foreach (string[] row in Listeners.Where(r => r[0] == scene.name))
         {
             Type type = typeof(GameManager).Assembly.GetType(row[2]);
-            Button button = At(row[1]).GetComponent<Button>();
+            Button button = InScene(row[1]).GetComponent<Button>();
             if (wired.Add(button)) button.onClick.AddListener(() => type.GetMethod(row[3]).Invoke(UnityEngine.Object.FindObjectOfType(type), null));
         }
     }
@@ -91,8 +125,8 @@ public static class Program
         }
         foreach (string[] row in Prefabs) Resources.Register(row[0], types(row.Skip(1)));
         foreach (string[] row in PrefabChildren) Resources.Register(row[0], row.Skip(1).ToArray());
-        SceneManager.sceneLoaded -= WireListeners;
-        SceneManager.sceneLoaded += WireListeners;
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+        SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
     /// <summary>Sets the data folder, registers the scenes and loads Splash.</summary>
@@ -109,40 +143,48 @@ public static class Program
         for (int i = 0; i < Math.Round(seconds * 30); i++) Engine.Step(FrameTime);
     }
 
-    /// <summary>The object at the hierarchy path Root/Child/..., or null; where siblings share a name, the first through which the rest of the path leads.</summary>
+    /// <summary>
+    /// The object at the hierarchy path Root/Child/..., or null. "Name#N" is the Nth active object
+    /// of that name among its siblings; a plain name, the first through which the rest of the path leads.
+    /// </summary>
     public static GameObject At(string path)
     {
-        string[] parts = path.Split('/');
-        Transform found = Engine.SceneObjects().Select(g => g.transform).Where(r => r.parent == null)
-            .Select(r => At(r, parts, 0)).FirstOrDefault(t => t != null);
+        Transform found = At(Engine.SceneObjects().Select(g => g.transform).Where(r => r.parent == null), path.Split('/'), 0);
         return found == null ? null : found.gameObject;
     }
 
-    static Transform At(Transform t, string[] parts, int i)
+    static Transform At(IEnumerable<Transform> siblings, string[] parts, int i)
     {
-        if (t.name != parts[i] || !t.gameObject.activeSelf) return null;
-        return i == parts.Length - 1 ? t : t.Cast<Transform>().Select(c => At(c, parts, i + 1)).FirstOrDefault(f => f != null);
+        string[] part = parts[i].Split('#');
+        var named = siblings.Where(t => t.name == part[0] && t.gameObject.activeSelf);
+        if (part.Length > 1) named = named.Skip(int.Parse(part[1]) - 1).Take(1);
+        return named.Select(t => i == parts.Length - 1 ? t : At(t.Cast<Transform>(), parts, i + 1)).FirstOrDefault(f => f != null);
     }
 
     public static string Show(string path)
     {
         var w = new StringWriter();
         var roots = path == null
-            ? Engine.SceneObjects().Where(g => g.transform.parent == null && g.activeSelf)
-            : new[] { At(path) }.Where(g => g != null);
-        foreach (GameObject root in roots) Show(root.transform, 0, w);
+            ? Engine.SceneObjects().Where(g => g.transform.parent == null).Select(g => g.transform)
+            : new[] { At(path) }.Where(g => g != null).Select(g => g.transform);
+        Show(roots, 0, w);
         return w.ToString();
     }
 
-    static void Show(Transform t, int depth, TextWriter w)
+    /// <summary>The active objects among the siblings, the second and later of one name as Name#N.</summary>
+    static void Show(IEnumerable<Transform> siblings, int depth, TextWriter w)
     {
-        if (!t.gameObject.activeSelf) return;
-        string line = new string(' ', depth * 2) + t.name;
-        foreach (Text text in t.GetComponents<Text>()) line += " \"" + text.text + "\"";
-        foreach (Image image in t.GetComponents<Image>()) line += " fill=" + image.fillAmount.ToString("0.##");
-        foreach (InputField field in t.GetComponents<InputField>()) line += " input=\"" + field.text + "\"";
-        w.WriteLine(line);
-        foreach (Transform child in t) Show(child, depth + 1, w);
+        var seen = new Dictionary<string, int>();
+        foreach (Transform t in siblings.Where(s => s.gameObject.activeSelf))
+        {
+            seen[t.name] = seen.TryGetValue(t.name, out int n) ? n + 1 : 1;
+            string line = new string(' ', depth * 2) + t.name + (seen[t.name] > 1 ? "#" + seen[t.name] : "");
+            foreach (Text text in t.GetComponents<Text>()) line += " \"" + text.text + "\"";
+            foreach (Image image in t.GetComponents<Image>()) line += " fill=" + image.fillAmount.ToString("0.##");
+            foreach (InputField field in t.GetComponents<InputField>()) line += " input=\"" + field.text + "\"";
+            w.WriteLine(line);
+            Show(t.Cast<Transform>(), depth + 1, w);
+        }
     }
 
     /// <summary>Runs one command line; false when the host should stop.</summary>
@@ -154,7 +196,7 @@ public static class Program
         switch (words[0])
         {
             case "wait":
-                Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                Wait(float.Parse(arg, CultureInfo.InvariantCulture));
                 break;
             case "tap":
                 Input.Tap();
@@ -164,6 +206,16 @@ public static class Program
                 GameObject target = At(arg);
                 if (target == null) output.WriteLine("no object at " + arg);
                 else if (!EventSystem.Click(target)) output.WriteLine("nothing handles a click at " + arg);
+                Engine.Step(FrameTime);
+                break;
+            case "drag":
+                string[] d = arg.Split(' ');
+                string dragPath = string.Join(" ", d.Take(d.Length - 2));
+                GameObject dragged = At(dragPath);
+                var from = new Vector2(Screen.width / 2f, Screen.height / 2f);
+                var by = new Vector2(float.Parse(d[d.Length - 2], CultureInfo.InvariantCulture), float.Parse(d[d.Length - 1], CultureInfo.InvariantCulture));
+                if (dragged == null) output.WriteLine("no object at " + dragPath);
+                else if (!EventSystem.Drag(dragged, from, from + by, 10)) output.WriteLine("nothing handles a drag at " + dragPath);
                 Engine.Step(FrameTime);
                 break;
             case "set":

@@ -200,8 +200,6 @@ namespace Game.Tests
         public void MoreCardsWithTooLittleGoldOpensTheNeedGoldWindow()
         {
             Enter();
-            // The tutorial opens the window through MainFrontController.Instance: the scene's CommonFront.
-            GameObject.Find("CommonFront").GetComponent<Assets.Scripts.UIController.MainFrontController>();
             EmptyTheStock();
             Player.Instance.Gold = 50;
             Do("click " + UI + "BottomLeft/MoreCards");

@@ -31,13 +31,11 @@ namespace Game.Tests
             return t.gameObject;
         }
 
-        /// <summary>The scene's pull tab (Content1/Arrow) and its panel; DOWN at -300, as the prefab places it.</summary>
+        /// <summary>The scene's pull tab (Content1/Arrow, DOWN at -300) and its panel.</summary>
         static DragUpDownMonoHandler3 PullTab(out OnDragMonoHandler3 panel)
         {
             var tab = At("CommonFront/ScorllList/Content1/Arrow").GetComponent<DragUpDownMonoHandler3>();
             panel = tab.drag;
-            panel.distance = 300;
-            tab.DOWN.transform.localPosition = new Vector3(0, -300, 0);
             return tab;
         }
 
@@ -51,7 +49,7 @@ namespace Game.Tests
             DragUpDownMonoHandler3 tab = PullTab(out _);
             Wait(0.1f);
 
-            Assert.True(EventSystem.Drag(At("CommonFront/ScorllList/Content1/Arrow"), new Vector2(960, 900), new Vector2(960, 400), 10));
+            Do("drag CommonFront/ScorllList/Content1/Arrow 0 -500");
             Assert.Equal("shake", top.Find("Board").GetComponent<SkeletonAnimation>().AnimationName);
             Assert.NotNull(At("CommonFront/ScorllList/Board"));
             Assert.NotNull(At("CommonFront/ScorllList/Bg"));

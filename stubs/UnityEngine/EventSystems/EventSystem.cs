@@ -56,6 +56,19 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; set; }
 
+        /// <summary>An exception that a handler throws is logged and the event goes on, as in Unity.</summary>
+        static void Execute(System.Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (System.Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
         /// <summary>
         /// A pointer click on the object: the first object from it up the hierarchy that has
         /// IPointerClickHandlers gets OnPointerClick on each of them (a Button invokes onClick).
@@ -67,7 +80,7 @@ namespace UnityEngine.EventSystems
                 var handlers = t.gameObject.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
                 if (handlers.Count == 0) continue;
                 var data = new PointerEventData(current) { position = Input.mousePosition, clickTime = Time.unscaledTime, pointerPress = t.gameObject };
-                foreach (IPointerClickHandler h in handlers) h.OnPointerClick(data);
+                foreach (IPointerClickHandler h in handlers) Execute(() => h.OnPointerClick(data));
                 return true;
             }
             return false;
@@ -91,10 +104,10 @@ namespace UnityEngine.EventSystems
                     Vector2 p = from + (to - from) * ((float)i / steps);
                     data.delta = p - data.position;
                     data.position = p;
-                    foreach (IDragHandler h in handlers) h.OnDrag(data);
+                    foreach (IDragHandler h in handlers) Execute(() => h.OnDrag(data));
                 }
                 data.dragging = false;
-                foreach (IEndDragHandler h in t.gameObject.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+                foreach (IEndDragHandler h in t.gameObject.GetComponents<IEndDragHandler>()) Execute(() => h.OnEndDrag(data));
                 return true;
             }
             return false;
