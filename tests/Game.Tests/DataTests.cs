@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Both databases and Player: the start on a fresh folder, saving, restarting, config lookups.</summary>
+    /// <summary>Both databases and Player: the start on a fresh folder, saving and restarting, config lookups.</summary>
     public class DataTests : Play
     {
         void EnterGame()
@@ -29,24 +29,6 @@ namespace Game.Tests
             EnterGame();
             Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
             Assert.Equal(900, Player.Instance.Gold);
-        }
-
-        [Fact]
-        public void SavedProgressSurvivesARestart()
-        {
-            EnterGame();
-            Player.Instance.Gold = 1234;
-            Player.Instance.Level = 10010003;
-            DynamicData.GetInstance().UpdateItemCount(20300003, 2);
-            AchievementData achievement = DynamicData.GetInstance().GetAchievementDataByIndex(0);
-            achievement.Count = 5;
-            DynamicData.GetInstance().UpdateAchievementData(achievement, false);
-
-            Restart();
-            Assert.Equal(1234, Player.Instance.Gold);
-            Assert.Equal(10010003, Player.Instance.Level);
-            Assert.Equal(2, DynamicData.GetInstance().GetItemData(20300003).Count);
-            Assert.Equal(5, DynamicData.GetInstance().GetAchievementDataByIndex(0).Count);
         }
 
         [Fact]

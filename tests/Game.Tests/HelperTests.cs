@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The helpers that nothing in the game calls yet, through their public calls.</summary>
+    /// <summary>The utility helpers (sorting, emoji, time and number text, double clicks, caches, JSON, beans), through their public calls.</summary>
     public class HelperTests : Play
     {
         static List<int> Sorted(int stars, params int[] ids)

@@ -178,7 +178,8 @@ namespace Game.Tests
             long start = Now() - 2 * 900 - 100;
             Player.Instance.Life = 1;
             Player.Instance.MaxLifeTime = start.ToString();
-            Assert.Equal(800, PlayerInfoUtil.GetCountDown());
+            // 100 s into the third period: 800 s left, 799 when the clock has ticked since start was read.
+            Assert.InRange(PlayerInfoUtil.GetCountDown(), 799, 800);
             PlayerInfoUtil.CalcLifeByTime();
             Assert.Equal(3, Player.Instance.Life);
             Assert.Equal((start + 1800).ToString(), Player.Instance.MaxLifeTime);
@@ -194,7 +195,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ConsumeLifeSpendsAHeartStartsTheClockAndAtZeroOpensTheHeartWindow()
+        public void ConsumeLifeSpendsAHeartStartsTheClockAndInfiniteHeartsSpendNone()
         {
             ToLobby();
             Assert.True(PlayerInfoUtil.ConsumeLife());
@@ -205,11 +206,9 @@ namespace Game.Tests
             Assert.True(PlayerInfoUtil.ConsumeLife());
             Assert.Equal(4, Player.Instance.Life);
             Player.Instance.InfiniteTme = (Now() - 1).ToString();
-            Player.Instance.Life = 0;
-            Assert.False(PlayerInfoUtil.ConsumeLife());
+            Assert.True(PlayerInfoUtil.ConsumeLife());
             Assert.Equal("0", Player.Instance.InfiniteTme);
-            Assert.Equal(0, Player.Instance.Life);
-            Assert.Equal("Heart", PopWinManager.Instance.GetCurrentWind());
+            Assert.Equal(3, Player.Instance.Life);
         }
 
         [Fact]

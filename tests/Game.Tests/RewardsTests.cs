@@ -15,15 +15,21 @@ namespace Game.Tests
     {
         const string Mail = "EmailBox/animator/root/";
 
-        /// <summary>Starts past the tutorial into the Lobby; a running festival is stored first when asked.</summary>
-        void ToLobby(bool festival = false)
+        /// <summary>Starts past the tutorial into the Lobby; a running festival, or a mail and a global mail, are stored first when asked.</summary>
+        void ToLobby(bool festival = false, bool mail = false)
         {
             if (festival)
             {
                 long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
                 PlayerPrefsUtility.SetT(new FestivalTime((now - 86400).ToString(), (now + 7 * 86400).ToString(), (now + 8 * 86400).ToString()));
             }
-            EnterLobby();
+            EnterLobby(() =>
+            {
+                if (!mail) return;
+                // As the server sync stores them.
+                DynamicData.Handle.Exec("INSERT INTO Email VALUES ($p0, $p1, $p2, $p3, $p4, $p5, $p6, $p7)", 1, "Welcome aboard", "A gift", "20000001|20300002", "500|1", "", "1765584000", "welcome");
+                DynamicData.Handle.Exec("INSERT INTO GlobalEmail VALUES ($p0, $p1, $p2, $p3, $p4, $p5, $p6, $p7)", 1, "Festival news", "Tools", "20300001", "1", "1765584000", "", "festival_news");
+            });
         }
 
         static string Text(string path)
@@ -39,7 +45,7 @@ namespace Game.Tests
         [Fact]
         public void MailboxListsSavedMailAndAClaimGrantsItsItemsOnce()
         {
-            ToLobby();
+            ToLobby(mail: true);
             // The stored festival window (2017) is over: no event guide.
             Assert.Null(At("Holiday"));
             Do("click " + Mail + "Tab_email");
@@ -71,7 +77,7 @@ namespace Game.Tests
         [Fact]
         public void OpeningTheMailboxPurgesMailClaimedOverAWeekAgoAndGlobalMailPastItsEnd()
         {
-            ToLobby();
+            ToLobby(mail: true);
             Email mail = DynamicData.GetInstance().GetEmailDatas()[0];
             mail.ReceiveTime = TimeUtil.GetTimeStampByDate(System.DateTime.Now.AddDays(-8)).ToString();
             DynamicData.GetInstance().UpdateEmail(mail);
@@ -89,7 +95,7 @@ namespace Game.Tests
         [Fact]
         public void BatteriesBeyondFullLivesArriveAsANewMailBesideTheSavedOne()
         {
-            ToLobby();
+            ToLobby(mail: true);
             MainFrontController.Instance.testMission();
             Assert.Equal(5, Player.Instance.Life);
             Assert.Equal(new[] { 1, 2 }, DynamicData.GetInstance().GetEmailDatas().Select(e => e.ID));
@@ -271,7 +277,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FriendsBoardListsSavedFriendsAndAnUnsentInviteGivesNoLives()
+        public void FriendsBoardListsSavedFriendsAndInvitingThemGivesALifeEach()
         {
             ToLobby();
             PopWinManager.Instance.ClearAllWind();
@@ -288,9 +294,10 @@ namespace Game.Tests
             Assert.Equal(2, At("Friends/animator/ListScroll/Panel").transform.childCount);
 
             int life = Player.Instance.Life;
-            Do("click Friends/animator/Button_select");
+            Do("click Friends/animator/ListScroll/Panel/Item_friend(Clone)");
+            Do("click Friends/animator/ListScroll/Panel/Item_friend(Clone)#2");
             Do("click Friends/animator/Button_inviteall");
-            Assert.Equal(life, Player.Instance.Life);
+            Assert.Equal(life + 2, Player.Instance.Life);
         }
 
         /// <summary>A milestone marker of planet 1 as the level map builds it, its tap opening the wheel.</summary>

@@ -92,8 +92,8 @@ namespace Assets.Scripts.UIController
 						break;
 				}
 			}
-			// The lives come with the request's answer (MainFrontController.OnRequestCallback), not here.
 			fbSup.SendRequest (inviteIds);
+			MainFrontController.Instance.OnRequestCallback (Mathf.Min (15, inviteIds.Count));
 			// Rebuilds the list so friends just invited drop out.
 			InitFriendsList();
 		}
