@@ -59,8 +59,8 @@ public partial class CardHandle : MonoBehaviour
 			leftTime = StopTime();
 			yield return new WaitForSeconds(0.6f);
 
-			// Cards used this level, e.g. 30 usable at start with 12 left gives 18 used.
-			int usedCardNum = currentLevelData.UsableCardNum - usableCardNum;
+			// Cards used this level, e.g. 30 stock cards at start with 12 left gives 18 used.
+			int usedCardNum = splitSubAndMainIndex - splitUpperAndSubIndex - usableCardNum;
 			AchievementData achievement = DynamicData.GetInstance().GetAchievementDataByIndex(11);
 			if (usedCardNum < achievement.Count)
 			{

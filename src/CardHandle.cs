@@ -918,6 +918,8 @@ public partial class CardHandle : MonoBehaviour {
                 // CreateNode rebuilds allUpperCardDict and cardPool, so code below this line sees
                 // the new level's collections.
                 CreateNode(cardInfoCollection.CardInfos, indexArray, failPropIDs, cardInfoCollection.DealCards, giftIndex, cardInfoCollection.FrontCardCount);
+                // The stock count takes in the inserted cards too, as every draw lowers it.
+                usableCardNum += tmpInt;
                 // Reward state is built once per handle and only cleared on later plays.
                 if (isRewardInited)
                 {

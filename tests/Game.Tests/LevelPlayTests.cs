@@ -170,6 +170,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheStockCountTakesInTheInsertedEnvelopesAndReachesZeroWithTheLastStockCard()
+        {
+            Deal(10010013);
+            Assert.Equal("22", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            for (int i = 0; i < 60 && F<int>("subCardInfosHead") >= F<int>("subCardInfosTail"); i++)
+            {
+                Assert.Null(At(UI + "BottomLeft/EndGame"));
+                Draw();
+                for (int j = 0; j < 20 && F<int>("shadowCount") > 0; j++) Wait(0.2f);
+            }
+            Assert.Equal("0", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.NotNull(At(UI + "BottomLeft/EndGame"));
+            Assert.NotNull(At(UI + "BottomLeft/MoreCards"));
+        }
+
+        [Fact]
         public void BackReturnsTheLastMoveForGoldAndItsCostGrowsByItsIntervalUpToItsThreshold()
         {
             Deal(10010001);
@@ -335,7 +351,7 @@ namespace Game.Tests
             H.UseProp(20300007, (ok, count) => { });
             Wait(18);
             Assert.Equal(left, H.LeftTime);
-            Assert.Equal(20, H.SubCardCount);
+            Assert.Equal(22, H.SubCardCount);
             Assert.Null(At("Canvas/Card/CardsRoot(Clone)/Bomb/Bomb(Clone)"));
             Click("RightBottom/RabbitJoker");
             Assert.Equal(CardType.AlmightyCard, Top.Info.Type);
