@@ -112,7 +112,7 @@ public partial class CardHandle : MonoBehaviour
 			// charges 200 gold and restarts a 20-unit countdown, the second ends the game.
 			if (quitType == Constants.QuitWind.TimeUp && DynamicData.GetInstance().ContainsFestival(LocalDynamicData.GetInstance().CurrentLevel))
 			{
-				MainFrontController.Instance.OnQuitClick(quitType, 0, () =>
+				MainFrontController.Instance.OnQuitClick(quitType, 200, () =>
 				{
 					MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.CoinsBuyBTN);
 					Player.Instance.Gold -= 200;

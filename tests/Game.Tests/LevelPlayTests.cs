@@ -431,6 +431,7 @@ namespace Game.Tests
             ui.StartCountdown(180, 2);
             var quit = QuitWindow();
             Assert.True(quit.transform.Find("animator/root/TimeUp").gameObject.activeSelf);
+            Assert.Equal("200", quit.transform.Find("animator/root/Text_cost").GetComponent<Text>().text);
             Assert.Empty(results);
             Assert.Equal(1, DynamicData.Handle.SelectTByID<LevelInfo>(10010011).FailTime);
             int gold = Gold;
