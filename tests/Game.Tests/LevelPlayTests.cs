@@ -309,32 +309,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheHintShuffleAndMatchPropsActOnTheUpperCards()
+        public void TheHintAndMatchPropButtonsActOnTheUpperCards()
         {
             Deal(10010012);
-            foreach (int id in new[] { 20300003, 20300009, 20300010, 20300011 }) Own(id, 1);
+            foreach (int id in new[] { 20300003, 20300010, 20300011 }) Own(id, 1);
             // Hint: the numbered front cards that match the top card light up.
-            H.UseProp(20300003, (ok, count) => { });
-            Wait(0.5f);
+            Click("RightCenter/20300003");
             Assert.All(new[] { 12, 13, 15 }, i => Assert.Equal(Nodes[i].IsMatch(Top), Lit(Nodes[i])));
             Assert.Contains(new[] { 12, 13, 15 }, i => Lit(Nodes[i]));
-            // Shuffle: the front numbers are dealt anew, the top card keeps its own.
-            int top = Top.Card;
-            int[] before = new[] { 12, 13, 15 }.Select(i => Nodes[i].Card).ToArray();
-            H.UseProp(20300009, (ok, count) => { });
-            Wait(0.5f);
-            Assert.NotEqual(before, new[] { 12, 13, 15 }.Select(i => Nodes[i].Card).ToArray());
-            Assert.Equal(top, Top.Card);
             // Clear match: both match cards go; clear second-match: its back card goes, its front card turns normal.
-            H.UseProp(20300011, (ok, count) => { });
+            Click("RightCenter/20300011");
             Wait(1);
             Assert.Equal(17, H.UpperCardCount);
-            H.UseProp(20300010, (ok, count) => { });
+            Click("RightCenter/20300010");
             Wait(2);
             Assert.Equal(16, H.UpperCardCount);
             Assert.Equal(CardType.Normal, Nodes[17].Info.Type);
             Assert.InRange(Nodes[17].Card, 1, 13);
-            Assert.All(new[] { 20300003, 20300009, 20300010, 20300011 }, id => Assert.Equal(0, Owned(id)));
+            Assert.All(new[] { 20300003, 20300010, 20300011 }, id => Assert.Equal(0, Owned(id)));
         }
 
         [Fact]
@@ -346,11 +338,13 @@ namespace Game.Tests
             Deal(10010013);
             Own(20300004, 1); Own(20300007, 1); Own(20300002, 1); Own(20300001, 1);
             Wait(2);
-            H.UseProp(20300004, (ok, count) => { });
+            Click("RightCenter/20300004");
             int left = H.LeftTime;
-            H.UseProp(20300007, (ok, count) => { });
+            Click("RightCenter/20300007");
             Wait(18);
             Assert.Equal(left, H.LeftTime);
+            Assert.Equal(0, Owned(20300004));
+            Assert.Equal(0, Owned(20300007));
             Assert.Equal(22, H.SubCardCount);
             Assert.Null(At("Canvas/Card/CardsRoot(Clone)/Bomb/Bomb(Clone)"));
             Click("RightBottom/RabbitJoker");
@@ -478,7 +472,7 @@ namespace Game.Tests
     
 
         [Fact]
-        public void ATimeCardPlayedOnTheRabbitJokerAddsSecondsAndTheJellyPropTurnsJellyCardsNormal()
+        public void ATimeCardPlayedOnTheRabbitJokerAddsSecondsAndTheJellyAndShufflePropButtonsActOnTheUpperCards()
         {
             Deal(10010011);
             Assert.Equal(CardType.TimeCard, Nodes[15].Info.Type);
@@ -490,11 +484,20 @@ namespace Game.Tests
             Assert.InRange(H.LeftTime, left + 5 - 4, left + 15);
             Assert.Equal(18, H.UpperCardCount);
             Assert.Equal(CardType.SecondElimination, Nodes[17].Info.Type);
-            DynamicData.GetInstance().UpdateItemData(20300006, 2, false);
-            H.UseProp(20300006, (ok, count) => { });
+            Own(20300006, 2);
+            Click("RightCenter/20300006");
             Wait(1);
             Assert.Equal(CardType.Normal, Nodes[17].Info.Type);
-            Assert.Equal(1, DynamicData.GetInstance().GetItemData(20300006).Count);
+            Assert.Equal(1, Owned(20300006));
+            // Shuffle: the front numbers are dealt anew, the top card keeps its own.
+            System.Func<int[]> front = () => F<Dictionary<int, int>>("frontUpperCardDict").Keys.Select(i => Nodes[i].Card).ToArray();
+            int top = Top.Card;
+            int[] before = front();
+            Own(20300009, 1);
+            Click("RightCenter/20300009");
+            Assert.NotEqual(before, front());
+            Assert.Equal(top, Top.Card);
+            Assert.Equal(0, Owned(20300009));
         }
 
         [Fact]
