@@ -49,8 +49,15 @@ public static class Program
         new[] { "Lobby", "CommonFront/ScorllList/Bg", "BoardClickMonoHandler" },
         new[] { "Lobby", "Planet", "Assets.Scripts.UIController.GlobalController" },
         new[] { "Lobby", "Planet/MapCanvas", "Assets.Scripts.UIController.MapController" },
+        new[] { "Lobby", "Loading", "Assets.Scripts.UIController.LoadingController" },
         new[] { "Main", "Canvas", "CardHandle" },
         new[] { "Main", "AstarPath", "Pathfinding.AstarPath" },
+        new[] { "Main", "Test", "Framework.Tools.Test" },
+        new[] { "Main", "AlgorithmTest", "AlgorithmTest" },
+        new[] { "Main", "PoolsITest", "PoolsITest" },
+        new[] { "Main", "TestParent", "TestParent" },
+        new[] { "Main", "CardAnim", "CardAnim" },
+        new[] { "Main", "Traget" },
     };
 
     /// <summary>
@@ -79,12 +86,16 @@ public static class Program
     };
 
     /// <summary>
-    /// Scene -> buttons that the scene wires to a method (Unity's persistent listeners, which no
-    /// code adds): button path, the type of the component called, its method.
+    /// Scene or prefab -> buttons that it wires to a method in the editor (Unity's persistent
+    /// listeners, which no code adds): button path, the type of the component called, its method.
     /// </summary>
     static readonly string[][] Listeners =
     {
         new[] { "Lobby", "CommonFront/Menu/Button_Profile", "Assets.Scripts.UIController.MainFrontController", "OnProfileClick" },
+        new[] { "Lobby", "CommonFront/Menu/Button_Map", "Assets.Scripts.UIController.MainFrontController", "OnBackToPlanetClick" },
+        new[] { "prefab/UI/PlayBoard", "animator/Level_Info/Button_Close", "Assets.Scripts.UIController.PlayBoardController", "OnBoardClose" },
+        new[] { "prefab/UI/Success", "animator/root/Level_Info/Button_Close", "Assets.Scripts.UIController.SuccessController", "OnCloseClick" },
+        new[] { "prefab/UI/Heart", "animator/root/Button_fb", "Assets.Scripts.UIController.HeartController", "OnFbFriendRequest" },
     };
 
     static readonly HashSet<Button> wired = new HashSet<Button>();
@@ -107,9 +118,8 @@ public static class Program
         }
         foreach (string[] row in Listeners.Where(r => r[0] == scene.name))
         {
-            Type type = typeof(GameManager).Assembly.GetType(row[2]);
             Button button = InScene(row[1]).GetComponent<Button>();
-            if (wired.Add(button)) button.onClick.AddListener(() => type.GetMethod(row[3]).Invoke(UnityEngine.Object.FindObjectOfType(type), null));
+            if (wired.Add(button)) button.onClick.AddPersistentListener(UnityEngine.Object.FindObjectOfType(typeof(GameManager).Assembly.GetType(row[2])), row[3]);
         }
     }
 
@@ -125,6 +135,7 @@ public static class Program
         }
         foreach (string[] row in Prefabs) Resources.Register(row[0], types(row.Skip(1)));
         foreach (string[] row in PrefabChildren) Resources.Register(row[0], row.Skip(1).ToArray());
+        foreach (string[] row in Listeners.Where(r => r[0].StartsWith("prefab/"))) Resources.Register(row[0], row[1], typeof(GameManager).Assembly.GetType(row[2]), row[3]);
         SceneManager.sceneLoaded -= OnSceneLoaded;
         SceneManager.sceneLoaded += OnSceneLoaded;
     }

@@ -473,9 +473,12 @@ namespace UnityEngine
                     {
                         f.SetValue(c, mapped);
                     }
-                    else if (value is Events.UnityEventBase)
+                    else if (value is Events.UnityEventBase unityEvent)
                     {
-                        f.SetValue(c, Activator.CreateInstance(value.GetType()));
+                        // Runtime listeners stay behind; persistent calls come along, re-pointed.
+                        var copy = (Events.UnityEventBase)Activator.CreateInstance(value.GetType());
+                        foreach (var call in unityEvent.persistent) copy.persistent.Add(new KeyValuePair<Object, string>(map.TryGetValue(call.Key, out Object m) ? m : call.Key, call.Value));
+                        f.SetValue(c, copy);
                     }
                     else if (value is Array array && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
                     {

@@ -97,6 +97,7 @@ namespace UnityEngine
 
         static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>();
         static readonly Dictionary<string, string[]> prefabChildren = new Dictionary<string, string[]>();
+        static readonly Dictionary<(string path, string button), (Type type, string method)> prefabCalls = new Dictionary<(string, string), (Type, string)>();
 
         internal static void Clear()
         {
@@ -113,6 +114,12 @@ namespace UnityEngine
         public static void Register(string path, string[] children)
         {
             prefabChildren[path] = children;
+        }
+
+        /// <summary>A button in the prefab that the editor wires to a method of a component the prefab carries (a persistent call).</summary>
+        public static void Register(string path, string button, Type type, string method)
+        {
+            prefabCalls[(path, button)] = (type, method);
         }
 
         static string FindFile(string path, params string[] extensions)
@@ -164,6 +171,10 @@ namespace UnityEngine
                 var template = new GameObject(name);
                 if (prefabChildren.TryGetValue(path, out string[] children)) foreach (string child in children) template.transform.Find(child).gameObject.SetActive(true);
                 if (prefabs.TryGetValue(path, out Type[] types)) foreach (Type t in types) template.AddComponent(t, true);
+                foreach (var call in prefabCalls.Where(c => c.Key.path == path))
+                {
+                    template.transform.Find(call.Key.button).GetComponent<UI.Button>().onClick.AddPersistentListener(template.GetComponent(call.Value.type), call.Value.method);
+                }
                 Engine.creatingAsset = asset;
                 return template;
             }

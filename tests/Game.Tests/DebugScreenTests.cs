@@ -5,15 +5,17 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The debug screens: no scene of the build holds them, so each test attaches one to an object
-    /// as a scene would and presses its OnGUI button with the host's `gui LABEL`.
+    /// The debug screens that the Main scene holds beside the cards: each test presses a screen's
+    /// OnGUI button with the host's `gui LABEL`.
     /// </summary>
     public class DebugScreenTests : Play
     {
         static T Screen<T>() where T : Component
         {
-            Wait(1);   // in Init, which stays for seconds
-            return new GameObject(typeof(T).Name).AddComponent<T>();
+            EnterLobby();
+            Assets.Scripts.UIController.MainFrontController.Instance.EnterGame();
+            Wait(5);
+            return Object.FindObjectOfType<T>();
         }
 
         static string[] ErrorsAfter(int line)

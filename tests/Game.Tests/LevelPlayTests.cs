@@ -20,18 +20,12 @@ namespace Game.Tests
 
         static CardHandle H { get { return CardHandle.Instance; } }
 
-        static T F<T>(string name)
-        {
-            return (T)typeof(CardHandle).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(H);
-        }
-
         static List<CardNode> Nodes { get { return F<List<CardNode>>("allNodes"); } }
         static Stack<int> Pile { get { return F<Stack<int>>("mainCardStack"); } }
         static CardNode Top { get { return Nodes[Pile.Peek()]; } }
         static CardNode StockHead { get { return Nodes[F<int>("subCardInfosHead")]; } }
         static List<CardNode> Playable { get { return F<Dictionary<int, int>>("frontUpperCardDict").Keys.Select(i => Nodes[i]).Where(n => n.CanBeEliminated()).ToList(); } }
         static CardNode Match { get { return Playable.FirstOrDefault(n => Top.Info.Type == CardType.AlmightyCard || CardUtility.IsMatch(n.Card, Top.Card)); } }
-        static string Text(string path) { return At(UI + path).GetComponent<Text>().text; }
         static int Gold { get { return Player.Instance.Gold; } }
         static void Own(int id, int count) { DynamicData.GetInstance().UpdateItemData(id, count, false); }
         static int Owned(int id) { return DynamicData.GetInstance().GetItemData(id).Count; }
@@ -96,10 +90,10 @@ namespace Game.Tests
             Assert.Equal(new[] { 6, 7, 8, 9 }, Playable.Select(n => n.Index));
             Assert.All(Playable, n => Assert.InRange(n.Card, 1, 13));
             Assert.Equal(6, At("Canvas/Card/CardsRoot(Clone)/Upper").transform.Cast<Transform>().Count(t => t.name == "CardBack(Clone)"));
-            Assert.Equal("20", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.Equal("20", Text(UI + "BottomCenter/Cards/UsableCardNum/Text"));
             Assert.Single(Pile);
             Assert.True(Top.Info.IsShow);
-            Assert.Equal("0", Text("TopCenter/Score/ScoreText"));
+            Assert.Equal("0", Text(UI + "TopCenter/Score/ScoreText"));
             Assert.Null(At(UI + "BottomCenter/Back"));
             Assert.Null(At(UI + "BottomLeft/EndGame"));
             Assert.Null(At(UI + "BottomLeft/MoreCards"));
@@ -111,9 +105,9 @@ namespace Game.Tests
         {
             Deal(10010011);
             Assert.Equal(19, H.UpperCardCount);
-            string shown = Text("TopCenter/Time/Text");
+            string shown = Text(UI + "TopCenter/Time/Text");
             Wait(3);
-            Assert.NotEqual(shown, Text("TopCenter/Time/Text"));
+            Assert.NotEqual(shown, Text(UI + "TopCenter/Time/Text"));
             Assert.InRange(H.LeftTime, 170, 178);
         }
 
@@ -128,7 +122,7 @@ namespace Game.Tests
             Assert.Same(card, Top);
             Assert.Equal(9, H.UpperCardCount);
             Assert.Equal(stock, H.SubCardCount);
-            Assert.NotEqual("0", Text("TopCenter/Score/ScoreText"));
+            Assert.NotEqual("0", Text(UI + "TopCenter/Score/ScoreText"));
             Assert.Equal(1, H.ContinueTime);
             // Play on until a covered card has lost both covers: it turns face up and can be played.
             for (int i = 0; i < 60 && Playable.Count(n => n.Index < 6) == 0; i++) { if (Match != null) Click(Match); else Draw(); }
@@ -147,7 +141,7 @@ namespace Game.Tests
             Wait(1);
             Assert.Same(top, Top);
             Assert.Equal(10, H.UpperCardCount);
-            Assert.Equal("0", Text("TopCenter/Score/ScoreText"));
+            Assert.Equal("0", Text(UI + "TopCenter/Score/ScoreText"));
             Assert.True(card.RaycastEnable);
             Assert.Null(At(UI + "BottomCenter/Back"));
         }
@@ -161,26 +155,26 @@ namespace Game.Tests
             Assert.Equal(head, Top.Index);
             Assert.True(Top.Info.IsShow);
             Assert.InRange(Top.Card, 1, 13);
-            Assert.Equal("19", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.Equal("19", Text(UI + "BottomCenter/Cards/UsableCardNum/Text"));
             Assert.Null(At(UI + "BottomLeft/EndGame"));
             EmptyTheStock();
-            Assert.Equal("0", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.Equal("0", Text(UI + "BottomCenter/Cards/UsableCardNum/Text"));
             Assert.NotNull(At(UI + "BottomLeft/EndGame"));
-            Assert.Equal("100", Text("BottomLeft/MoreCards/Coast/Text"));
+            Assert.Equal("100", Text(UI + "BottomLeft/MoreCards/Coast/Text"));
         }
 
         [Fact]
         public void TheStockCountTakesInTheInsertedEnvelopesAndReachesZeroWithTheLastStockCard()
         {
             Deal(10010013);
-            Assert.Equal("22", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.Equal("22", Text(UI + "BottomCenter/Cards/UsableCardNum/Text"));
             for (int i = 0; i < 60 && F<int>("subCardInfosHead") >= F<int>("subCardInfosTail"); i++)
             {
                 Assert.Null(At(UI + "BottomLeft/EndGame"));
                 Draw();
                 for (int j = 0; j < 20 && F<int>("shadowCount") > 0; j++) Wait(0.2f);
             }
-            Assert.Equal("0", Text("BottomCenter/Cards/UsableCardNum/Text"));
+            Assert.Equal("0", Text(UI + "BottomCenter/Cards/UsableCardNum/Text"));
             Assert.NotNull(At(UI + "BottomLeft/EndGame"));
             Assert.NotNull(At(UI + "BottomLeft/MoreCards"));
         }
@@ -191,16 +185,16 @@ namespace Game.Tests
             Deal(10010001);
             DrawUntilAMatch();
             CardNode card = Match, top = Top;
-            int score = int.Parse(Text("TopCenter/Score/ScoreText"));
+            int score = int.Parse(Text(UI + "TopCenter/Score/ScoreText"));
             Click(card);
-            Assert.Equal("20", Text("BottomCenter/Back/Coast/Text"));
+            Assert.Equal("20", Text(UI + "BottomCenter/Back/Coast/Text"));
             int gold = Gold;
             Click("BottomCenter/Back");
             Assert.Equal(gold - 20, Gold);
             Assert.Same(top, Top);
             Assert.Equal(10, H.UpperCardCount);
             Assert.Contains(card, Playable);
-            Assert.Equal(score.ToString(), Text("TopCenter/Score/ScoreText"));
+            Assert.Equal(score.ToString(), Text(UI + "TopCenter/Score/ScoreText"));
             // Each further undo of a draw costs 10 more, up to 100.
             var costs = new List<int>();
             for (int i = 0; i < 9; i++)
@@ -213,7 +207,7 @@ namespace Game.Tests
                 Assert.Equal(stock, H.SubCardCount);
             }
             Assert.Equal(new[] { 30, 40, 50, 60, 70, 80, 90, 100, 100 }, costs);
-            Assert.Equal("100", Text("BottomCenter/Back/Coast/Text"));
+            Assert.Equal("100", Text(UI + "BottomCenter/Back/Coast/Text"));
         }
 
         [Fact]
@@ -228,7 +222,7 @@ namespace Game.Tests
             Assert.Equal(5, H.SubCardCount);
             Assert.Null(At(UI + "BottomLeft/MoreCards"));
             EmptyTheStock();
-            Assert.Equal("150", Text("BottomLeft/MoreCards/Coast/Text"));
+            Assert.Equal("150", Text(UI + "BottomLeft/MoreCards/Coast/Text"));
             Player.Instance.Gold = 149;
             Click("BottomLeft/MoreCards");
             Assert.Equal(149, Gold);

@@ -34,11 +34,6 @@ namespace Game.Tests
             return At(Maps).transform.GetChild(index);
         }
 
-        static string TextAt(string path)
-        {
-            return At(path).GetComponent<Text>().text;
-        }
-
         static long Now()
         {
             return long.Parse(PlayerInfoUtil.GetTimeStamp());
@@ -48,18 +43,18 @@ namespace Game.Tests
         public void HudShowsGoldFaceAndAchievementMarkAndFollowsPlayer()
         {
             ToLobby();
-            Assert.Equal("25000", TextAt("CommonFront/Button_Gold/Text_Gold"));
+            Assert.Equal("25000", Text("CommonFront/Button_Gold/Text_Gold"));
             Player.Instance.Gold = 777;
             Player.Instance.IconId = 20400003;
             Player.Instance.AchiList = new System.Collections.Generic.List<int> { 0, 2, 0 };
-            Assert.Equal("777", TextAt("CommonFront/Button_Gold/Text_Gold"));
+            Assert.Equal("777", Text("CommonFront/Button_Gold/Text_Gold"));
             Assert.Equal("avatar_3", At("CommonFront/Menu/Button_Profile/Image_Face").GetComponent<Image>().sprite.name);
             Assert.True(At("CommonFront/Menu/Button_Profile/redIcon").activeSelf);
 
             Do("click CommonFront/Menu/Button_Profile");
-            Assert.Equal("Travel", TextAt("Profile/animator/root/Text_name"));
+            Assert.Equal("Travel", Text("Profile/animator/root/Text_name"));
             Player.Instance.Name = "Ace";
-            Assert.Equal("Ace", TextAt("Profile/animator/root/Text_name"));
+            Assert.Equal("Ace", Text("Profile/animator/root/Text_name"));
         }
 
         [Fact]
@@ -113,10 +108,15 @@ namespace Game.Tests
             Assert.Null(At("PlayBoard/animator"));
             UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
             Wait(1);
-            Assert.Equal("1", TextAt("PlayBoard/animator/Level_Info/Text_Level"));
-            Assert.Equal("100", TextAt("PlayBoard/animator/Level_Info/Button_Play/But/gold"));
+            Assert.Equal("1", Text("PlayBoard/animator/Level_Info/Text_Level"));
+            Assert.Equal("100", Text("PlayBoard/animator/Level_Info/Button_Play/But/gold"));
             Assert.True(At("PlayBoard/Stars1").activeSelf);
             Assert.Null(At("PlayBoard/Stars2"));
+            // Its close button shuts it without playing; the marker opens it again.
+            Do("click PlayBoard/animator/Level_Info/Button_Close");
+            Assert.Null(At("PlayBoard/animator"));
+            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
+            Wait(1);
 
             Do("click PlayBoard/animator/Level_Info/Button_Play");
             Wait(0.1f);
@@ -125,7 +125,6 @@ namespace Game.Tests
             Assert.Equal("Main", SceneManager.GetActiveScene().name);
             Assert.Equal(10010001, LocalDynamicData.GetInstance().CurrentLevel);
             // The chosen level is dealt, not the highest one reached (Player.Level is 10010003).
-            if (!Pathfinding.AstarPath.active) new GameObject("AstarPath").AddComponent<Pathfinding.AstarPath>();
             Wait(1);
             Assert.Equal(10010001, typeof(CardHandle).GetField("levelId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(CardHandle.Instance));
         }
@@ -218,7 +217,7 @@ namespace Game.Tests
             Player.Instance.Life = 2;
             MainFrontController.Instance.OnHeartPurchaseClick();
             Wait(0.1f);
-            Assert.Equal("100", TextAt("Heart/animator/root/Shop_heart/Button/Text"));
+            Assert.Equal("100", Text("Heart/animator/root/Shop_heart/Button/Text"));
             Do("click Heart/animator/root/Shop_heart/Button");
             Assert.Equal(24900, Player.Instance.Gold);
             Wait(1.1f);
@@ -239,6 +238,10 @@ namespace Game.Tests
             ToLobby();
             MainFrontController.Instance.OnHeartPurchaseClick();
             Wait(0.1f);
+            // Asking friends for hearts needs a Facebook login, which is never had here: no friends board.
+            Do("click Heart/animator/root/Button_fb");
+            Assert.Contains("Analytics HeartBaoard {ButtonClick=OnFbFriendRequest}", Debug.Lines);
+            Assert.Null(At("Friends"));
             Do("click Heart/animator/root/Shop_heart/Button");
             Assert.Equal("NeedNotLives", PopWinManager.Instance.GetCurrentWind());
             Player.Instance.Life = 1;
@@ -260,8 +263,6 @@ namespace Game.Tests
             Wait(1);
             Do("click PlayBoard/animator/Level_Info/Button_Play");
             Wait(0.1f);
-            // The Main scene's "AstarPath" object (the host's table names its class without its namespace).
-            if (!Pathfinding.AstarPath.active) new GameObject("AstarPath").AddComponent<Pathfinding.AstarPath>();
             Wait(6);
         }
 
@@ -271,10 +272,10 @@ namespace Game.Tests
             PlayLevelOne();
             CardHandle.GameOverCallback(true, 4500, 30);
             Wait(5);
-            Assert.Equal("LEVEL 1", TextAt("Success/animator/root/Level_Info/Text_Level"));
-            Assert.Equal("4500", TextAt("Success/animator/root/Level_Info/Text_Score"));
-            Assert.Equal("200", TextAt("Success/animator/root/Level_Info/Text_Completion"));
-            Assert.Equal("230", TextAt("Success/animator/root/Level_Info/Text_All"));
+            Assert.Equal("LEVEL 1", Text("Success/animator/root/Level_Info/Text_Level"));
+            Assert.Equal("4500", Text("Success/animator/root/Level_Info/Text_Score"));
+            Assert.Equal("200", Text("Success/animator/root/Level_Info/Text_Completion"));
+            Assert.Equal("230", Text("Success/animator/root/Level_Info/Text_All"));
             Assert.True(At("Success/SuccessStars1").activeSelf);
             Assert.Null(At("Success/SuccessStars2"));
             Assert.Equal(24900 + 200, Player.Instance.Gold);
@@ -287,7 +288,20 @@ namespace Game.Tests
             Assert.True(Marker(2).Find("Lock").gameObject.activeSelf);
             Assert.Equal(10010002, LocalDynamicData.GetInstance().CurrentLevel);
             // Next continues straight to the new level's board.
-            Assert.Equal("2", TextAt("PlayBoard/animator/Level_Info/Text_Level"));
+            Assert.Equal("2", Text("PlayBoard/animator/Level_Info/Text_Level"));
+        }
+
+        [Fact]
+        public void CloseAfterAWinGoesToTheNextLevelOnTheMapWithoutItsBoard()
+        {
+            PlayLevelOne();
+            CardHandle.GameOverCallback(true, 4500, 30);
+            Wait(5);
+            Do("click Success/animator/root/Level_Info/Button_Close");
+            Wait(3);
+            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
+            Assert.Equal(10010002, LocalDynamicData.GetInstance().CurrentLevel);
+            Assert.Null(At("PlayBoard/animator"));
         }
 
         [Fact]
@@ -315,8 +329,8 @@ namespace Game.Tests
             PlayLevelOne();
             CardHandle.GameOverCallback(false, 0, 10);
             Wait(1);
-            Assert.Equal("LEVEL 1", TextAt("Fail/animator/root/Level_Info/Text_Level"));
-            Assert.Equal("10", TextAt("Fail/animator/root/Level_Info/Text_All"));
+            Assert.Equal("LEVEL 1", Text("Fail/animator/root/Level_Info/Text_Level"));
+            Assert.Equal("10", Text("Fail/animator/root/Level_Info/Text_All"));
             Do("click Fail/animator/root/Level_Info/Button_Close");
             Wait(3);
             Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
@@ -349,7 +363,6 @@ namespace Game.Tests
         [Fact]
         public void GuidePagesStepWithinTheirFourPages()
         {
-            Resources.Register("prefab/UI/Guide", typeof(GuideController));
             ToLobby();
             Do("click CommonFront/Menu/Set/Button/skeletonRoot/root/All/button/4/Button_4guide");
             Assert.Equal("Guide", PopWinManager.Instance.GetCurrentWind());
@@ -364,7 +377,6 @@ namespace Game.Tests
         [Fact]
         public void ContactOpensThePageAndTheMailAndCopiesTheId()
         {
-            Resources.Register("prefab/UI/ContactUs", typeof(ContactUsController));
             ToLobby();
             var log = new StringWriter();
             TextWriter err = Console.Error;
@@ -391,7 +403,7 @@ namespace Game.Tests
         public void LoadingOverlayShowsAndHidesItselfAfterThreeSeconds()
         {
             ToLobby();
-            GameObject overlay = new GameObject("Loading", typeof(LoadingController));
+            GameObject overlay = LoadingController.Instance.gameObject;
             Assert.False(overlay.activeSelf);
             MainFrontController.Instance.PopLoadingWnd();
             Wait(2.9f);
@@ -406,7 +418,7 @@ namespace Game.Tests
             ToLobby();
             Do("click CommonFront/Menu/Button_Profile");
             Do("click Profile/animator/root/Button_edit");
-            Assert.Equal("Rename cost:100", TextAt("EditName/animator/root/Text_rename"));
+            Assert.Equal("Rename cost:100", Text("EditName/animator/root/Text_rename"));
             Assert.True(At("EditName/animator/root/Button_gray").activeSelf);
             Do("set EditName/animator/root/InputField Ace");
             Assert.Null(At("EditName/animator/root/Button_gray"));
@@ -415,7 +427,7 @@ namespace Game.Tests
             Assert.Equal(24900, Player.Instance.Gold);
 
             Do("click Profile/animator/root/Button_edit");
-            Assert.Equal("Rename cost:150", TextAt("EditName/animator/root/Text_rename"));
+            Assert.Equal("Rename cost:150", Text("EditName/animator/root/Text_rename"));
             Do("set EditName/animator/root/InputField Ace");
             Assert.True(At("EditName/animator/root/Button_gray").activeSelf);
             Do("set EditName/animator/root/InputField Abcdefghijklmnopqrs");

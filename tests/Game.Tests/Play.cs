@@ -64,6 +64,18 @@ namespace Game.Tests
             return Program.At(path);
         }
 
+        protected static string Text(string path)
+        {
+            return At(path).GetComponent<UnityEngine.UI.Text>().text;
+        }
+
+        /// <summary>A private field of the scene's card handler: CardHandle in Main, CardHandleTutorial in the Tutorial.</summary>
+        protected static T F<T>(string name)
+        {
+            object handler = (object)CardHandle.Instance ?? CardHandleTutorial.Instance;
+            return (T)handler.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
+        }
+
         protected static void Do(string command)
         {
             Assert.True(Program.Run(command, Console.Out));

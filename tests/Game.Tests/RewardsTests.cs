@@ -32,11 +32,6 @@ namespace Game.Tests
             });
         }
 
-        static string Text(string path)
-        {
-            return At(path).GetComponent<Text>().text;
-        }
-
         static int Count(int itemId)
         {
             return DynamicData.GetInstance().GetItemData(itemId).Count;
@@ -300,12 +295,10 @@ namespace Game.Tests
             Assert.Equal(life + 2, Player.Instance.Life);
         }
 
-        /// <summary>A milestone marker of planet 1 as the level map builds it, its tap opening the wheel.</summary>
-        static GameObject Stone(int index)
+        /// <summary>The click on a milestone marker of planet 1's level map (1 is the first), its tap opening the wheel.</summary>
+        static string Stone(int n)
         {
-            GameObject stone = Object.Instantiate(Resources.Load("Prefab/Item_stone") as GameObject);
-            stone.GetComponent<Assets.Scripts.Gamelogic.ItemStone>().InitData(index, 10010000, (i, ms) => MainFrontController.Instance.OnWheelClick(ms));
-            return stone;
+            return "click Planet/MapCanvas/MapScroll/Panel/Item/LevelMap/MileStone/Item_stone(Clone)#" + n;
         }
 
         [Fact]
@@ -314,23 +307,28 @@ namespace Game.Tests
             ToLobby();
             PopWinManager.Instance.ClearAllWind();
             Player.Instance.Level = 10010010;
-            EventSystem.Click(Stone(2));
+            Do("click Planet/PlanetScroll/Panel/Item_chapter(Clone)");
+            Wait(2);
+            Do(Stone(3));
             Assert.Null(At("Wheel"));
 
-            EventSystem.Click(Stone(0));
+            Do(Stone(1));
             Assert.Equal("50", Text("Wheel/Wheel/1/Text"));
             // Seed 35 draws slot 8, the Explorer avatar (weight 5 of 100).
             Random.InitState(35);
             Do("click Wheel/Button_spin");
             Wait(3.2f);
             Assert.Equal(1, Count(20400003));
-            // Spun once: the marker built again takes no tap, so the wheel is not set up anew.
-            EventSystem.Click(Stone(0));
+            // Spun once: the map built again (back to the planets and in) takes no tap on the marker, so the wheel is not set up anew.
+            Do("click CommonFront/Menu/Button_Map");
+            Do("click Planet/PlanetScroll/Panel/Item_chapter(Clone)");
+            Wait(2);
+            Do(Stone(1));
             Assert.False(At("Wheel/Button_spin").GetComponent<Button>().interactable);
 
             // The next milestone draws the avatar again: owned, so half its price is paid in gold.
             int gold = Player.Instance.Gold;
-            EventSystem.Click(Stone(1));
+            Do(Stone(2));
             Random.InitState(35);
             Do("click Wheel/Button_spin");
             Wait(3.2f);

@@ -22,11 +22,6 @@ namespace Game.Tests
             base.Dispose();
         }
 
-        static string Text(string path)
-        {
-            return At(path).GetComponent<Text>().text;
-        }
-
         /// <summary>A sale bundle whose window runs now, stored over Init's offline default as the remote config would.</summary>
         static void StoreRunningSale()
         {

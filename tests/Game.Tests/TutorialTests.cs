@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Framework.SQLite3;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -19,18 +18,10 @@ namespace Game.Tests
         const string Cards = "Canvas/Card/CardsRoot(Clone)/";
         const string UI = "Canvas/UIAboveTheCard/";
 
-        static CardHandleTutorial H { get { return CardHandleTutorial.Instance; } }
-
-        static T F<T>(string name)
-        {
-            return (T)typeof(CardHandleTutorial).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(H);
-        }
-
         static List<CardNodeTutorial> Nodes { get { return F<List<CardNodeTutorial>>("allNodes"); } }
         static CardNodeTutorial Top { get { return Nodes[F<Stack<int>>("mainCardStack").Peek()]; } }
-        static string Text(string path) { return At(UI + path).GetComponent<Text>().text; }
-        static string Guide { get { return Text("TopCenter/Text"); } }
-        static string Stock { get { return Text("BottomCenter/Cards/UsableCardNum/Text"); } }
+        static string Guide { get { return Text(UI + "TopCenter/Text"); } }
+        static string Stock { get { return Text(UI + "BottomCenter/Cards/UsableCardNum/Text"); } }
         static string Scene { get { return SceneManager.GetActiveScene().name; } }
 
         /// <summary>Splash, Init, tap: a first start goes to the tutorial, which deals.</summary>
@@ -122,7 +113,7 @@ namespace Game.Tests
             Enter();
             foreach (int i in new[] { 5, 6, 7 }) Play(i);
             Assert.True(Nodes[3].Info.IsShow);
-            Assert.Equal("FREE", Text("BottomCenter/Back/Coast/Text"));
+            Assert.Equal("FREE", Text(UI + "BottomCenter/Back/Coast/Text"));
 
             Do("click " + UI + "BottomCenter/Back");
             Wait(1);
@@ -175,7 +166,7 @@ namespace Game.Tests
             Enter();
             EmptyTheStock();
             Assert.Equal("0", Stock);
-            Assert.Equal("100", Text("BottomLeft/MoreCards/Coast/Text"));
+            Assert.Equal("100", Text(UI + "BottomLeft/MoreCards/Coast/Text"));
             Assert.Null(At(Cards + "Bomb/Bomb(Clone)"));
             int gold = Player.Instance.Gold;
 
@@ -190,7 +181,7 @@ namespace Game.Tests
             Assert.Equal("4", Stock);
 
             EmptyBoughtCards();
-            Assert.Equal("150", Text("BottomLeft/MoreCards/Coast/Text"));
+            Assert.Equal("150", Text(UI + "BottomLeft/MoreCards/Coast/Text"));
             Do("click " + UI + "BottomLeft/EndGame");
             Wait(1);
             Assert.Equal("Lobby", Scene);

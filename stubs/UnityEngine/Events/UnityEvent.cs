@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners.
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent with runtime listeners, and
+// the persistent calls that a scene or prefab wires in the editor (copied with the object).
 using System;
 using System.Collections.Generic;
 
@@ -12,6 +13,13 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
+        internal readonly List<KeyValuePair<Object, string>> persistent = new List<KeyValuePair<Object, string>>();
+
+        /// <summary>A call that the scene or prefab holds: the target's method, by name, with no argument.</summary>
+        public void AddPersistentListener(Object target, string methodName)
+        {
+            persistent.Add(new KeyValuePair<Object, string>(target, methodName));
+        }
 
         public void RemoveAllListeners()
         {
@@ -29,8 +37,10 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
 
+        /// <summary>The persistent calls first, then the runtime listeners, as Unity runs them.</summary>
         public void Invoke()
         {
+            foreach (var call in persistent.ToArray()) ((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), call.Key, call.Value))();
             foreach (UnityAction a in listeners.ToArray()) a();
         }
     }
