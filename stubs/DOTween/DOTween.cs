@@ -17,7 +17,7 @@ namespace DG.Tweening
         internal Object target;                 // the object driven; a destroyed one stops the tween
         internal Func<Action<float>> start;     // reads the start values, gives the setter for progress 0..1
         internal Action<float> apply;
-        internal float duration, delay, elapsed;
+        internal float duration, elapsed;
         internal bool independentUpdate;
         internal TweenCallback onComplete;
 
@@ -26,9 +26,8 @@ namespace DG.Tweening
         {
             if ((object)target != null && target == null) return false;
             elapsed += dt;
-            if (elapsed < delay) return true;
             if (apply == null) apply = start();
-            float t = duration > 0f ? Mathf.Clamp01((elapsed - delay) / duration) : 1f;
+            float t = duration > 0f ? Mathf.Clamp01(elapsed / duration) : 1f;
             apply(t);
             if (t < 1f) return true;
             if (onComplete != null) onComplete();
@@ -84,7 +83,6 @@ namespace DG.Tweening
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.independentUpdate = isIndependentUpdate; return t; }
         // A finished tween is always dropped; nothing here keeps one to replay it.
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { return t; }

@@ -1,5 +1,5 @@
 // Stand-in for DOTween's shortcut extensions (DG.Tweening) on Transform and UI graphics: each reads
-// its start value when the tween starts (after any delay) and moves linearly to the end value.
+// its start value when the tween starts and moves linearly to the end value.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
