@@ -73,7 +73,6 @@ namespace UnityEngine.SceneManagement
                 if (!t.gameObject.dontDestroyOnLoad) Engine.DestroyNow(t.gameObject);
             }
             active = new Scene { name = sceneName, buildIndex = table.Keys.ToList().IndexOf(sceneName) };
-            Engine.levelLoadTime = Time.time;
             var roots = new List<GameObject>();
             foreach (var entry in table[sceneName])
             {
