@@ -8,8 +8,6 @@ namespace UnityEngine.EventSystems
 {
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
@@ -19,9 +17,6 @@ namespace UnityEngine.EventSystems
         public BaseEventData(EventSystem eventSystem)
         {
         }
-
-        public bool used { get; private set; }
-        public void Use() { used = true; }
     }
 
     public class PointerEventData : BaseEventData
@@ -31,24 +26,16 @@ namespace UnityEngine.EventSystems
         }
 
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
         public Vector2 delta { get; set; }
         public int clickCount { get; set; } = 1;
         public float clickTime { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public bool dragging { get; set; }
     }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop, Scroll, UpdateSelected, Select, Deselect, Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel }
+    public enum EventTriggerType { PointerClick }
 
     public class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }
-        protected virtual void OnEnable() { }
-        protected virtual void OnDisable() { }
-        protected virtual void Start() { }
-        protected virtual void OnDestroy() { }
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
@@ -66,7 +53,7 @@ namespace UnityEngine.EventSystems
             {
                 var handlers = t.gameObject.GetComponents<IPointerClickHandler>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
                 if (handlers.Count == 0) continue;
-                var data = new PointerEventData(current) { position = Input.mousePosition, clickTime = Time.unscaledTime, pointerPress = t.gameObject };
+                var data = new PointerEventData(current) { clickTime = Time.unscaledTime };
                 foreach (IPointerClickHandler h in handlers) h.OnPointerClick(data);
                 return true;
             }
@@ -85,7 +72,7 @@ namespace UnityEngine.EventSystems
             {
                 var handlers = t.gameObject.GetComponents<IDragHandler>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
                 if (handlers.Count == 0) continue;
-                var data = new PointerEventData(current) { pressPosition = from, position = from, pointerDrag = t.gameObject, dragging = true };
+                var data = new PointerEventData(current) { position = from };
                 for (int i = 1; i <= steps; i++)
                 {
                     Vector2 p = from + (to - from) * ((float)i / steps);
@@ -93,7 +80,6 @@ namespace UnityEngine.EventSystems
                     data.position = p;
                     foreach (IDragHandler h in handlers) h.OnDrag(data);
                 }
-                data.dragging = false;
                 foreach (IEndDragHandler h in t.gameObject.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
                 return true;
             }
