@@ -16,10 +16,6 @@ namespace UnityEngine
         /// <summary>Made by Transform.Find and not used yet: a test against null finds nothing there (Object.Absent).</summary>
         internal bool provisional;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, new Type[0])
         {
         }
@@ -39,8 +35,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
-        public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
 
         public bool activeSelf { get { return activeSelfValue; } }
 
@@ -55,11 +49,6 @@ namespace UnityEngine
                 }
                 return true;
             }
-        }
-
-        public bool CompareTag(string value)
-        {
-            return tag == value;
         }
 
         public void SetActive(bool value)
@@ -157,14 +146,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName)
-        {
-            foreach (Component c in components.ToArray())
-            {
-                if (c is MonoBehaviour mb) Engine.Send(mb, methodName);
-            }
-        }
-
         /// <summary>
         /// An active object by name or by path ("Root/Child"); a blank active root is created on
         /// first request where the scene would have held one.
@@ -178,16 +159,6 @@ namespace UnityEngine
             }
             GameObject root = Engine.rootTransforms.Select(t => t.gameObject).FirstOrDefault(g => !g.destroyed && g.name == parts[0] && g.activeSelf) ?? new GameObject(parts[0]);
             return root.transform.Find(string.Join("/", parts, 1, parts.Length - 1)).gameObject;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return Engine.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindWithTag(tag);
         }
     }
 }
