@@ -49,13 +49,6 @@ namespace UnityEngine
         }
         public static void SetInt(string key, int value) { Set(key, value); }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            return Store.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
-        }
-        public static void SetFloat(string key, float value) { Set(key, value); }
-
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
         {
@@ -63,17 +56,9 @@ namespace UnityEngine
         }
         public static void SetString(string key, string value) { Set(key, value); }
 
-        public static bool HasKey(string key) { return Store.ContainsKey(key); }
-
         public static void DeleteKey(string key)
         {
             if (Store.Remove(key)) Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Store.Clear();
-            Save();
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Rect (2D rectangle from x, y, width, height).
+// Stand-in for Unity's UnityEngine.Rect (2D rectangle; only its width and height are kept).
 using System;
 
 namespace UnityEngine
@@ -6,14 +6,11 @@ namespace UnityEngine
     [Serializable]
     public struct Rect
     {
-        public float x;
-        public float y;
         public float width;
         public float height;
 
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public Rect(float x, float y, float width, float height) { this.width = width; this.height = height; }
 
-        public Vector2 position { get => new Vector2(x, y); set { x = value.x; y = value.y; } }
         public Vector2 size { get => new Vector2(width, height); set { width = value.x; height = value.y; } }
 
     }
