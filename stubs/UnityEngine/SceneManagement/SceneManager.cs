@@ -8,24 +8,17 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
-        public bool isLoaded { get { return name != null; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            return Engine.rootTransforms.Where(t => !t.destroyed && !t.gameObject.dontDestroyOnLoad).Select(t => t.gameObject).ToArray();
-        }
     }
 
     public static class SceneManager
     {
         static readonly Dictionary<string, List<KeyValuePair<string, Type[]>>> table = new Dictionary<string, List<KeyValuePair<string, Type[]>>>();
-        static Scene active = new Scene { name = "", buildIndex = -1 };
+        static Scene active = new Scene { name = "" };
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
@@ -48,17 +41,6 @@ namespace UnityEngine.SceneManagement
             Engine.pendingScene = sceneName;
         }
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
-        {
-            LoadScene(sceneName);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            LoadScene(sceneName);
-            return new AsyncOperation();
-        }
-
         internal static void Load()
         {
             string sceneName = Engine.pendingScene;
@@ -72,7 +54,7 @@ namespace UnityEngine.SceneManagement
             {
                 if (!t.gameObject.dontDestroyOnLoad) Engine.DestroyNow(t.gameObject);
             }
-            active = new Scene { name = sceneName, buildIndex = table.Keys.ToList().IndexOf(sceneName) };
+            active = new Scene { name = sceneName };
             var roots = new List<GameObject>();
             foreach (var entry in table[sceneName])
             {
