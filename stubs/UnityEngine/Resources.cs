@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources and the asset types. Prefabs are one blank template object
-// per path; Sprite, Texture, AudioClip, Material and other art are blank placeholders; a TextAsset
+// per path; Sprite, Texture, AudioClip and other art are blank placeholders; a TextAsset
 // is the file under src/Assets/Resources; a ScriptableObject is read from
 // src/Assets/Resources/<path>.json with the JsonUtility rules, or null when there is none.
 using System;
@@ -26,22 +26,12 @@ namespace UnityEngine
     {
         readonly byte[] data;
 
-        public TextAsset() : this("")
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            data = System.Text.Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] bytes)
         {
             data = bytes;
         }
 
         public string text { get { return System.Text.Encoding.UTF8.GetString(data); } }
-        public byte[] bytes { get { return data; } }
     }
 
     public class Texture : Object
@@ -55,12 +45,6 @@ namespace UnityEngine
         public Texture2D()
         {
         }
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class Sprite : Object
@@ -68,25 +52,9 @@ namespace UnityEngine
         public Texture2D texture { get; internal set; } = new Texture2D();
         public Rect rect { get { return new Rect(0, 0, texture.width, texture.height); } }
         public Rect textureRect { get { return rect; } }
-        public Vector2 pivot { get { return new Vector2(texture.width / 2f, texture.height / 2f); } }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { texture = texture };
-        }
     }
 
     public class AudioClip : Object
-    {
-        public float length { get { return 1f; } }
-    }
-
-    public class Material : Object
-    {
-        public Color color { get; set; } = Color.white;
-    }
-
-    public class Font : Object
     {
     }
 
@@ -175,7 +143,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A blank art asset (Sprite, Texture, AudioClip, Material, SkeletonDataAsset, ...) where
+        /// A blank art asset (Sprite, Texture, AudioClip, SkeletonDataAsset, ...) where
         /// the project held one; the game's own asset types have no placeholder.
         /// </summary>
         internal static Object Placeholder(Type type, string name)
@@ -186,25 +154,8 @@ namespace UnityEngine
             return asset;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            return new T[0];
-        }
-
         public static void UnloadAsset(Object assetToUnload)
         {
         }
-
-        public static AsyncOperation UnloadUnusedAssets()
-        {
-            return new AsyncOperation();
-        }
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
