@@ -34,6 +34,14 @@ namespace Game.Tests
             return At(Maps).transform.GetChild(index);
         }
 
+        /// <summary>A tap on level 1's marker, which opens its board, and then the board's Play.</summary>
+        static void PlayLevelOneFromTheMap()
+        {
+            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
+            Wait(1);
+            Do("click PlayBoard/animator/Level_Info/Button_Play");
+        }
+
         static long Now()
         {
             return long.Parse(PlayerInfoUtil.GetTimeStamp());
@@ -115,10 +123,8 @@ namespace Game.Tests
             // Its close button shuts it without playing; the marker opens it again.
             Do("click PlayBoard/animator/Level_Info/Button_Close");
             Assert.Null(At("PlayBoard/animator"));
-            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
-            Wait(1);
 
-            Do("click PlayBoard/animator/Level_Info/Button_Play");
+            PlayLevelOneFromTheMap();
             Wait(0.1f);
             Assert.Equal(24900, Player.Instance.Gold);
             Assert.Equal(4, Player.Instance.Life);
@@ -135,9 +141,7 @@ namespace Game.Tests
             ToLobby();
             OpenMap();
             Player.Instance.Gold = 50;
-            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
-            Wait(1);
-            Do("click PlayBoard/animator/Level_Info/Button_Play");
+            PlayLevelOneFromTheMap();
             Wait(0.5f);
             Assert.Equal("NeedGold", PopWinManager.Instance.GetCurrentWind());
             Assert.Equal(50, Player.Instance.Gold);
@@ -151,9 +155,7 @@ namespace Game.Tests
             OpenMap();
             Player.Instance.Life = 0;
             Player.Instance.MaxLifeTime = (Now() - 100).ToString();
-            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
-            Wait(1);
-            Do("click PlayBoard/animator/Level_Info/Button_Play");
+            PlayLevelOneFromTheMap();
             Wait(0.5f);
             Assert.Equal("Heart", PopWinManager.Instance.GetCurrentWind());
             Assert.Equal(25000, Player.Instance.Gold);
@@ -161,9 +163,7 @@ namespace Game.Tests
 
             Do("click Heart/animator/root/Button_close");
             Player.Instance.MaxLifeTime = (Now() - 1000).ToString();
-            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
-            Wait(1);
-            Do("click PlayBoard/animator/Level_Info/Button_Play");
+            PlayLevelOneFromTheMap();
             Wait(0.1f);
             Assert.Equal(0, Player.Instance.Life);
             Assert.Equal(24900, Player.Instance.Gold);
@@ -259,9 +259,7 @@ namespace Game.Tests
         {
             ToLobby();
             OpenMap();
-            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
-            Wait(1);
-            Do("click PlayBoard/animator/Level_Info/Button_Play");
+            PlayLevelOneFromTheMap();
             Wait(0.1f);
             Wait(6);
         }
