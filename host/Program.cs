@@ -7,7 +7,8 @@
 //                   the rest of the path)
 //   drag PATH DX DY a drag on the object at PATH by DX, DY screen units in ten steps, then its end
 //   set PATH TEXT   type TEXT into the InputField at PATH and end the edit
-//   gui LABEL       the OnGUI button with that label answers true once
+//   gui LABEL       the OnGUI button with that label answers true in the next frame (LABEL#N:
+//                   the Nth button of that label drawn in it)
 //   show [PATH]     print the active hierarchy under PATH (all roots without one), the second
 //                   and later siblings of one name as Name#N
 //   quit            OnApplicationQuit, then exit (the end of input does the same)
@@ -36,8 +37,6 @@ public static class Program
         new[] { "Splash", "InitDontDestroyGo", "InitDontDestroyGo" },
         new[] { "Init", "Init", "Assets.Scripts.Gamelogic.Init" },
         new[] { "Tutorial", "Canvas", "CardHandleTutorial" },
-        new[] { "Tutorial", "CommonFront", "Assets.Scripts.UIController.MainFrontController" },
-        new[] { "Tutorial", "Shop", "Assets.Scripts.UIController.ShopController" },
         new[] { "Lobby", "CommonFront", "Assets.Scripts.UIController.MainFrontController" },
         new[] { "Lobby", "Shop", "Assets.Scripts.UIController.ShopController" },
         new[] { "Lobby", "CommonFront/Menu/Set", "Assets.Scripts.UIController.SetBool" },
@@ -237,7 +236,8 @@ public static class Program
                 Engine.Step(FrameTime);
                 break;
             case "gui":
-                GUILayout.Press(arg);
+                string[] label = arg.Split('#');
+                GUILayout.Press(label[0], label.Length > 1 ? int.Parse(label[1]) : 1);
                 Engine.Step(FrameTime);
                 break;
             case "show":

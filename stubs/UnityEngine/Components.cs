@@ -73,17 +73,26 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        static readonly HashSet<string> pressed = new HashSet<string>();
+        static readonly Dictionary<string, int> pressed = new Dictionary<string, int>();
+        static readonly Dictionary<string, int> drawn = new Dictionary<string, int>();
 
-        /// <summary>The host's `gui LABEL`: the button with that label answers true once.</summary>
-        public static void Press(string label)
+        /// <summary>The host's `gui LABEL#N`: the Nth button with that label drawn in the next frame answers true.</summary>
+        public static void Press(string label, int nth)
         {
-            pressed.Add(label);
+            pressed[label] = nth;
         }
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
-            return pressed.Remove(text);
+            drawn[text] = drawn.TryGetValue(text, out int n) ? n + 1 : 1;
+            return pressed.TryGetValue(text, out int nth) && nth == drawn[text];
+        }
+
+        /// <summary>The end of the frame: a press that no button took is gone, as in Unity.</summary>
+        internal static void EndFrame()
+        {
+            pressed.Clear();
+            drawn.Clear();
         }
     }
 

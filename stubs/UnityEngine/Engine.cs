@@ -59,6 +59,7 @@ namespace UnityEngine
             RunCoroutines(false);
             Broadcast("LateUpdate");
             Broadcast("OnGUI");
+            GUILayout.EndFrame();
             RunCoroutines(true);
             Input.EndFrame();
             if (pendingScene != null) SceneManagement.SceneManager.Load();

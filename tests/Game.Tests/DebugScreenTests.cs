@@ -10,9 +10,10 @@ namespace Game.Tests
     /// </summary>
     public class DebugScreenTests : Play
     {
-        static T Screen<T>() where T : Component
+        static T Screen<T>(string lobbyCommand = null) where T : Component
         {
             EnterLobby();
+            if (lobbyCommand != null) Do(lobbyCommand);
             Assets.Scripts.UIController.MainFrontController.Instance.EnterGame();
             Wait(5);
             return Object.FindObjectOfType<T>();
@@ -60,12 +61,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ThePoolButtonPutsAPooledCardUnderTheScreen()
+        public void ThePoolButtonsPutAPooledCardUnderTheScreenAndGiveItBack()
         {
-            PoolsITest screen = Screen<PoolsITest>();
+            // A press made in the Lobby, where no button of that label is drawn, is gone by Main.
+            PoolsITest screen = Screen<PoolsITest>("gui Get");
+            Assert.Equal(0, screen.transform.childCount);
             Do("gui Get");
             Assert.Equal(1, screen.transform.childCount);
-            Assert.True(screen.transform.GetChild(0).gameObject.activeSelf);
+            GameObject card = screen.transform.GetChild(0).gameObject;
+            Assert.True(card.activeSelf);
+
+            Do("gui Get#2");
+            Assert.Equal(0, screen.transform.childCount);
+            Assert.Equal(GameObjectPools.Instance.transform, card.transform.parent);
         }
     }
 }

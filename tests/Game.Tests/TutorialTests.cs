@@ -81,12 +81,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SkipGoesToLobbyAndTheNextStartSkipsTheTutorial()
+        public void SkipGoesToLobbyWhereTheFirstDailyWindowOpensAndTheNextStartSkipsTheTutorial()
         {
             Enter();
+            Assert.Null(At("CommonFront"));
             Do("click " + UI + "TopRight/SkipBtn");
             Wait(1);
             Assert.Equal("Lobby", Scene);
+            Assert.Equal("DAY 1", Text("EmailBox/animator/root/DailyGift/Panel/Day1/Text"));
 
             Restart();
             Wait(7);
@@ -185,19 +187,6 @@ namespace Game.Tests
             Do("click " + UI + "BottomLeft/EndGame");
             Wait(1);
             Assert.Equal("Lobby", Scene);
-        }
-
-        [Fact]
-        public void MoreCardsWithTooLittleGoldOpensTheNeedGoldWindow()
-        {
-            Enter();
-            EmptyTheStock();
-            Player.Instance.Gold = 50;
-            Do("click " + UI + "BottomLeft/MoreCards");
-            Wait(1);
-            Assert.NotNull(At("NeedGold"));
-            Assert.Equal(50, Player.Instance.Gold);
-            Assert.Equal("0", Stock);
         }
 
         static void EmptyBoughtCards()
