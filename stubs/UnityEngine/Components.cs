@@ -73,8 +73,8 @@ namespace UnityEngine
 
     public static class GUILayout
     {
+        /// <summary>Label -> how many buttons of that label are still to be drawn before the pressed one.</summary>
         static readonly Dictionary<string, int> pressed = new Dictionary<string, int>();
-        static readonly Dictionary<string, int> drawn = new Dictionary<string, int>();
 
         /// <summary>The host's `gui LABEL#N`: the Nth button with that label drawn in the next frame answers true.</summary>
         public static void Press(string label, int nth)
@@ -84,15 +84,15 @@ namespace UnityEngine
 
         public static bool Button(string text, params GUILayoutOption[] options)
         {
-            drawn[text] = drawn.TryGetValue(text, out int n) ? n + 1 : 1;
-            return pressed.TryGetValue(text, out int nth) && nth == drawn[text];
+            if (!pressed.TryGetValue(text, out int left)) return false;
+            pressed[text] = left - 1;
+            return left == 1;
         }
 
         /// <summary>The end of the frame: a press that no button took is gone, as in Unity.</summary>
         internal static void EndFrame()
         {
             pressed.Clear();
-            drawn.Clear();
         }
     }
 
