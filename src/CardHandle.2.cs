@@ -583,8 +583,11 @@ public partial class CardHandle : MonoBehaviour
             }
         }
 
+        // Each prop card goes dark on its own turn and lights again with every partner found, so a
+        // card that matches nothing cannot put out a pair lit before it.
         foreach (System.Collections.Generic.KeyValuePair<int, CardType> leftPair in propDict)
         {
+            allNodes[leftPair.Key].SetTooltipHighLightActive(false);
             if (allNodes[leftPair.Key].CanBeEliminated())
             {
                 foreach (System.Collections.Generic.KeyValuePair<int, CardType> rightPair in propDict)
@@ -594,10 +597,6 @@ public partial class CardHandle : MonoBehaviour
                         toolTipActive = false;
                         allNodes[leftPair.Key].SetTooltipHighLightActive(true);
                         allNodes[rightPair.Key].SetTooltipHighLightActive(true);
-                    }
-                    else
-                    {
-                        allNodes[rightPair.Key].SetTooltipHighLightActive(false);
                     }
                 }
             }
@@ -675,15 +674,15 @@ public partial class CardHandle : MonoBehaviour
     {
         if (0 < backStepCount)
         {
-            AchievementData data = DynamicData.GetInstance().GetAchievementDataByIndex(18);
-            data.Count += 1;
-            DynamicData.GetInstance().UpdateAchievementData(data, true);
             // The undo cost is BackoutCost + backStepTimes × BackoutCostInterval, capped at
             // BackoutCostThreshold. For example, 20 + 3 × 10 = 50.
             int tmpCost = currentLevelData.BackoutCost + backStepTimes * currentLevelData.BackoutCostInterval;
             tmpCost = tmpCost <= currentLevelData.BackoutCostThreshold ? tmpCost : currentLevelData.BackoutCostThreshold;
             if (Player.Instance.Gold >= tmpCost)
             {
+                AchievementData data = DynamicData.GetInstance().GetAchievementDataByIndex(18);
+                data.Count += 1;
+                DynamicData.GetInstance().UpdateAchievementData(data, true);
                 Player.Instance.Gold -= tmpCost;
                 GoldCoastCount += tmpCost;
                 UpdateAddOrSubCardNum(false);

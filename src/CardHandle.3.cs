@@ -85,10 +85,10 @@ public partial class CardHandle : MonoBehaviour
                 // A purchase adds its cost to GoldCoastCount, so the level's gold spending
                 // includes power-ups bought mid-level.
                 GoldCoastCount += coast;
-                InResultCalback(false, 1);
+                InResultCalback?.Invoke(false, 1);
             }, () =>
             {
-                InResultCalback(false, 0);
+                InResultCalback?.Invoke(false, 0);
             });
         }
     }
@@ -159,10 +159,9 @@ public partial class CardHandle : MonoBehaviour
                         {
                             if (allCardInfos[backPorp.Key].UpperNodes == null || allCardInfos[backPorp.Key].UpperNodes.Count == 0)
                             {
-                                // The Contains check only tests the partner. The outer card can
-                                // match itself if IsMatch allows it, and a card already paired as
-                                // an outer card can be added again.
-                                if (CardUtility.IsMatch(frontPorp.Value, backPorp.Value) && !keyToRemoves.Contains(backPorp.Key))
+                                // A card already paired, as the outer card or as a partner, is
+                                // not paired again.
+                                if (CardUtility.IsMatch(frontPorp.Value, backPorp.Value) && !keyToRemoves.Contains(frontPorp.Key) && !keyToRemoves.Contains(backPorp.Key))
                                 {
                                     keyToRemoves.Add(frontPorp.Key);
                                     keyToRemoves.Add(backPorp.Key);
@@ -855,7 +854,8 @@ public partial class CardHandle : MonoBehaviour
             {
                 ContinueClick(_tmpSuits[i]);
             }
-            tmpSuits.Clear();
+            // Only the replayed suits go; those held again while replaying wait for the next round.
+            tmpSuits.RemoveRange(0, _tmpSuits.Count);
         }
     }
 

@@ -394,12 +394,10 @@ public partial class CardHandle : MonoBehaviour
     {
         SetShadowActivity(true);
 
-        // The slot is marked full before the stack check. If the stack is empty, the slot is still
-        // flagged as full while backupNode stays null.
-        isBackupEmpty = false;
-
         if (mainCardStack.Count > 0)
         {
+            // The slot is marked full only when there is a card to park in it.
+            isBackupEmpty = false;
             float animTime = 0.4f;
             PlayBackAnim(BackClip.RabbitGet);
             ++backStepCount;

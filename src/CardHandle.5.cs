@@ -149,7 +149,7 @@ public partial class CardHandle : MonoBehaviour
 		}
 		else
 		{
-			var num2 = trans.position.x < mainHeadPos.x ? -360 : 360;
+			var num2 = localPosition.x < mainHeadPos.x ? -360 : 360;
 			trans.DOLocalMove(mainHeadPos, num)
 				.SetEase(Ease.InBack);
 			trans.DOLocalRotate(Vector3.forward * num2, num, RotateMode.FastBeyond360);

@@ -324,6 +324,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHintLightsEveryPairOfPropCardsThatCanBeClearedTogether()
+        {
+            Deal(10010012);
+            Own(20300003, 1);
+            // Two match cards and two second-match cards lie face up; each pair matches only itself.
+            Click("RightCenter/20300003");
+            Assert.All(new[] { 14, 16, 17, 18 }, i => Assert.True(Lit(Nodes[i]), "card " + i));
+        }
+
+        [Fact]
         public void TheFreezeAndRemoveBombsPropsAndTheRabbitAndLaserButtons()
         {
             // Past their guides, the rabbit and the laser gun sit in the bottom bar.
