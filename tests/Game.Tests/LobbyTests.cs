@@ -136,6 +136,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachLevelsBoardShowsAndSavesTheChoiceOfItsOwnBoosters()
+        {
+            ToLobby();
+            Player.Instance.Level = 10010012;
+            // Level 1 offers 20300003|20300009|20300012, level 12 20300003|20300011|20300010.
+            DynamicData.GetInstance().UpdateItemData(20300012, 1, false);
+            DynamicData.GetInstance().UpdateItemData(20300010, 1, false);
+            OpenMap();
+
+            UnityEngine.EventSystems.EventSystem.Click(Marker(0).gameObject);
+            Wait(1);
+            Do("click PlayBoard/Props2");
+            Assert.NotNull(At("PlayBoard/Props2/Image_check"));
+            Do("click PlayBoard/animator/Level_Info/Button_Close");
+
+            UnityEngine.EventSystems.EventSystem.Click(Marker(11).gameObject);
+            Wait(1);
+            Assert.Equal("12", Text("PlayBoard/animator/Level_Info/Text_Level"));
+            Assert.Null(At("PlayBoard/Props2/Image_check"));
+            Do("click PlayBoard/Props2");
+            Do("click PlayBoard/animator/Level_Info/Button_Close");
+            Assert.Equal(1, DynamicData.Handle.SelectTByID<PropInfo>(20300010).State);
+            Assert.Equal(1, DynamicData.Handle.SelectTByID<PropInfo>(20300012).State);
+        }
+
+        [Fact]
         public void PlayWithTooLittleGoldOpensNeedGoldAndStaysOnTheMap()
         {
             ToLobby();

@@ -1,5 +1,7 @@
 using System;
+using Assets.Scripts.Data;
 using Assets.Scripts.UIController.ScrollView;
+using Assets.Scripts.Utils;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -63,6 +65,45 @@ namespace Game.Tests
             Assert.Null(At("CommonFront/ScorllList/Board"));
             Assert.NotNull(At("CommonFront/ScorllList/Content1/Arrow"));
             Assert.NotNull(At("CommonFront/ScorllList/Content1/Panel"));
+        }
+
+        /// <summary>Stores a festival that has ended and is closing soon, as the game keeps its window.</summary>
+        static void StoreClosingFestival()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            PlayerPrefs.SetInt("IsPlayedTutorial", 1);
+            PlayerPrefsUtility.SetT(new FestivalTime((now - 8 * 86400).ToString(), (now - 3600).ToString(), (now + 86400).ToString()));
+        }
+
+        const string HolidayTimer = "CommonFront/ScorllList/Content1/Panel/1/Image/topTime/Text_timer";
+
+        [Fact]
+        public void AClosingFestivalTakesTheBarAndItsBoardSlotOpensOnlyTheFestivalWindow()
+        {
+            EnterLobby(StoreClosingFestival);
+            Assert.Equal("close soon", Text(HolidayTimer));
+            PopWinManager.Instance.ClearAllWind();
+
+            // The slot held the mail before the festival took the bar.
+            Do("drag CommonFront/ScorllList/Content1/Arrow 0 -500");
+            Do("click CommonFront/ScorllList/Board/1");
+            Wait(0.1f);
+            Assert.Equal("HolidayPanel", PopWinManager.Instance.GetCurrentWind());
+            Assert.Equal(1, PopWinManager.Instance.WindCount());
+        }
+
+        [Fact]
+        public void AClosingFestivalTakesTheBarAlsoAfterASlowFirstFrameInTheLobby()
+        {
+            StoreClosingFestival();
+            Wait(7);
+            Do("tap");
+            for (int i = 0; i < 600 && UnityEngine.SceneManagement.SceneManager.GetActiveScene().name != "Lobby"; i++) Wait(1f / 30);
+            // The lobby's first frame takes a second, as a load hitch on a phone does.
+            Engine.Step(1f);
+            Wait(2);
+            Assert.NotNull(At(HolidayTimer));
+            Assert.Equal("close soon", Text(HolidayTimer));
         }
 
         [Fact]

@@ -434,10 +434,10 @@ namespace Assets.Scripts.UIController
             int x = Math.Abs(index - preId);
             if (x == 0)
                 x = 1;
+            currentId = index;
             if (preId != index)
             {
                 panel.GetChild(preId).GetComponent<ItemPlanet>().WxOff();
-                currentId = index;
                 preId = index;
                 panel.GetChild(preId).GetComponent<ItemPlanet>().WxOn();
             }
@@ -454,9 +454,6 @@ namespace Assets.Scripts.UIController
         }
         public void MovePanelEnter(int index)
         {
-            // isEntering stays true until WaitPanelEnter finishes, which keeps Update from
-            // snapping the panel back mid-move.
-            isEntering = true;
             if (!plantClick)
             {
                 StartCoroutine(WaitClick());
@@ -470,12 +467,17 @@ namespace Assets.Scripts.UIController
             // This uses the same unlock rule as IsUnlockPlanet. A locked target only scrolls into
             // view and does not open its map.
             if (planetList[currentId].ID <= planetLevel)
+            {
+                // isEntering stays true until WaitPanelEnter finishes, which keeps Update from
+                // snapping the panel back mid-move.
+                isEntering = true;
                 StartCoroutine(WaitPanelEnter(time));
+            }
 		}
 
         IEnumerator WaitPanelEnter(float time)
         {
-            yield return new WaitForSeconds(time);
+            yield return new WaitForSecondsRealtime(time);
             isEntering = false;
             MoveToMap();
         }

@@ -632,8 +632,9 @@ namespace Assets.Scripts.UIController  {
         }
 
         IEnumerator WaitComplete() {
-            // Clears the moving flag after the same duration as the tween, by scaled time.
-            yield return new WaitForSeconds(MoveSpeed);
+            // Clears the moving flag after the same duration as the tween, by unscaled time as
+            // the tween runs.
+            yield return new WaitForSecondsRealtime(MoveSpeed);
             isFigureMoving = false;
         }
         #endregion  

@@ -104,10 +104,10 @@ namespace Assets.Scripts.UIController
                     btn.onClick.RemoveAllListeners();
 
 
-                    // propInfos is kept between Init calls and a slot is only filled while empty,
-                    // so choices made on this panel survive a refresh from changeProps. Slots are
-                    // matched to tools by index.
-                    if (propInfos[i] == null)
+                    // propInfos is kept between Init calls and a slot is only filled while empty or
+                    // holding another booster, so choices made on this panel survive a refresh
+                    // from changeProps. Slots are matched to tools by index.
+                    if (propInfos[i] == null || propInfos[i].ID != tools[index].ID)
                     {
                         propInfos[i] = DynamicData.Handle.SelectOrInsertByID<PropInfo>(tools[index].ID);
                         if (propInfos[i] == null)

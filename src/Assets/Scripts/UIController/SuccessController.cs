@@ -94,6 +94,7 @@ public class SuccessController : MonoBehaviour
                 yield return new WaitForSeconds(0.01f);
                 InTime -= 0.01f;
             }
+            InTrans.localPosition -= Delta;
         }
 
         /// <summary>

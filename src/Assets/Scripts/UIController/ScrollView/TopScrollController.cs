@@ -73,9 +73,16 @@ namespace Assets.Scripts.UIController.ScrollView
         public void ShowItems(params int[] args)
         {
             Debug.Log("ShowItems");
-            // Replaces the whole list, so every code passed here must already have an iconState
-            // entry or ChangeContent throws when it reads the badge flag.
+            // Replaces the whole list; a code not seen before gets an unlit badge flag, as when
+            // it is added, so ChangeContent can read it.
             itemCode = args.ToList();
+            foreach (int code in itemCode)
+            {
+                if (!iconState.ContainsKey(code))
+                {
+                    iconState.Add(code, false);
+                }
+            }
 
             this.ChangeContent();
         }
@@ -152,7 +159,7 @@ namespace Assets.Scripts.UIController.ScrollView
 
                 // Coroutines cannot start on an inactive object; in that case fxBoom stays on
                 // until something else hides it.
-                if (this.gameObject.activeSelf)
+                if (this.gameObject.activeInHierarchy)
                 {
                     StartCoroutine(WaitHideFx());
                 }
@@ -169,7 +176,7 @@ namespace Assets.Scripts.UIController.ScrollView
         /// <summary>
         /// Slot i (zero-based) uses panel "i + 1" in the layout named after the item count, e.g.
         /// two codes use Content2 panels 1 and 2; with more than three codes no such layout is
-        /// found.
+        /// found. With no codes every layout stays hidden.
         /// </summary>
         private void ChangeContent(int emptyCode = -1)
         {
@@ -195,8 +202,7 @@ namespace Assets.Scripts.UIController.ScrollView
                 Transform boradPanel = this.board.Find($"{i + 1}");
                 boradPanel.GetComponent<Image>().sprite = sprite;
                 boradPanel.Find("redIcon").gameObject.SetActive(iconState[code]);
-                // Listeners are added on every rebuild without clearing, so each board slot may
-                // run OnBoardItemClick several times per click.
+                boradPanel.GetComponent<Button>().onClick.RemoveAllListeners();
                 boradPanel.GetComponent<Button>().onClick.AddListener(() => OnBoardItemClick(code));
 
                 if (code == emptyCode)
@@ -217,7 +223,10 @@ namespace Assets.Scripts.UIController.ScrollView
                 this.transform.Find($"Content{i + 1}").gameObject.SetActive(false);
             }
 
-            this.currentContent.gameObject.SetActive(true);
+            if (this.currentContent != null)
+            {
+                this.currentContent.gameObject.SetActive(true);
+            }
         }
 
         /// <summary>
