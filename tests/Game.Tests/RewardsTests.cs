@@ -88,6 +88,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ClaimedGlobalMailKeysCountWholeAndAnExpiredOnesKeyLeavesTheOthersIntact()
+        {
+            long ended = TimeUtil.GetTimeStamp() - 60;
+            EnterLobby(() =>
+            {
+                // As the server sync stores them: "event" has ended, "news" is the only one not claimed.
+                DynamicData.Handle.Exec("INSERT INTO GlobalEmail VALUES ($p0, $p1, $p2, $p3, $p4, $p5, $p6, $p7)", 1, "Old event", "Tools", "20300001", "1", "1765584000", ended.ToString(), "event");
+                DynamicData.Handle.Exec("INSERT INTO GlobalEmail VALUES ($p0, $p1, $p2, $p3, $p4, $p5, $p6, $p7)", 2, "Event two", "Tools", "20300001", "1", "1765584000", "", "event_2");
+                DynamicData.Handle.Exec("INSERT INTO GlobalEmail VALUES ($p0, $p1, $p2, $p3, $p4, $p5, $p6, $p7)", 3, "News", "A joker", "20300002", "1", "1765584000", "", "news");
+                DynamicData.Handle.Exec("INSERT INTO GlobalEmail VALUES ($p0, $p1, $p2, $p3, $p4, $p5, $p6, $p7)", 4, "Big news", "A joker", "20300002", "1", "1765584000", "", "big_news");
+                Player.Instance.EmailKey = "event_2|event|big_news";
+            });
+            // The window that opened purged the ended mail and only its key.
+            Assert.Equal("event_2|big_news", Player.Instance.EmailKey);
+            Do("click " + Mail + "Tab_email");
+            // The one unclaimed mail heads the list.
+            Assert.Equal("News", At(Mail + "Email/EmailScroll/Panel").transform.GetChild(0).Find("Text_title").GetComponent<Text>().text);
+            Do("click " + Mail + "Email/EmailScroll/Panel/Global_0");
+            Assert.Null(At(Mail + "Email/Email_content/Button"));
+            Do("click " + Mail + "Email/EmailScroll/Panel/Global_1");
+            Assert.NotNull(At(Mail + "Email/Email_content/Button"));
+            Do("click " + Mail + "Email/Email_content/Button");
+            Assert.Equal(1, Count(20300002));
+            Assert.Equal("event_2|big_news|news", Player.Instance.EmailKey);
+        }
+
+        [Fact]
         public void BatteriesBeyondFullLivesArriveAsANewMailBesideTheSavedOne()
         {
             ToLobby(mail: true);

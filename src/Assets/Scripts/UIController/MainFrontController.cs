@@ -219,12 +219,13 @@ namespace Assets.Scripts.UIController
             if (Player.Instance.Level < 10010001) {
                 Player.Instance.Level = 10010001;
             }
-            // This stops every running countdown on this component. The isCountSale and isShopSale
-            // guards are cleared right after, because the coroutines that would have cleared them
-            // are gone.
+            // This stops every running countdown on this component. The isCountSale, isShopSale
+            // and isCountDown guards are cleared right after, because the coroutines that would
+            // have cleared them are gone.
             StopAllCoroutines(); //停止这个类的所有协程
             isCountSale = false;
             isShopSale = false;
+            isCountDown = false;
             saleBundle = PlayerPrefsUtility.GetT<SaleBundle>();
             // If nothing is saved yet, a default bundle is stored so that CheckSale and
             // CountSaleTimer always find one. With these defaults the sale window is 30 minutes
@@ -265,6 +266,9 @@ namespace Assets.Scripts.UIController
 
             CountResetTimer();
             StartCoroutine(CheckFestivalState());
+            // The festival countdown stopped above goes on from where it was.
+            if (festivalTime > 0)
+                StartCoroutine(UpdateFestivalTime());
             CountSaleTimer();
             PeltaLorLog.Instance.RequestUserType();
             // Invoke with a delay of 0 runs the subscription check on a later frame, not inside
@@ -311,7 +315,8 @@ namespace Assets.Scripts.UIController
             if (curTime >= startTime && curTime <= endTime)
             {
                 festivalTime = endTime - curTime;
-                StartCoroutine(UpdateFestivalTime());
+                if (!isCountDown)
+                    StartCoroutine(UpdateFestivalTime());
 
                 string festEnterTime = LocalDynamicData.GetInstance().FestActiveTime;
                 long enterTime;
@@ -413,11 +418,11 @@ namespace Assets.Scripts.UIController
         /// <param name="gold">Gold.</param>
         public IEnumerator ScrollGold(int gold)
         {
-            // Shows the gold rising in ten steps of a tenth of the amount, 0.05 s apart; the real
-            // Gold is only written once at the end. Example: gold = 100 gives step 10, so the
-            // display shows +10, +20 … +100, and then Gold += 100.
+            // Shows the gold rising in ten steps of a tenth of the amount (at least 1), 0.05 s
+            // apart; the real Gold is only written once at the end. Example: gold = 100 gives step
+            // 10, so the display shows +10, +20 … +100, and then Gold += 100.
             int j = gold;
-            int i = (int)(gold * 0.1f);
+            int i = Mathf.Max(1, (int)(gold * 0.1f));
             WaitForSeconds w = new WaitForSeconds(0.05f);
             while (j > 0)
             {
@@ -593,14 +598,14 @@ namespace Assets.Scripts.UIController
         }
 
         /// <summary>
-        /// There is no running guard. Each call from FestivalWind starts another loop that shares
-        /// festivalTime, so the shared value drops by more than one each second while two loops
-        /// run.
+        /// Same pattern as the shop timer: isCountDown stays true for the whole run, so a later
+        /// FestivalWind only sets festivalTime anew and the running loop counts on from it.
         /// </summary>
         public IEnumerator UpdateFestivalTime()
         {
             while (festivalTime >= 0)
             {
+                isCountDown = true;
                 if (festivalTime == 0)
                 {
                     Player.Instance.FestivalTime = "close soon";
@@ -612,6 +617,7 @@ namespace Assets.Scripts.UIController
                 festivalTime--;
                 yield return new WaitForSeconds(1.0f);
             }
+            isCountDown = false;
         }
 
         /// <summary>
@@ -748,7 +754,7 @@ namespace Assets.Scripts.UIController
             List<GlobalEmail> globalEmails = DynamicData.GetInstance().GetGlobalEmails();
             for (int i = 0; i < globalEmails.Count; i++)
             {
-                if (!Player.Instance.EmailKey.Contains(globalEmails[i].EmailKey))
+                if (System.Array.IndexOf(Player.Instance.EmailKey.Split('|'), globalEmails[i].EmailKey) < 0)
                 {
                     haveNewGlobalMail = false;
                     break;

@@ -118,24 +118,24 @@ namespace Assets.Scripts.UIController.popwind
 		}
 
 		/// <summary>
-		/// Order matters. EmailWind sets the email icon before anything reads it, and the daily
-		/// icon is shown whenever the last claim was not today.
+		/// Order matters. The daily icon, shown whenever the last claim was not today, is set before
+		/// EmailWind reads it, and EmailWind sets the email icon before anything reads it.
 		/// </summary>
 		public void Init(Action emailcallback)
 		{
 			callback = emailcallback;
 			DeleteEmails();
-			EmailWind();
 			dailyIcon.SetActive(!TimeUtil.IsSameDay(Player.Instance.DailyTime));
+			EmailWind();
 			InitEmailPanel();
 			OnTabClick(1);
 		}
 
 		/// <summary>
-		/// Sets the unread-mail icon. Global mail counts as claimed when its EmailKey occurs
-		/// anywhere in the player's joined key string. Personal mail counts as claimed once
-		/// ReceiveTime is set. The top-bar email icon is cleared only when both the email icon and
-		/// the daily icon are off.
+		/// Sets the unread-mail icon. Global mail counts as claimed when its EmailKey is one of the
+		/// '|'-separated keys in the player's joined key string. Personal mail counts as claimed
+		/// once ReceiveTime is set. The top-bar email icon is cleared only when both the email icon
+		/// and the daily icon are off.
 		/// </summary>
 		private void EmailWind()
 		{
@@ -143,7 +143,7 @@ namespace Assets.Scripts.UIController.popwind
 			globalEmails = DynamicData.GetInstance().GetGlobalEmails();
 			for (int i = 0; i < globalEmails.Count; ++i)
 			{
-				if (!Player.Instance.EmailKey.Contains(globalEmails[i].EmailKey))
+				if (Array.IndexOf(Player.Instance.EmailKey.Split('|'), globalEmails[i].EmailKey) < 0)
 				{
 					isAllReceived = false;
 					break;
@@ -240,18 +240,18 @@ namespace Assets.Scripts.UIController.popwind
 		}
 
 		/// <summary>
-		/// Deletes the global mail and removes its key from the '|'-joined claimed-key string. Only
-		/// leading separators are trimmed. For example, "a|b" with "a" removed gives "|b", then
-		/// "b".
+		/// Deletes the global mail and removes its key, as a whole entry, from the '|'-joined
+		/// claimed-key string, and trims the separators left at either end. For example, "a|b|c"
+		/// with "b" removed gives "a|c", and with "a" removed "|b|c", then "b|c".
 		/// </summary>
 		private void RemoveUnusedEmail(GlobalEmail inEmail)
 		{
 			DynamicData.GetInstance().Delete(inEmail);
-			if(inEmail.EmailKey != null && Player.Instance.EmailKey.Contains(inEmail.EmailKey))
+			if(inEmail.EmailKey != null && Array.IndexOf(Player.Instance.EmailKey.Split('|'), inEmail.EmailKey) >= 0)
 			{
 				string s = Player.Instance.EmailKey;
 				Debug.Log(s);
-				s = s.Replace(inEmail.EmailKey, string.Empty);
+				s = ("|" + s + "|").Replace("|" + inEmail.EmailKey + "|", "|").TrimEnd('|');
 				while (s.Length > 0 && s[0].Equals('|'))
 				{
 					s = s.Remove(0, 1);
@@ -313,9 +313,9 @@ namespace Assets.Scripts.UIController.popwind
 
 			for (int i = 0; i < globalCount; ++i)
 			{
-				// Uses substring matching, so a key that is contained in another claimed key also
-				// reads as claimed.
-				if (Player.Instance.EmailKey.Contains(globalEmails[i].EmailKey))
+				// Matches whole '|'-separated keys, so a key that is only part of another claimed key
+				// reads as not claimed.
+				if (Array.IndexOf(Player.Instance.EmailKey.Split('|'), globalEmails[i].EmailKey) >= 0)
 				{
 					claimedList.Add(new EmailStruct(i, globalEmails[i], OnGlobalEmailClick));
 				}
@@ -395,7 +395,7 @@ namespace Assets.Scripts.UIController.popwind
 			currenGlobalEmail = globalEmails[index];
 			currenEmail = null;
 
-			if(Player.Instance.EmailKey.Contains(currenGlobalEmail.EmailKey))
+			if(Array.IndexOf(Player.Instance.EmailKey.Split('|'), currenGlobalEmail.EmailKey) >= 0)
 			{
 				claimButton.gameObject.SetActive(false);
 			}
@@ -404,7 +404,7 @@ namespace Assets.Scripts.UIController.popwind
 				claimButton.gameObject.SetActive(true);
 			}
 			textTitle.text = currenGlobalEmail.Name;
-			textTime.text = TimeUtil.ConvertLongToDateTime(long.Parse(currenGlobalEmail.SendTime)).ToString("hh:mm:ss");
+			textTime.text = TimeUtil.ConvertLongToDateTime(long.Parse(currenGlobalEmail.SendTime)).ToString("HH:mm:ss");
 			rewardPanel.gameObject.SetActive(true);
 			textContent.text = currenGlobalEmail.Description;
 			// Empty arrays make InitRewardItems hide every reward slot.
@@ -479,7 +479,7 @@ namespace Assets.Scripts.UIController.popwind
 				claimButton.gameObject.SetActive(false);
 			}
 			textTitle.text = currenEmail.Name;
-			textTime.text = TimeUtil.ConvertLongToDateTime(long.Parse(currenEmail.SendTime)).ToString("hh:mm:ss");
+			textTime.text = TimeUtil.ConvertLongToDateTime(long.Parse(currenEmail.SendTime)).ToString("HH:mm:ss");
 			rewardPanel.gameObject.SetActive(true);
 			textContent.text = currenEmail.Description;
 			string[] ids = new string[] { };
@@ -530,8 +530,8 @@ namespace Assets.Scripts.UIController.popwind
 					}
 
 					// Ids below 20300000 show a count plus a name. Ids strictly between 20300000
-					// and 20500000 show a card label. All others fall to the last branch, which
-					// shows the card label without setting its text.
+					// and 20500000 show a card label with the count. All others fall to the last
+					// branch, whose card label shows the name alone.
 					if (datas[i].ItemID < 20300000)
 					{
 						trans.Find("Text_count").gameObject.SetActive(true);
@@ -549,6 +549,7 @@ namespace Assets.Scripts.UIController.popwind
 					{
 						trans.Find("Text_count").gameObject.SetActive(false);
 						trans.Find("Text_card").gameObject.SetActive(true);
+						trans.Find("Text_card").GetComponent<Text>().text = datas[i].ItemName;
 					}
 
 					if (isSameDay)
