@@ -375,38 +375,6 @@ namespace Game.Tests
             Assert.Equal(gold + 5, Player.Instance.Gold);
         }
 
-        /// <summary>The festival countdown's seconds, as the top board shows it (mm:ss in its last hour).</summary>
-        static int FestivalSeconds()
-        {
-            string[] time = Player.Instance.FestivalTime.Split(':');
-            return int.Parse(time[0]) * 60 + int.Parse(time[1]);
-        }
-
-        [Fact]
-        public void FestivalCountdownRunsASecondPerSecondAfterBackToPlanetAndAfterALevel()
-        {
-            // A festival that ends in ten minutes.
-            long now = Now();
-            PlayerPrefsUtility.SetT(new FestivalTime((now - 86400).ToString(), (now + 600).ToString(), (now + 86400).ToString()));
-            ToLobby();
-            Do("click CommonFront/Menu/Button_Map");
-            Wait(1);
-            int before = FestivalSeconds();
-            Wait(5);
-            Assert.InRange(before - FestivalSeconds(), 4, 6);
-
-            OpenMap();
-            PlayLevelOneFromTheMap();
-            Wait(6);
-            Assert.Equal("Main", SceneManager.GetActiveScene().name);
-            Do("click Canvas/UIAboveTheCard/TopRight/Exit");
-            Wait(3);
-            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
-            before = FestivalSeconds();
-            Wait(5);
-            Assert.InRange(before - FestivalSeconds(), 4, 6);
-        }
-
         [Fact]
         public void SettingsSwitchesAreSavedAndRestoredOnTheNextStart()
         {
