@@ -9,8 +9,6 @@ public class AchievementData : Framework.DataStruct.Base
     /****************************************************************/
     #region Properties
 
-    private readonly int hashCode;
-
     [Framework.DataStruct.Sync(0)]
     public int ID { get; private set; }
 
@@ -53,7 +51,6 @@ public class AchievementData : Framework.DataStruct.Base
         , int InLevel
     ) : base()
     {
-        hashCode = InID;
         ID = InID;
         achiId = InachiId;
         Count = InCount;
@@ -72,11 +69,11 @@ public class AchievementData : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Fixed at construction: the ID given to the field-by-field constructor, otherwise zero.
+    /// The ID, which alone decides Equals.
     /// </summary>
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

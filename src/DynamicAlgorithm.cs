@@ -342,7 +342,8 @@ public class DynamicAlgorithm
 
         /// <summary>
         /// Marks InNeedCount distinct random slots out of InTotalCount with 1, using a partial
-        /// Fisher–Yates pick. Example: need 2 of 5 might give [0,1,0,0,1].
+        /// Fisher–Yates pick. Example: need 2 of 5 might give [0,1,0,0,1]. Needing more than
+        /// InTotalCount marks them all.
         /// </summary>
         private int[] GetCardIndex(int InNeedCount, int InTotalCount)
         {
@@ -355,7 +356,7 @@ public class DynamicAlgorithm
             }
 
             int index = InTotalCount;
-            for (i = 0; i < InNeedCount; i++)
+            for (i = 0; i < InNeedCount && i < InTotalCount; i++)
             {
                 int currentIndex = UnityEngine.Random.Range(0, index);
                 index--;
@@ -440,6 +441,10 @@ public class DynamicAlgorithm
                 //如果未生成则按流程获取
                 if (-1 == result)
                 {
+                    while (head < 52 && !stateArray[numArray[head]])
+                    {
+                        head++;
+                    }
                     result = numArray[head];
                     stateArray[result] = false;
                     head++;

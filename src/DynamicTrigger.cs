@@ -88,13 +88,13 @@ public class DynamicTrigger
             bool canOpen = true;
             // Every open condition must hold, since the loop stops at the first false. OpenCpFlag
             // and OpenNum are read at the same index, so they need at least as many entries as
-            // OpenTrigger. Always closes the level here, and an empty array leaves it open.
+            // OpenTrigger. Always and None pass, and an empty array leaves it open.
             for (int i = 0, max = cardCell.OpenTrigger.Length; i < max; i++)
             {
                 switch (cardCell.OpenTrigger[i])
                 {
                     case OpenEvent.Always:
-                        canOpen = false;
+                        canOpen = true;
                         break;
                     case OpenEvent.None:
                         break;

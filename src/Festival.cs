@@ -9,8 +9,6 @@ public class Festival : Framework.DataStruct.Base
     /****************************************************************/
     #region Properties
 
-    private readonly int hashCode;
-
     [Framework.DataStruct.Sync(0)]
     public int ID { get; private set; }
 
@@ -49,7 +47,6 @@ public class Festival : Framework.DataStruct.Base
         , int InIsFinish
     ) : base()
     {
-        hashCode = InID;
         ID = InID;
         Levels = InLevels;
         State = InState;
@@ -57,11 +54,11 @@ public class Festival : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Fixed at construction: the ID given to the field-by-field constructor, otherwise zero.
+    /// The ID, which alone decides Equals.
     /// </summary>
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

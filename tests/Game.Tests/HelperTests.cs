@@ -32,9 +32,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EmojiCodesOfFiveHexDigitsBecomeUtf16AndShorterOnesAreDropped()
+        public void EmojiCodesOfFourOrFiveHexDigitsBecomeUtf16()
         {
-            Assert.Equal("\U0001F600 hi  \U0001F680 ", EmojiUtils.Convert2Utf16("U+1F600 hi U+263A U+1F680"));
+            Assert.Equal("\U0001F600 hi \u263A \U0001F680 ", EmojiUtils.Convert2Utf16("U+1F600 hi U+263A U+1F680"));
         }
 
         [Fact]

@@ -231,6 +231,45 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MoreCardsOnALevelThatAddsTwoDealsThemWithTenCardsLeftOnTheBoard()
+        {
+            Level level = StaticData.GetInstance().GetLevelById(10010001);
+            level.ExtraCardNum = 2;
+            StaticData.Handle.UpdateT(level);
+            Deal(10010001);
+            EmptyTheStock();
+            int gold = Gold;
+            Click("BottomLeft/MoreCards");
+            Wait(2);
+            Assert.Equal(gold - 100, Gold);
+            Assert.Equal(2, H.SubCardCount);
+        }
+
+        [Fact]
+        public void AnAddedCardIsNeverOneAlreadyHeldEvenWhenNoNeighbourIsFree()
+        {
+            var algorithm = new DynamicAlgorithm();
+            AlgorithmArray held = algorithm.GetEmptyArray();
+            for (int card = 1; card < 52; card++) held.Add(card);
+            for (int seed = 0; seed < 20; seed++)
+            {
+                Random.InitState(seed);
+                algorithm.SetAddCard(10, 5);
+                Assert.Equal(0, algorithm.GetCard(true, held, true));
+            }
+        }
+
+        [Fact]
+        public void ALevelOpenedAlwaysForDynamicDealingTurnsItOn()
+        {
+            DynamicCardCell cell = Resources.Load<DynamicCardConfig>("ConfigData/DynamicCardConfig").GetCardCellByID(10010001);
+            cell.OpenTrigger = new[] { OpenEvent.Always };
+            cell.DynamicTrigger[0].CellArray[0].TriggerEvent = TriggerEvent.None;
+            Deal(10010001);
+            Assert.True(F<DynamicTrigger>("dynamicTrigger").GetTrigger());
+        }
+
+        [Fact]
         public void ClearingTheUpperCardsWinsAndSavesTheResult()
         {
             Deal(10010001);

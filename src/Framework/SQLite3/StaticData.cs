@@ -153,10 +153,14 @@ namespace Framework.SQLite3
         public string GetRandomEventLevels(int planetid, List<Level> levels, int resetToolNum)
         {
             int total = 0;
+            int weighted = 0;
             for (int i=0;i< levels.Count; i++)
             {
                 total += levels[i].ToolsForEventWeight;
+                weighted += levels[i].ToolsForEventWeight > 0 ? 1 : 0;
             }
+            // At most one slot per level with a weight, so the redraw below always finds a new id.
+            resetToolNum = Mathf.Min(resetToolNum, weighted);
 
             StringBuilder ids = new StringBuilder();
             for (int i=0;i< resetToolNum; i++)
@@ -165,8 +169,7 @@ namespace Framework.SQLite3
                 int rand = 0;
                 // The empty id always matches, so each slot draws at least once. It redraws while
                 // the new id text is already in the string, which also rejects ids that are
-                // substrings of earlier ones. If fewer distinct matching levels exist than
-                // resetToolNum, this never ends.
+                // substrings of earlier ones.
                 while (ids.ToString().Contains(id))
                 {
                     rand = RandomEventLevel(levels, total);
@@ -183,9 +186,6 @@ namespace Framework.SQLite3
 
         private int RandomEventLevel(List<Level> levels,int count)
         {
-            // Reseeds from the current generator before each draw, so the seed is one of 999
-            // values.
-            UnityEngine.Random.InitState(UnityEngine.Random.Range(1, 1000));
             // Picks a point in [0, total) and walks the weights. With weights 3,1,2 and rand 3,
             // the first subtraction leaves 0 and the second leaves -1, so the second level wins. A
             // zero total returns 0.
@@ -203,7 +203,6 @@ namespace Framework.SQLite3
 
         public int RandomWheelItem(List<Turntable> rewards)
         {
-            UnityEngine.Random.InitState(UnityEngine.Random.Range(1, 1000));
             int total = 0;
             for (int i = 0; i < rewards.Count; i++)
             {
@@ -258,9 +257,9 @@ namespace Framework.SQLite3
         public int GetLastLevelByPlanetId(int id)
         {
             int intValue = Player.Instance.Level;
-            // When the player's level is within 10000 of id, it is taken to be on the same planet
-            // and returned directly.
-            if (Mathf.Abs(id - Player.Instance.Level) < 10000)
+            // When the player's level lies on the planet id (id up to id + 9999), it is returned
+            // directly.
+            if (intValue - intValue % 10000 == id)
                 return intValue;
             List<Level> stringList = handle.SelectListT<Level>("WHERE ID >= " + id + string.Empty);
             for (int i = 0; i < stringList.Count; i++)
@@ -289,7 +288,9 @@ namespace Framework.SQLite3
                     items = new List<Item>(length);
                     for (int i = 0; i < length; i++)
                     {
-                        items.Add(GetItemById(int.Parse(ids[i])));
+                        // An empty tool field splits into one empty entry, which names no item.
+                        if (ids[i].Length > 0)
+                            items.Add(GetItemById(int.Parse(ids[i])));
                     }
                 }
             }

@@ -18,9 +18,9 @@ namespace Assets.PeltaLor.utils
                 {
                     try
                     {
-                        // Takes exactly five hex digits after '+', e.g. "U+1F600" gives 0x1F600;
-                        // shorter codes such as "U+263A" throw and are dropped.
-                        string emojiCode = emoji.Split('+')[1].Substring(0, 5);
+                        // Takes up to five hex digits after '+', e.g. "U+1F600" gives 0x1F600 and
+                        // "U+263A" gives 0x263A.
+                        string emojiCode = new string(emoji.Split('+')[1].Take(5).ToArray());
                         int utf32 = int.Parse(emojiCode, NumberStyles.HexNumber);
                         string emojiData = Char.ConvertFromUtf32(utf32);
                         sb.Append(emojiData);

@@ -47,9 +47,9 @@ namespace Assets.Scripts.Data
         void LoadData()
         {
             isFirstToday = PlayerPrefs.GetInt("IS_FIRST_TODAY", 0);
-            // With no save, the level starts at the encoded value 10000000, which the planet and
+            // With no save, the level starts at the first level, 10010001, which the planet and
             // index methods below split apart.
-            currentLevel = PlayerPrefs.GetInt("CURRENT_LEVEL", 10000000);
+            currentLevel = PlayerPrefs.GetInt("CURRENT_LEVEL", 10010001);
             timeCost = PlayerPrefs.GetString("TIME_COST", "0");
             isResetHintShow = PlayerPrefs.GetInt("RESET_HINT_SHOW", 0);
             rateTime = PlayerPrefs.GetString("RATE_TIME", "0");

@@ -51,15 +51,15 @@ namespace Assets.Scripts.Utils
                 PlayerPrefs.SetInt(Constance.VersionCodeStr, VersionConstance.VersionCode);
             }
 
-            // The streak grows on a next-day launch or on first run. Any other dayPast sets it
-            // back to 1.
+            // The streak grows on a next-day launch or on first run. A later launch on the same
+            // day keeps it, and any other dayPast sets it back to 1.
             if (dayPast == 1 || string.Empty.Equals(str))
             {
                 int temp = PlayerPrefs.GetInt("ConsistentLogin", 0);
                 PlayerPrefs.SetInt("ConsistentLogin", temp + 1);
                 CheckConsistentEvent(temp + 1);
             }
-            else
+            else if (dayPast != 0)
             {
                 PlayerPrefs.SetInt("ConsistentLogin", 1);
             }
@@ -71,7 +71,7 @@ namespace Assets.Scripts.Utils
                 int login3In7 = PlayerPrefs.GetInt("Login3In7", 0);
                 int login1After7 = PlayerPrefs.GetInt("Login1After7", 0);
                 PlayerPrefs.SetInt("LoginCount", loginCount);
-                if (dayPast < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(str))
+                if (PlayerInfoUtil.GetSubTime("FirstEnterGame") / 86400 < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(str))
                 {
                     EventTracker.Instance().LogEvent("Login3In7");
                     PlayerPrefs.SetInt("Login3In7", 1);

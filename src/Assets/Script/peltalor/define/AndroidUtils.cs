@@ -9,9 +9,9 @@ namespace Assets.Script.peltalor.define
         public const string FACEBOOK_PACKAGE_NAME = "com.facebook.katana";
         public static bool IsAppInstalled(string packageName)
         {
-            // Only an exception from the Java call turns this false; a null launch intent still
-            // leaves it true.
-            bool ret = true;
+            // True only when the package has a launch intent; a null intent or an exception from
+            // the Java call gives false.
+            bool ret = false;
             AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
             AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
             AndroidJavaObject packageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
@@ -19,6 +19,7 @@ namespace Assets.Script.peltalor.define
             try
             {
                 launchIntent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", packageName);
+                ret = launchIntent != null;
             }
             catch (System.Exception e)
             {
