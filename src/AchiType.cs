@@ -8,8 +8,6 @@ using Framework.DataStruct;
 /// </summary>
 public class AchiType : Base
 {
-    private readonly int hashCode;
-
     public AchiType ()
     {
     }
@@ -17,8 +15,6 @@ public class AchiType : Base
 	// 初始化赋值
     public AchiType (int InID, string InType)
 	{
-        hashCode = InID;
-		
         ID = InID;
         Type = InType;
     }
@@ -38,7 +34,7 @@ public class AchiType : Base
     public override int GetHashCode ()
 	{
         // override object.GetHashCode
-        return hashCode;
+        return ID;
     }
 
     public override string ToString ()

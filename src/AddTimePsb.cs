@@ -6,8 +6,6 @@ using Framework.DataStruct;
 /// </summary>
 public class AddTimePsb : Base
 {
-    private readonly int hashCode;
-
     public AddTimePsb ()
     {
     }
@@ -15,8 +13,6 @@ public class AddTimePsb : Base
 	// 初始化赋值
 	public AddTimePsb (int InID, int InAddTime, int InPossibility)
 	{
-		hashCode = InID;
-
 		ID = InID;
 		AddTime = InAddTime;
 		Possibility = InPossibility;
@@ -43,7 +39,7 @@ public class AddTimePsb : Base
 	public override int GetHashCode()
 	{
 		// override object.GetHashCode
-		return hashCode;
+		return ID;
 	}
 
     public override string ToString()

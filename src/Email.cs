@@ -9,8 +9,6 @@ public class Email : Framework.DataStruct.Base
     /****************************************************************/
     #region Properties
 
-    private readonly int hashCode;
-
     [Framework.DataStruct.Sync(0)]
     public int ID { get; private set; }
 
@@ -69,7 +67,6 @@ public class Email : Framework.DataStruct.Base
         , string InEmailKey
     ) : base()
     {
-        hashCode = InID;
         ID = InID;
         Name = InName;
         Description = InDescription;
@@ -81,11 +78,11 @@ public class Email : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Fixed at construction: the ID given to the field-by-field constructor, otherwise zero.
+    /// The ID, which alone decides Equals.
     /// </summary>
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

@@ -9,8 +9,6 @@ public class ItemData : Framework.DataStruct.Base
     /****************************************************************/
     #region Properties
 
-    private readonly int hashCode;
-
     [Framework.DataStruct.Sync(0)]
     public int ID { get; private set; }
 
@@ -38,7 +36,6 @@ public class ItemData : Framework.DataStruct.Base
         , int InisTemp
     ) : base()
     {
-        hashCode = InID;
         ID = InID;
         itemID = InitemID;
         Count = InCount;
@@ -46,11 +43,11 @@ public class ItemData : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Fixed at construction: the ID given to the field-by-field constructor, otherwise zero.
+    /// The ID, which alone decides Equals.
     /// </summary>
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

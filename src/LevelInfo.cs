@@ -9,8 +9,6 @@ public class LevelInfo : Framework.DataStruct.Base
     /****************************************************************/
     #region Properties
 
-    private readonly int hashCode;
-
     [Framework.DataStruct.Sync(0)]
     public int ID { get; private set; }
 
@@ -37,18 +35,17 @@ public class LevelInfo : Framework.DataStruct.Base
         , int InFailTime
     ) : base()
     {
-        hashCode = InID;
         ID = InID;
         SuccessTime = InSuccessTime;
         FailTime = InFailTime;
     }
 
     /// <summary>
-    /// Fixed at construction: the ID given to the field-by-field constructor, otherwise zero.
+    /// The ID, which alone decides Equals.
     /// </summary>
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

@@ -8,8 +8,6 @@ public class MileStoneData : Framework.DataStruct.Base
     /****************************************************************/
     #region Properties
 
-    private readonly int hashCode;
-
     [Framework.DataStruct.Sync(0)]
     public int ID { get; private set; }
 
@@ -33,18 +31,17 @@ public class MileStoneData : Framework.DataStruct.Base
         , int InLotteryTime
     ) : base()
     {
-        hashCode = InID;
         ID = InID;
         UnlockLevel = InUnlockLevel;
         LotteryTime = InLotteryTime;
     }
 
     /// <summary>
-    /// Fixed at construction: the ID given to the field-by-field constructor, otherwise zero.
+    /// The ID, which alone decides Equals.
     /// </summary>
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

@@ -9,8 +9,6 @@ public class PlayerInfo : Framework.DataStruct.Base
     /****************************************************************/
     #region Properties
 
-    private readonly int hashCode;
-
     [Framework.DataStruct.Sync(0)]
     public int ID { get; private set; }
 
@@ -86,7 +84,6 @@ public class PlayerInfo : Framework.DataStruct.Base
         , string Inplayer_update
     ) : base()
     {
-        hashCode = InID;
         ID = InID;
         Name = InName;
         IconId = InIconId;
@@ -106,11 +103,11 @@ public class PlayerInfo : Framework.DataStruct.Base
     }
 
     /// <summary>
-    /// Fixed at construction: the ID given to the field-by-field constructor, otherwise zero.
+    /// The ID, which alone decides Equals.
     /// </summary>
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

@@ -8,8 +8,6 @@ public class PropInfo : Framework.DataStruct.Base
     /****************************************************************/
     #region Properties
 
-    private readonly int hashCode;
-
     [Framework.DataStruct.Sync(0)]
     public int ID { get; private set; }
 
@@ -29,17 +27,16 @@ public class PropInfo : Framework.DataStruct.Base
         , int InState
     ) : base()
     {
-        hashCode = InID;
         ID = InID;
         State = InState;
     }
 
     /// <summary>
-    /// Fixed at construction: the ID given to the field-by-field constructor, otherwise zero.
+    /// The ID, which alone decides Equals.
     /// </summary>
     public override int GetHashCode()
     {
-        return hashCode;
+        return ID;
     }
 
     public override string ToString()

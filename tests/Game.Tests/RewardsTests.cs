@@ -341,8 +341,8 @@ namespace Game.Tests
 
             Do(Stone(1));
             Assert.Equal("50", Text("Wheel/Wheel/1/Text"));
-            // Seed 10 draws slot 8, the Explorer avatar (weight 5 of 100).
-            Random.InitState(10);
+            // Seed 35 draws slot 8, the Explorer avatar (weight 5 of 100).
+            Random.InitState(35);
             Do("click Wheel/Button_spin");
             Wait(3.2f);
             Assert.Equal(1, Count(20400003));
@@ -356,7 +356,7 @@ namespace Game.Tests
             // The next milestone draws the avatar again: owned, so half its price is paid in gold.
             int gold = Player.Instance.Gold;
             Do(Stone(2));
-            Random.InitState(10);
+            Random.InitState(35);
             Do("click Wheel/Button_spin");
             Wait(3.2f);
             Assert.Equal("250", Text("WheelReward/Text_coin"));

@@ -186,6 +186,9 @@ namespace Framework.SQLite3
 
         private int RandomEventLevel(List<Level> levels,int count)
         {
+            // Reseeds from the current generator before each draw, so the seed is one of 999
+            // values.
+            UnityEngine.Random.InitState(UnityEngine.Random.Range(1, 1000));
             // Picks a point in [0, total) and walks the weights. With weights 3,1,2 and rand 3,
             // the first subtraction leaves 0 and the second leaves -1, so the second level wins. A
             // zero total returns 0.
@@ -203,6 +206,7 @@ namespace Framework.SQLite3
 
         public int RandomWheelItem(List<Turntable> rewards)
         {
+            UnityEngine.Random.InitState(UnityEngine.Random.Range(1, 1000));
             int total = 0;
             for (int i = 0; i < rewards.Count; i++)
             {
