@@ -973,8 +973,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
             InNode.ChangeToNormal(CardType.Normal);
         }
 
-        // This uses trackEntry after the null check, so a missing animation would throw here.
-        yield return new WaitForSeconds(trackEntry.trackTime);
+        yield return new WaitForSeconds(null != trackEntry ? trackEntry.trackTime : 0f);
 
         Vector3 endPos = InNode.Trans.localPosition;
 

@@ -691,11 +691,14 @@ public class CardNode : MonoBehaviour, IPointerClickHandler
             DestroyImmediate(gift);
         }
 
+        SetTooltipHighLightActive(false);
         PoolItem[] poolItems = Trans.GetComponentsInChildren<PoolItem>();
         for (int i = poolItems.Length - 1; i > -1; --i)
         {
             MonoSingleton<GameObjectPools>.Instance.BackGameObject(poolItems[i]);
         }
+        propChild = null;
+        skeletonAnim = null;
     }
 
     private void ClearPools()
@@ -777,8 +780,8 @@ public class CardNode : MonoBehaviour, IPointerClickHandler
     {
         if (InActive)
         {
-            // The cached tooltip may have been returned to the pool by BackSelf, so its presence
-            // is checked by child name before reuse.
+            // The cached tooltip may have left the card, so its presence is checked by child name
+            // before reuse.
             if (null == tooltipItem)
             {
                 tooltipItem = MonoSingleton<CardPools>.Instance.GetPoolItem(CardType.Tooltip);

@@ -483,8 +483,9 @@ public class CardNodeTutorial : MonoBehaviour, IPointerClickHandler
             BackGameObject(child);
             child = null;
         }
-        // After the tracked holders are returned, any pooled children still left, such as overlays
-        // or the tooltip, go back as well.
+        SetTooltipHighLightActive(false);
+        // After the tracked holders and the tooltip are returned, any pooled children still left,
+        // such as overlays, go back as well.
         PoolItem[] poolList = Trans.GetComponentsInChildren<PoolItem>();
         for (int i = poolList.Length - 1; i > -1; i--)
         {

@@ -351,6 +351,58 @@ namespace Game.Tests
             Assert.Equal(0, Owned(20300001));
         }
 
+        static T Part<T>(CardNode n, string field) where T : Object
+        {
+            return (T)typeof(CardNode).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(n);
+        }
+
+        static IEnumerable<CardNode> Cards { get { return Nodes.Where(n => n != null).Distinct(); } }
+
+        [Fact]
+        public void ACardObjectBackFromThePoolKeepsNoneOfTheLastCardsProp()
+        {
+            // The cleared match pair goes back to the pool; the drawn stock cards reuse their objects.
+            Deal(10010012);
+            H.UseAlmightyCard();
+            Wait(0.5f);
+            Click(Nodes[12]);
+            Click(Nodes[14]);
+            Wait(2);
+            for (int i = 0; i < 3; i++) Draw();
+            // A card's prop and its animation are its own children.
+            Assert.All(Cards, n => Assert.True(Part<GameObject>(n, "propChild") == null || Part<GameObject>(n, "propChild").transform.parent == n.Trans));
+            Assert.All(Cards, n => Assert.True(Part<Spine.Unity.SkeletonAnimation>(n, "skeletonAnim") == null || Part<Spine.Unity.SkeletonAnimation>(n, "skeletonAnim").transform.parent == n.Trans));
+        }
+
+        [Fact]
+        public void ALitCardShotByTheLaserGunLeavesNoHighlightToTheCardThatReusesItsObject()
+        {
+            PlayerPrefs.SetInt("10010004_Guide", 1);
+            PlayerPrefs.SetInt("10010006_Guide", 1);
+            Deal(10010012);
+            Own(20300003, 1); Own(20300001, 1);
+            // The hint lights the matching front cards, the laser shoots some of them, and the drawn stock cards reuse their objects.
+            Click("RightCenter/20300003");
+            Click("RightBottom/LaserGun");
+            Wait(3);
+            for (int i = 0; i < 2; i++) Draw();
+            Assert.All(Cards, n => Assert.Equal(Lit(n), n.Trans.Cast<Transform>().Any(t => t.name == "ToolTip")));
+        }
+
+        [Fact]
+        public void AnotherLevelDealtInTheSceneKeepsOneUsePerTapOfTheLaserGun()
+        {
+            PlayerPrefs.SetInt("10010006_Guide", 1);
+            Deal(10010001);
+            // Dealt again in the scene as the win window's replay does, with another prop list: the right buttons are rebuilt.
+            H.InitData(10010012);
+            Wait(5);
+            Assert.Equal(new[] { "20300003", "20300010", "20300011" }, At(UI + "RightCenter").transform.Cast<Transform>().Select(t => t.name).OrderBy(n => n));
+            Own(20300001, 2);
+            Click("RightBottom/LaserGun");
+            Assert.Equal(1, Owned(20300001));
+        }
+
         [Fact]
         public void NumberCardsStepAfterEachPlayAndMatchCardsClearInPairs()
         {

@@ -148,8 +148,8 @@ namespace Card.UI {
 
     /// <summary>
     /// Registered in OnEnable and also called directly from Init with the current card back. It
-    /// reloads the sprite and refreshes any card-back reward already shown in the first three
-    /// reward slots.
+    /// reloads the sprite and refreshes any card-back reward already shown in the four reward
+    /// slots.
     /// </summary>
     private void OnCardBackChanged(object InOld, object InNew) {
       cardBackSprite =
@@ -160,7 +160,7 @@ namespace Card.UI {
       // rewardParent stays null until InitReward runs, so a card-back change before that only
       // updates the cached sprite.
       if (rewardParent != null)
-        for (var index = 0; index < 3; index++) {
+        for (var index = 0; index < 4; index++) {
           Transform cb;
           if (null != (cb = rewardParent[index].Find("CardBack"))) {
             cb.GetComponentInChildren<Image>().sprite = cardBackSprite;
@@ -529,10 +529,15 @@ namespace Card.UI {
           starAnim2.SetBool("isStarPlay", false);
         }
       }
-      else if (isThreeStarFirstUnlocked) {
-        AudioManager.Instance.PlaySound(AudioName.Star3);
-        starAnim2.SetBool("isStarPlay", true);
-        isThreeStarFirstUnlocked = false;
+      else {
+        starImg0.fillAmount = 1;
+        starImg1.fillAmount = 1;
+        starImg2.fillAmount = 1;
+        if (isThreeStarFirstUnlocked) {
+          AudioManager.Instance.PlaySound(AudioName.Star3);
+          starAnim2.SetBool("isStarPlay", true);
+          isThreeStarFirstUnlocked = false;
+        }
       }
     }
 
@@ -757,6 +762,7 @@ namespace Card.UI {
           .ToString();
         // The rabbit click checks CanUseAlmightyCard first. It then spends one if any are owned,
         // else opens the purchase, which reports a count of 1 on success.
+        btnGroup.Find("RabbitJoker").GetComponent<Button>().onClick.RemoveAllListeners();
         btnGroup.Find("RabbitJoker").GetComponent<Button>().onClick.AddListener(
           () => {
             if (handle.CanUseAlmightyCard()) {
@@ -794,6 +800,7 @@ namespace Card.UI {
           .SetActive(true);
         laserGunText.text = DynamicData.GetInstance().GetItemData(20300001)
           .Count.ToString();
+        btnGroup.Find("LaserGun").GetComponent<Button>().onClick.RemoveAllListeners();
         btnGroup.Find("LaserGun").GetComponent<Button>().onClick.AddListener(
           () => {
             var oldCount =
@@ -814,7 +821,7 @@ namespace Card.UI {
               });
             }
 
-            EventTracker.Instance().Add("ButtonClick", "RabbitJoker")
+            EventTracker.Instance().Add("ButtonClick", "LaserGun")
               .Add("Status", status).LogEvent("Game");
           });
         propDict.Add(20300001, new PropItem(null, null, null, null, null, laserGunText, true));
