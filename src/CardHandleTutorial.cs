@@ -919,7 +919,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         }
         else
         {
-            float factor = trans.position.x >= target.x ? 360 : -360;
+            float factor = trans.localPosition.x >= target.x ? 360 : -360;
             trans.DOLocalMove(target, preTime).SetEase(Ease.InBack);
             trans.DOLocalRotate(Vector3.forward * factor, preTime, RotateMode.FastBeyond360);
         }
