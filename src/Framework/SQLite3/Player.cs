@@ -121,6 +121,14 @@ namespace Framework.SQLite3
         }
 
         /// <summary>
+        /// Whether key is one of the claimed keys, as a whole entry and not part of another.
+        /// </summary>
+        public bool HasEmailKey(string key)
+        {
+            return System.Array.IndexOf(EmailKey.Split('|'), key) >= 0;
+        }
+
+        /// <summary>
         /// When the daily gift was last claimed, in epoch seconds.
         /// </summary>
         public string DailyTime

@@ -754,7 +754,7 @@ namespace Assets.Scripts.UIController
             List<GlobalEmail> globalEmails = DynamicData.GetInstance().GetGlobalEmails();
             for (int i = 0; i < globalEmails.Count; i++)
             {
-                if (System.Array.IndexOf(Player.Instance.EmailKey.Split('|'), globalEmails[i].EmailKey) < 0)
+                if (!Player.Instance.HasEmailKey(globalEmails[i].EmailKey))
                 {
                     haveNewGlobalMail = false;
                     break;

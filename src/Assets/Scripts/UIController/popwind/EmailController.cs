@@ -143,7 +143,7 @@ namespace Assets.Scripts.UIController.popwind
 			globalEmails = DynamicData.GetInstance().GetGlobalEmails();
 			for (int i = 0; i < globalEmails.Count; ++i)
 			{
-				if (Array.IndexOf(Player.Instance.EmailKey.Split('|'), globalEmails[i].EmailKey) < 0)
+				if (!Player.Instance.HasEmailKey(globalEmails[i].EmailKey))
 				{
 					isAllReceived = false;
 					break;
@@ -247,7 +247,7 @@ namespace Assets.Scripts.UIController.popwind
 		private void RemoveUnusedEmail(GlobalEmail inEmail)
 		{
 			DynamicData.GetInstance().Delete(inEmail);
-			if(inEmail.EmailKey != null && Array.IndexOf(Player.Instance.EmailKey.Split('|'), inEmail.EmailKey) >= 0)
+			if(inEmail.EmailKey != null && Player.Instance.HasEmailKey(inEmail.EmailKey))
 			{
 				string s = Player.Instance.EmailKey;
 				Debug.Log(s);
@@ -315,7 +315,7 @@ namespace Assets.Scripts.UIController.popwind
 			{
 				// Matches whole '|'-separated keys, so a key that is only part of another claimed key
 				// reads as not claimed.
-				if (Array.IndexOf(Player.Instance.EmailKey.Split('|'), globalEmails[i].EmailKey) >= 0)
+				if (Player.Instance.HasEmailKey(globalEmails[i].EmailKey))
 				{
 					claimedList.Add(new EmailStruct(i, globalEmails[i], OnGlobalEmailClick));
 				}
@@ -395,7 +395,7 @@ namespace Assets.Scripts.UIController.popwind
 			currenGlobalEmail = globalEmails[index];
 			currenEmail = null;
 
-			if(Array.IndexOf(Player.Instance.EmailKey.Split('|'), currenGlobalEmail.EmailKey) >= 0)
+			if(Player.Instance.HasEmailKey(currenGlobalEmail.EmailKey))
 			{
 				claimButton.gameObject.SetActive(false);
 			}
