@@ -71,13 +71,13 @@ namespace Assets.Scripts.Utils
                 int login3In7 = PlayerPrefs.GetInt("Login3In7", 0);
                 int login1After7 = PlayerPrefs.GetInt("Login1After7", 0);
                 PlayerPrefs.SetInt("LoginCount", loginCount);
-                if (PlayerInfoUtil.GetSubTime("FirstEnterGame") / 86400 < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(str))
+                long dayTest = PlayerInfoUtil.GetSubTime("FirstEnterGame");
+
+                if (dayTest / 86400 < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(str))
                 {
                     EventTracker.Instance().LogEvent("Login3In7");
                     PlayerPrefs.SetInt("Login3In7", 1);
                 }
-
-                long dayTest = PlayerInfoUtil.GetSubTime("FirstEnterGame");
 
                 // 1440 * 60 = 86400 s per day, so 700000 s gives 8. Greater than 7 means at least
                 // 8 full days since first launch.
