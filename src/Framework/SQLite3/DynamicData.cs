@@ -466,7 +466,7 @@ namespace Framework.SQLite3
                         UpdateItemData(itemDatas[i].itemID, 0);
                 }
             }
-            UpdateItemData(30000001, 0);
+            UpdateItemData(Constants.ITEM_SANTA, 0);
 
             this.DeleteAll<Festival>();
 
@@ -556,7 +556,7 @@ namespace Framework.SQLite3
 
             // GetItemData inserts a zero row for item 30000001 when it is missing, so this check
             // can create that row.
-            ItemData itemData = GetItemData(30000001);
+            ItemData itemData = GetItemData(Constants.ITEM_SANTA);
 
             if (itemData != null && itemData.Count > 0)
             {
@@ -1046,15 +1046,15 @@ namespace Framework.SQLite3
         {
             // Inserting the default profile also resets these PlayerPrefs keys, including when
             // GetPlayerInfo finds the table empty.
-            PlayerInfo playerInfo = new PlayerInfo(1, "Travel", 20400002, 20500001, 20500005, 0, 5, "0", 5,
-                        "0", 25000, string.Empty, "0", 1, "0", string.Empty);
+            PlayerInfo playerInfo = new PlayerInfo(1, "Travel", Constants.ICONID_DEFAULT, 20500001, Constants.CARDBACK_DEFAULT, 0, CommonData.HEART_MAX, "0", CommonData.HEART_MAX,
+                        "0", Constants.NEWER_GOLD, string.Empty, "0", 1, "0", string.Empty);
 
             handle.InsertT(playerInfo);
 
             PlayerPrefs.SetInt("EverBindFB", 0);
             PlayerPrefs.SetString("SALE_ACTIVE_TIME", "0");
             PlayerPrefs.SetInt("GIFT_DAYS", 0);
-            PlayerPrefs.SetInt("BORDER_ID", 20410001);
+            PlayerPrefs.SetInt("BORDER_ID", Constants.BORDERID_DEFAULT);
             PlayerPrefs.SetInt("ADDGOLDUSER", 1);
             return playerInfo;
         }

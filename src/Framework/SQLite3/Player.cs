@@ -159,7 +159,7 @@ namespace Framework.SQLite3
         #region PlayerPrefs
         public int BorderId
         {
-            get { return PlayerPrefs.GetInt("BORDER_ID", 20410001); }
+            get { return PlayerPrefs.GetInt("BORDER_ID", Assets.Scripts.define.Constants.BORDERID_DEFAULT); }
             set { object old = BorderId; PlayerPrefs.SetInt("BORDER_ID", value); Raise(PlayerEnum.BorderId, old, value); }
         }
 

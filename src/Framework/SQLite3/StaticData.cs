@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Framework.DataStruct;
+using Assets.Scripts.define;
 using UnityEngine;
 
 namespace Framework.SQLite3
@@ -334,10 +335,10 @@ namespace Framework.SQLite3
         {
             // Forces both the stored player level and the requested id up to 10010001 when the
             // player is below it.
-            if(Player.Instance.Level < 10010001)
+            if(Player.Instance.Level < Constants.LEVEL_1)
             {
-                Player.Instance.Level = 10010001;
-                levelId = 10010001;
+                Player.Instance.Level = Constants.LEVEL_1;
+                levelId = Constants.LEVEL_1;
             }
             // Splits the ID into planet base and level number. For example, 10020015 gives level
             // 15 of planet 10020000.

@@ -1,4 +1,5 @@
 using Assets.Scripts.Data.BeanMap;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using Framework.SQLite3;
 using UnityEngine;
@@ -49,7 +50,7 @@ namespace Assets.Scripts.Data
             isFirstToday = PlayerPrefs.GetInt("IS_FIRST_TODAY", 0);
             // With no save, the level starts at the first level, 10010001, which the planet and
             // index methods below split apart.
-            currentLevel = PlayerPrefs.GetInt("CURRENT_LEVEL", 10010001);
+            currentLevel = PlayerPrefs.GetInt("CURRENT_LEVEL", Constants.LEVEL_1);
             timeCost = PlayerPrefs.GetString("TIME_COST", "0");
             isResetHintShow = PlayerPrefs.GetInt("RESET_HINT_SHOW", 0);
             rateTime = PlayerPrefs.GetString("RATE_TIME", "0");
@@ -204,7 +205,7 @@ namespace Assets.Scripts.Data
                 // Pops only strictly inside the sale window, at level 10020012 or below, and when
                 // the recorded activation is earlier than this sale's start. An unparsable
                 // SaleActiveTime never pops.
-                if (long.TryParse(time, out activeTime) && Player.Instance.Level <= 10020012 && currentTime > startTime && currentTime < endTime && activeTime < startTime)
+                if (long.TryParse(time, out activeTime) && Player.Instance.Level <= Constants.LEVEL_2_12 && currentTime > startTime && currentTime < endTime && activeTime < startTime)
                 {
                     isPop = true;
                 }
