@@ -41,13 +41,13 @@ namespace Game.Tests
             StaticData data = StaticData.GetInstance();
             Assert.Equal(10010002, data.GetNextLevel(10010001).ID);
             Assert.Equal(10010020, data.GetNextLevel(10010020).ID);
-            Assert.Equal(20, data.GetLevelsByPlanetId(0).Count);
+            Assert.Equal(20, data.GetLevelsByPlanetIndex(0).Count);
             Item hint = data.GetItemById(20300003);
             Assert.NotNull(data.GetUnlockInfoById(hint.UnlockInfo));
             Assert.All(data.GetAchieveByType(1), a => Assert.Equal(1, a.Type));
             Assert.NotNull(data.GetGameStringsByIndex(0));
 
-            string[] eventLevels = data.GetRandomEventLevels(10010000, data.GetLevelsByPlanetId(0), 3).Split('|');
+            string[] eventLevels = data.GetRandomEventLevels(10010000, data.GetLevelsByPlanetIndex(0), 3).Split('|');
             Assert.Equal(3, eventLevels.Distinct().Count());
             Assert.All(eventLevels, id => Assert.NotNull(data.GetLevelById(int.Parse(id))));
 

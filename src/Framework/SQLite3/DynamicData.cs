@@ -674,7 +674,7 @@ namespace Framework.SQLite3
         {
             // Planet index is Planet / 10000 % 1000 - 1. For example, Planet 1230000 gives 123 - 1
             // = 122, and Planet 0 uses 0.
-            List<Level> allPlanetLevels = StaticData.GetInstance().GetLevelsByPlanetId(christmasEvent.Planet != 0 ? christmasEvent.Planet / 10000 % 1000 - 1 : 0);
+            List<Level> allPlanetLevels = StaticData.GetInstance().GetLevelsByPlanetIndex(christmasEvent.Planet != 0 ? christmasEvent.Planet / 10000 % 1000 - 1 : 0);
 
             StringBuilder sbState = new StringBuilder();
 

@@ -142,7 +142,7 @@ namespace Framework.SQLite3
             return handle.SelectTByID<Level>(id);
         }
 
-        public List<Level> GetLevelsByPlanetId(int index)
+        public List<Level> GetLevelsByPlanetIndex(int index)
         {
             Planet planet = handle.SelectTByIndex<Planet>(index);
 

@@ -280,7 +280,7 @@ namespace Assets.Scripts.UIController
 				else
                 {
 					int num = 0;
-					levels = StaticData.GetInstance().GetLevelsByPlanetId(i);
+					levels = StaticData.GetInstance().GetLevelsByPlanetIndex(i);
 					for (int j = 0; j < levels.Count; j++)
 					{
 						num += StaticData.GetInstance().GetLevelStarBylevel(levels[j]);

@@ -158,7 +158,7 @@ namespace Assets.Scripts.UIController  {
         #region 重载地图
         public void LoadMap() {
             // 重新加载并创建当前星球地图
-            levels = StaticData.GetInstance().GetLevelsByPlanetId(Constants.planet_index);
+            levels = StaticData.GetInstance().GetLevelsByPlanetIndex(Constants.planet_index);
             Planet planetData = StaticData.GetInstance().GetPlanetByIndex(Constants.planet_index);
             MapInfoCollection mapAsset = LoadCollection("Map_"+planetData.resId);
             // Old level markers and milestones are removed before new ones are made, so reloading
