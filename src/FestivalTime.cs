@@ -55,7 +55,6 @@ public class FestivalTime : Base
 
     public override string ToString()
     {
-        string str = "LastTime = " + this.LastTime + ", StartTime = " + this.StartTime + ", EndTime = " + this.EndTime;
-        return str;
+        return "LastTime = " + this.LastTime + ", StartTime = " + this.StartTime + ", EndTime = " + this.EndTime;
     }
 }

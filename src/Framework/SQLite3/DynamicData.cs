@@ -39,8 +39,7 @@ namespace Framework.SQLite3
                 // A new file gets the tables and seed rows of the shipped script.
                 handle.Exec(Resources.Load<TextAsset>(ASSET_DB_PATH).text);
             }
-            UpgradeDatabase mUpgradeDatabase = new UpgradeDatabase();
-            mUpgradeDatabase.OnDatabaseOpen(handle);
+            new UpgradeDatabase().OnDatabaseOpen(handle);
         }
 
         public static DynamicData GetInstance()
@@ -689,9 +688,7 @@ namespace Framework.SQLite3
                     sbState.Append("|");
                 }
             }
-            Festival festival = new Festival(christmasEvent.Planet, StaticData.GetInstance().GetRandomEventLevels(christmasEvent.Planet, allPlanetLevels, christmasEvent.ResetToolNum), sbState.ToString(), 0);
-
-            return festival;
+            return new Festival(christmasEvent.Planet, StaticData.GetInstance().GetRandomEventLevels(christmasEvent.Planet, allPlanetLevels, christmasEvent.ResetToolNum), sbState.ToString(), 0);
         }
 
         public bool ContainsFestival(int level)
