@@ -185,7 +185,7 @@ namespace Framework.SQLite3
             return ids.ToString();
         }
 
-        private int RandomEventLevel(List<Level> levels,int count)
+        private int RandomEventLevel(List<Level> levels,int total)
         {
             // Reseeds from the current generator before each draw, so the seed is one of 999
             // values.
@@ -193,7 +193,7 @@ namespace Framework.SQLite3
             // Picks a point in [0, total) and walks the weights. With weights 3,1,2 and rand 3,
             // the first subtraction leaves 0 and the second leaves -1, so the second level wins. A
             // zero total returns 0.
-            int rand = UnityEngine.Random.Range(0, count);
+            int rand = UnityEngine.Random.Range(0, total);
             for (int i = 0; i < levels.Count; i++)
             {
                 rand -= levels[i].ToolsForEventWeight;
@@ -240,44 +240,44 @@ namespace Framework.SQLite3
 
         public int GetLevelStar(Level InLevel,int score)
         {
-            int level = 0;
+            int stars = 0;
             if (InLevel != null)
             {
-                var strs = InLevel.StarScore.Split('|');
+                var thresholds = InLevel.StarScore.Split('|');
                 // Thresholds are read from the highest down, so the first one the score reaches
                 // gives the star count. With "100|200|300", a score of 250 gives 2 stars and a
                 // score of 50 gives 0.
-                for (int i = strs.Length - 1; i >= 0; i--)
+                for (int i = thresholds.Length - 1; i >= 0; i--)
                 {
-                    if (score >= int.Parse(strs[i]))
+                    if (score >= int.Parse(thresholds[i]))
                     {
-                        level = i + 1;
+                        stars = i + 1;
                         break;
                     }
                 }
             }
-            return level;
+            return stars;
         }
 
         public int GetLastLevelByPlanetId(int id)
         {
-            int intValue = Player.Instance.Level;
+            int level = Player.Instance.Level;
             // When the player's level lies on the planet id (id up to id + 9999), it is returned
             // directly.
-            if (intValue - intValue % 10000 == id)
-                return intValue;
-            List<Level> stringList = handle.SelectListT<Level>("WHERE ID >= " + id + string.Empty);
-            for (int i = 0; i < stringList.Count; i++)
+            if (level - level % 10000 == id)
+                return level;
+            List<Level> levels = handle.SelectListT<Level>("WHERE ID >= " + id + string.Empty);
+            for (int i = 0; i < levels.Count; i++)
             {
                 // Returns the level just before the first ID at or beyond the next planet's base.
                 // If none is found, the player's level is kept.
-                if (stringList[i].ID >= id + 10000 && i > 0)
+                if (levels[i].ID >= id + 10000 && i > 0)
                 {
-                    intValue = stringList[i - 1].ID;
+                    level = levels[i - 1].ID;
                     break;
                 }
             }
-            return intValue;
+            return level;
         }
 
         public List<Item> GetLevelTools(int id)
@@ -389,14 +389,14 @@ namespace Framework.SQLite3
         #region TABLE_GIFT
         public bool ContainsChristmas(int InPlantID)
         {
-            bool flag = false;
+            bool contains = false;
             // Rounds down to the planet base, so any level ID matches its planet's event row.
             InPlantID = (InPlantID / 10000) * 10000;
             if(handle.SelectTByKeyValue<ChristmasEvent, ChristmasEventEnum>(ChristmasEventEnum.Planet, SQLite3Operator.Equal, InPlantID)  != null)
             {
-                flag = true;
+                contains = true;
             }
-            return flag;
+            return contains;
         }
 
         public List<ChristmasEvent> GetChristmasEvent()
