@@ -203,12 +203,12 @@ namespace Framework.SQLite3
                 // Progress holds '|'-separated thresholds indexed by Level. For example,
                 // "10|50|100" with Level 1 compares Count against 50.
                 string[] progress = achi.Progress.Split('|');
-                int temp;
-                if (int.TryParse(progress[InAchievementData.Level], out temp))
+                int threshold;
+                if (int.TryParse(progress[InAchievementData.Level], out threshold))
                 {
                     // Ids in ACHI_BACK count as reached when Count drops to or below the
                     // threshold. All other ids count as reached when Count reaches or exceeds it.
-                    if ((Constants.ACHI_BACK.Contains(achi.ID) && InAchievementData.Count <= temp) || (!Constants.ACHI_BACK.Contains(achi.ID) && InAchievementData.Count >= temp))
+                    if ((Constants.ACHI_BACK.Contains(achi.ID) && InAchievementData.Count <= threshold) || (!Constants.ACHI_BACK.Contains(achi.ID) && InAchievementData.Count >= threshold))
                     {
                         // achi.Type is a 1-based index into AchiList. The flag is set only if the
                         // list is long enough and the entry is still below 1. The list is then
@@ -282,11 +282,11 @@ namespace Framework.SQLite3
             int score = 0;
             highScores = handle.SelectListT<Highscore>(string.Empty);
             int tempStar;
-            Level temp;
+            Level level;
             for (int i = 0; i < highScores.Count; i++)
             {
-                temp = StaticData.GetInstance().GetLevelById(highScores[i].stage_id);
-                tempStar = StaticData.GetInstance().GetLevelStar(temp, highScores[i].highscore);
+                level = StaticData.GetInstance().GetLevelById(highScores[i].stage_id);
+                tempStar = StaticData.GetInstance().GetLevelStar(level, highScores[i].highscore);
                 stars += tempStar;
                 score += highScores[i].highscore;
             }
@@ -703,13 +703,13 @@ namespace Framework.SQLite3
 
             if (festival != null)
             {
-                string[] strs = festival.Levels.Split('|');
+                string[] levels = festival.Levels.Split('|');
                 string[] states = festival.State.Split('|');
 
-                for (int i = 0; i < strs.Length; i++)
+                for (int i = 0; i < levels.Length; i++)
                 {
                     // True only when the level is listed and its matching state slot is still "0".
-                    if (strs[i].Equals(level + string.Empty) && states[i].Equals("0"))
+                    if (levels[i].Equals(level + string.Empty) && states[i].Equals("0"))
                     {
                         result = true;
 
@@ -758,16 +758,16 @@ namespace Framework.SQLite3
             {
                 ChristmasEvent christmasEvent = StaticData.GetInstance().GetChristmasEventByPlanet(festival.ID);
 
-                string[] strs = festival.Levels.Split('|');
+                string[] levels = festival.Levels.Split('|');
                 string[] states = festival.State.Split('|');
                 StringBuilder sb = new StringBuilder();
                 int stateCount = 0;
 
                 bool isContainLevel = false;
 
-                for (int i = 0; i < strs.Length; i++)
+                for (int i = 0; i < levels.Length; i++)
                 {
-                    if (strs[i].Equals(string.Empty + level) && states[i].Equals("0"))
+                    if (levels[i].Equals(string.Empty + level) && states[i].Equals("0"))
                     {
 
                         isContainLevel = true;
@@ -826,7 +826,7 @@ namespace Framework.SQLite3
                         stateCount += 1;
                     }
 
-                    if (i < strs.Length - 1)
+                    if (i < levels.Length - 1)
                     {
                         sb.Append("|");
                     }

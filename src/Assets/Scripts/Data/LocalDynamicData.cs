@@ -192,12 +192,12 @@ namespace Assets.Scripts.Data
         public bool IsPopSale()
         {
             bool isPop = false;
-            var t = PlayerPrefsUtility.GetT<SaleBundle>();
-            if (t != null)
+            var bundle = PlayerPrefsUtility.GetT<SaleBundle>();
+            if (bundle != null)
             {
                 // long.Parse throws if the saved bundle holds a non-numeric time.
-                long startTime = long.Parse(t.StartTime);
-                long endTime = long.Parse(t.EndTime);
+                long startTime = long.Parse(bundle.StartTime);
+                long endTime = long.Parse(bundle.EndTime);
                 string time = Player.Instance.SaleActiveTime;
 
                 long activeTime;
