@@ -168,14 +168,13 @@ namespace Assets.Scripts.Data
             // PlayerPrefs, not cached.
             if (PlayerPrefs.GetInt("isRate", 0) == 0)
             {
-                string t = GetInstance().RateTime;
-                long result;
+                long stamp;
                 // A positive saved stamp takes priority: pop once the current time reaches it. A
                 // missing, unparsable or zero stamp, such as the default "0", falls back to the
                 // level check.
-                if (long.TryParse(t, out result) && result > 0)
+                if (long.TryParse(GetInstance().RateTime, out stamp) && stamp > 0)
                 {
-                    if (TimeUtil.GetTimeStamp() >= result)
+                    if (TimeUtil.GetTimeStamp() >= stamp)
                     {
                         isPop = true;
                     }

@@ -34,8 +34,7 @@ namespace Assets.Scripts.SQLite3
 
             string json = "{\"target\":[{\"id\":1,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":2,\"ItemID\":20300002,\"ItemName\":\"Rabbit Joker\",\"ItemNum\":1},{\"id\":3,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":4,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":40},{\"id\":5,\"ItemID\":20300001,\"ItemName\":\"Laser Gun\",\"ItemNum\":1},{\"id\":6,\"ItemID\":20000001,\"ItemName\":\"Coins\",\"ItemNum\":20},{\"id\":7,\"ItemID\":20500009,\"ItemName\":\"Moon Card Back\",\"ItemNum\":1}]}";
             List<DailyLoginMap> maps = JsonUtility.FromJson<Serialization<DailyLoginMap>>(json).ToList();
-            List<DailyLogin> list = maps.ConvertAll(x => new DailyLogin(x));
-            handle.InsertAllT(list);
+            handle.InsertAllT(maps.ConvertAll(x => new DailyLogin(x)));
 
             Debug.Log("UpgradeDailyLogin");
         }
