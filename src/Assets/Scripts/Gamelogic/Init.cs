@@ -114,16 +114,15 @@ namespace Assets.Scripts.Gamelogic
         {
             if (aimProcess < 0.81f)
             {
-                int rdm = mRandom.Next(1, 10);
-                syncDelta = rdm * 0.0005f;
+                syncDelta = mRandom.Next(1, 10) * 0.0005f;
             }
         }
 
         private void TryPing()
         {
-            var s = PlayerPrefs.GetString("FirstEnterGame", string.Empty);
+            var firstOpen = PlayerPrefs.GetString("FirstEnterGame", string.Empty);
             // No stored "FirstEnterGame" gives 3 as the third Detect argument, otherwise 5.
-            int outCount = String.Empty.Equals(s) ? 3 : 5;
+            int outCount = String.Empty.Equals(firstOpen) ? 3 : 5;
             StartCoroutine(HttpUtils.Detect("http://console.firebase.google.com", PingCode, outCount));
             syncDelta = 0.001f;
             aimProcess = 0.8f;
@@ -313,7 +312,7 @@ namespace Assets.Scripts.Gamelogic
 
             // Players who finished the tutorial or are past level 10010001 go to the planet map
             // (Lobby); everyone else starts in the tutorial.
-            GameSceneManager.Instance.LoadScene(PlayerPrefs.GetInt("IsPlayedTutorial", 0) != 0 || Player.Instance.Level > 10010001 ? Constants.Scene.Lobby : Constants.Scene.Tutorial);
+            GameSceneManager.Instance.LoadScene(PlayerPrefs.GetInt("IsPlayedTutorial", 0) != 0 || Player.Instance.Level > Constants.LEVEL_1 ? Constants.Scene.Lobby : Constants.Scene.Tutorial);
         }
 
         void Update()
@@ -361,15 +360,15 @@ namespace Assets.Scripts.Gamelogic
             // entries skip it.
             if (PlayerPrefs.GetInt("ADDGOLDUSER", 0) == 0)
             {
-                if (Player.Instance.Level <= 10010001)
+                if (Player.Instance.Level <= Constants.LEVEL_1)
                 {
-                    Player.Instance.Gold = 25000;
+                    Player.Instance.Gold = Constants.NEWER_GOLD;
                 }
                 else
                 {   
                     // Returning players get their gold multiplied, e.g. 1,000 becomes 48,000, and
                     // their daily reward chain is reset.
-                    Player.Instance.Gold *= 48;
+                    Player.Instance.Gold *= Constants.USER_ADD_TIMES;
                     Player.Instance.DailyId = 1;
                     Player.Instance.DailyTime = "0";
                 }

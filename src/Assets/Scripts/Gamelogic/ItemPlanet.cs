@@ -167,7 +167,7 @@ namespace Assets.Scripts.Gamelogic
             }
 
 
-            wxObj.Find("Text_gold").GetComponent<Text>().text = StringUtil.ProcessNumOver3(1000);
+            wxObj.Find("Text_gold").GetComponent<Text>().text = StringUtil.ProcessNumOver3(Constants.AD_REWARD_GOLD);
             
             ChangeAdCount();
             // Items are spaced 600 units apart starting at x = 900; the current planet is dropped

@@ -48,7 +48,7 @@ namespace Assets.Scripts.Utils
         {
             // Logged for every id before granting, unknown ids included.
             PeltaLorLog.Instance.GpLogBonus(itemId + string.Empty, count + string.Empty, from);
-            if (itemId == 20000001)
+            if (itemId == Constants.ITEM_GOLD)
             {
                 Player.Instance.Gold += count;
                 if (null != target)
