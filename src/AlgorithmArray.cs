@@ -27,9 +27,9 @@ public class AlgorithmArray
     {
         // There is one slot for each of the 52 card values. keyArray[v] holds {copies of v,
         // position of v in valueArray}.
-        valueArray = new int[52];
-        keyArray = new int[52][];
-        capacity = 52;
+        valueArray = new int[ConstData.CardCount];
+        keyArray = new int[ConstData.CardCount][];
+        capacity = ConstData.CardCount;
         Reset();
     }
 

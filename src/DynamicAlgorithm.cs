@@ -46,9 +46,9 @@ public class DynamicAlgorithm
     {
         pool = ArrayPool<AlgorithmArray>.Instance;
         pool.SetBackAction((array) => { array.Reset(); });
-        stateArray = new bool[52];
-        numArray = new int[52];
-        usableCardLength = 52;
+        stateArray = new bool[ConstData.CardCount];
+        numArray = new int[ConstData.CardCount];
+        usableCardLength = ConstData.CardCount;
         // Row r holds the four suit values of rank r (r, r+13, r+26, r+39), in the same layout
         // ChangeCardColor decodes.
         originArray = new int[][]
@@ -75,9 +75,9 @@ public class DynamicAlgorithm
     /// </summary>
     public void Reset()
     {
-        usableCardLength = 52;
+        usableCardLength = ConstData.CardCount;
         //设置为可用状态
-        for (int i = 0; i < 52; i++)
+        for (int i = 0; i < ConstData.CardCount; i++)
         {
             stateArray[i] = true;
             numArray[i] = i;
@@ -186,8 +186,7 @@ public class DynamicAlgorithm
             {
                 // With n stored cards, a neighbouring rank is tried with chance n/(n+2). Example:
                 // n = 4 gives 4/6.
-                int ran = UnityEngine.Random.Range(0, count + 2);
-                if (ran < count)
+                if (UnityEngine.Random.Range(0, count + 2) < count)
                 {
                     int index = UnityEngine.Random.Range(0, count);
                     index = InCards[index] % 13;
@@ -302,9 +301,9 @@ public class DynamicAlgorithm
         public AddCardAlgorithm(int InLeftCardCount, int InAddCardCount, ref int[][] RefUsableCardArray)
         {
             usableCardArray = RefUsableCardArray;
-            stateArray = new bool[52];
-            numArray = new int[52];
-            for (int i = 0; i < 52; i++)
+            stateArray = new bool[ConstData.CardCount];
+            numArray = new int[ConstData.CardCount];
+            for (int i = 0; i < ConstData.CardCount; i++)
             {
                 stateArray[i] = true;
                 numArray[i] = i;
@@ -390,7 +389,7 @@ public class DynamicAlgorithm
             // addCardArray.
             if (0 == addCardArray[addCardIndex])
             {
-                while (head < 52)
+                while (head < ConstData.CardCount)
                 {
                     if (stateArray[numArray[head]])
                     {
@@ -441,7 +440,7 @@ public class DynamicAlgorithm
                 //如果未生成则按流程获取
                 if (-1 == result)
                 {
-                    while (head < 52 && !stateArray[numArray[head]])
+                    while (head < ConstData.CardCount && !stateArray[numArray[head]])
                     {
                         head++;
                     }

@@ -6,7 +6,7 @@ using Framework.Tools;
 /// </summary>
 public class Shuffle
 {
-    private int[] cards = new int[52];
+    private int[] cards = new int[ConstData.CardCount];
     private int head;
 
     public Shuffle()
