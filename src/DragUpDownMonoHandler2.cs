@@ -107,7 +107,7 @@ public class DragUpDownMonoHandler2 : MonoBehaviour, IDragHandler, IEndDragHandl
 
             // Ends after 0.1 s and snaps exactly to UP, since summed per-frame steps rarely land
             // on it.
-            if(timer >= 0.1f)
+            if(timer >= Constant.RESET_TIME)
             {
                 reset = false;
                 reset_height = 0;
@@ -127,7 +127,7 @@ public class DragUpDownMonoHandler2 : MonoBehaviour, IDragHandler, IEndDragHandl
         timer = 0;
         // Speed that covers the gap in 0.1 s, e.g. UP 0, panel at -300 gives 3000 units per
         // second.
-        reset_height = (UP.transform.localPosition.y - rect.localPosition.y) / 0.1f;
+        reset_height = (UP.transform.localPosition.y - rect.localPosition.y) / Constant.RESET_TIME;
         drag.ResetY();
     }
 

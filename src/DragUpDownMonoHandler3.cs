@@ -113,7 +113,7 @@ public class DragUpDownMonoHandler3 : MonoBehaviour, IDragHandler, IEndDragHandl
 
             // After 0.1 s snaps to UP and only then restores automatic movement, so it never
             // resumes mid-animation.
-            if (timer >= 0.1f)
+            if (timer >= Constant.RESET_TIME)
             {
                 reset = false;
                 reset_height = 0;
@@ -133,7 +133,7 @@ public class DragUpDownMonoHandler3 : MonoBehaviour, IDragHandler, IEndDragHandl
         reset = true;
         timer = 0;
         // Covers the gap in 0.1 s, e.g. 300 units to go gives 3000 per second.
-        reset_height = (UP.transform.localPosition.y - rect.localPosition.y) / 0.1f;
+        reset_height = (UP.transform.localPosition.y - rect.localPosition.y) / Constant.RESET_TIME;
         drag.ResetY();
     }
 
