@@ -35,13 +35,13 @@ public class UIUtil {
     public static string ShowTimeMinute(int t){
         string timeStr = string.Empty;
 
-        int minute = (int)(t / 60);
+        int minute = t / 60;
         if (minute < 10)
         {
             timeStr += "0";
         }
         timeStr = string.Concat(timeStr, minute.ToString(), " : ");
-        int second = (int)((t -  minute * 60) % 60);
+        int second = (t -  minute * 60) % 60;
         if (second < 10)
         {
             timeStr += "0";

@@ -90,7 +90,7 @@ namespace Assets.Scripts.Utils
             }
         }
 
-        private static float livecd = 0f;
+        private static float coolingScale = 0f;
 
         /// <summary>
         /// 回一个心所需的秒数，订阅后按配置的系数计算
@@ -102,12 +102,12 @@ namespace Assets.Scripts.Utils
             {
                 // The cached value is read only while below 0.1, so it is loaded once unless it
                 // parses under 0.1. Example: LiveCd 0.5 gives 450 s.
-                if(livecd <0.1)
+                if(coolingScale <0.1)
                 {
                     var sub = StaticData.Handle.SelectTByIndex<Subscription>(0);
-                    float.TryParse(sub.LiveCd, out livecd);
+                    float.TryParse(sub.LiveCd, out coolingScale);
                 }
-                return (int)(900f*livecd);
+                return (int)(900f*coolingScale);
             }
             return 900;
         }
@@ -198,7 +198,7 @@ namespace Assets.Scripts.Utils
         {
             long secondOffset = StampSub(dateTime1, dateTime2);
             // Integer division runs before Abs, so -90000 s gives -1 and then 1.
-            return (long)(Math.Abs(secondOffset / _daySeconds));
+            return Math.Abs(secondOffset / _daySeconds);
         }
 
         /// <summary>

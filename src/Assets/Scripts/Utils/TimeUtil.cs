@@ -10,8 +10,7 @@ namespace Assets.Scripts.Utils{
         public static DateTime ConvertLongToDateTime(long d)
         {
             DateTime time = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1)); // 当地时区
-            DateTime dt = time.AddSeconds(d);
-            return dt;
+            return time.AddSeconds(d);
         }
 
         public static long GetTimeStamp()
@@ -23,8 +22,7 @@ namespace Assets.Scripts.Utils{
         {
             DateTime startTime = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1)); // 当地时区
             // Fractional seconds are truncated toward zero.
-            long timeStamp = (long)(dateTime - startTime).TotalSeconds; // 相差秒数
-            return timeStamp;
+            return (long)(dateTime - startTime).TotalSeconds; // 相差秒数
         }
 
         /// <summary>
