@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Framework.Tools;
+using Assets.Scripts.define;
 
 /// <summary>
 /// Scales this transform to the 1920x1080 reference when the parent scaler matches fully on width
@@ -16,11 +17,11 @@ public class Adapter : MonoBehaviour
         {
             if (InScaler.matchWidthOrHeight == 0)
             {
-                transform.localScale = Utility.GetScreenFitFactor(1920, 1080, true);
+                transform.localScale = Utility.GetScreenFitFactor(Constants.BASE_WIDTH, Constants.BASE_HEIGHT, true);
             }
             else if (InScaler.matchWidthOrHeight == 1)
             {
-                transform.localScale = Utility.GetScreenFitFactor(1920, 1080, false);
+                transform.localScale = Utility.GetScreenFitFactor(Constants.BASE_WIDTH, Constants.BASE_HEIGHT, false);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using Assets.Scripts.define;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -44,7 +45,7 @@ namespace Assets.Scripts.Utils
 
             // 1920/1080 is about 1.778. A landscape 2436x1125 screen (about 2.165) is wider, so it
             // gets 1; screens this ratio or narrower get 0.
-            var ip6 = (float)1920 / 1080;
+            var ip6 = Constants.BASE_WIDTH / Constants.BASE_HEIGHT;
             if (aspect > ip6)
             {
                 _matchMode = 1;  //宽适配
@@ -99,7 +100,7 @@ namespace Assets.Scripts.Utils
 
             CanvasScaler dynamicUiCs = transform.gameObject.GetComponent<CanvasScaler>();
             // 1 weights the scaler fully toward height.
-            dynamicUiCs.matchWidthOrHeight = (float)1;
+            dynamicUiCs.matchWidthOrHeight = 1;
         }
 
         private void ScaleCamara()
@@ -144,7 +145,7 @@ namespace Assets.Scripts.Utils
                 else
                 {
                     // Other screens scale the background from the 1920x1080 reference size.
-                    transform.Find("UIUnderTheCard/Background").localScale = Framework.Tools.Utility.GetScreenFitFactor(1920, 1080, true);
+                    transform.Find("UIUnderTheCard/Background").localScale = Framework.Tools.Utility.GetScreenFitFactor(Constants.BASE_WIDTH, Constants.BASE_HEIGHT, true);
                 }
             }
         }

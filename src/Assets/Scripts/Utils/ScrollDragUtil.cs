@@ -26,7 +26,7 @@ namespace Assets.Scripts.Utils
             tmpItem = transform.Find("Panel/tmpItem");
 
             int designWidth = 2315;
-            float width = Screen.width * 1080f / Screen.height;
+            float width = Screen.width * Constants.BASE_HEIGHT / Screen.height;
             // Half the amount by which the 2315-wide design exceeds the screen width scaled to a
             // height of 1080. Example: 1920×1080 gives (2315 - 1920) / 2 - 10 = 187.5.
             this.extraWidth = (designWidth - width) / 2;
