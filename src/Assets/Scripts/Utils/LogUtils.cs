@@ -10,8 +10,7 @@ namespace Assets.Scripts.Utils
         public static void LogFirstEvent(string name)
         {
             // Logs once per key ever. The PlayerPrefs key doubles as the event name.
-            int temp = PlayerPrefs.GetInt(name, 0);
-            if (temp == 0)
+            if (PlayerPrefs.GetInt(name, 0) == 0)
             {
                 EventTracker.Instance().LogEvent(name);
                 PlayerPrefs.SetInt(name, 1);
@@ -21,9 +20,9 @@ namespace Assets.Scripts.Utils
         private static int[] _daysConsist = { 2, 3, 7 };
         public static void CheckConsistentEvent(int day)
         {
-            int temp = PlayerPrefs.GetInt("ConsistentLogin" + day, 0);
+            int logged = PlayerPrefs.GetInt("ConsistentLogin" + day, 0);
             // Only streak days 2, 3 and 7 are logged, each once.
-            if (_daysConsist.Contains(day) && temp == 0)
+            if (_daysConsist.Contains(day) && logged == 0)
             {
                 EventTracker.Instance().LogEvent("ConsistentLogin" + day);
                 PlayerPrefs.SetInt("ConsistentLogin" + day, 1);
@@ -34,9 +33,9 @@ namespace Assets.Scripts.Utils
         {
             EnterAfterExite();
             // An empty value parses to the 1970 epoch, so dayPast is large on first run.
-            string str = PlayerPrefs.GetString("UnqueLogin", string.Empty);
+            string lastLogin = PlayerPrefs.GetString("UnqueLogin", string.Empty);
             string timestampString = PlayerInfoUtil.GetTimeStamp();
-            var oldTime = PlayerInfoUtil.GetTime(str);
+            var oldTime = PlayerInfoUtil.GetTime(lastLogin);
             var nowTime = PlayerInfoUtil.GetTime(timestampString);
 
             // Difference in local calendar days, not 24-hour periods: 23:59 to 00:01 counts as 1.
@@ -53,11 +52,11 @@ namespace Assets.Scripts.Utils
 
             // The streak grows on a next-day launch or on first run. A later launch on the same
             // day keeps it, and any other dayPast sets it back to 1.
-            if (dayPast == 1 || string.Empty.Equals(str))
+            if (dayPast == 1 || string.Empty.Equals(lastLogin))
             {
-                int temp = PlayerPrefs.GetInt("ConsistentLogin", 0);
-                PlayerPrefs.SetInt("ConsistentLogin", temp + 1);
-                CheckConsistentEvent(temp + 1);
+                int consistentDays = PlayerPrefs.GetInt("ConsistentLogin", 0);
+                PlayerPrefs.SetInt("ConsistentLogin", consistentDays + 1);
+                CheckConsistentEvent(consistentDays + 1);
             }
             else if (dayPast != 0)
             {
@@ -73,7 +72,7 @@ namespace Assets.Scripts.Utils
                 PlayerPrefs.SetInt("LoginCount", loginCount);
                 long dayTest = PlayerInfoUtil.GetSubTime("FirstEnterGame");
 
-                if (dayTest / 86400 < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(str))
+                if (dayTest / 86400 < 7 && loginCount == 3 && login3In7 == 0 && !string.Empty.Equals(lastLogin))
                 {
                     EventTracker.Instance().LogEvent("Login3In7");
                     PlayerPrefs.SetInt("Login3In7", 1);
@@ -104,9 +103,9 @@ namespace Assets.Scripts.Utils
         {
             // Returns true only when the stored stamp is the same local day. The stamp is always
             // overwritten, so on first use it returns false.
-            string str = PlayerPrefs.GetString("Unque" + name, string.Empty);
+            string lastStamp = PlayerPrefs.GetString("Unque" + name, string.Empty);
             string timestampString = PlayerInfoUtil.GetTimeStamp();
-            var oldTime = PlayerInfoUtil.GetTime(str);
+            var oldTime = PlayerInfoUtil.GetTime(lastStamp);
             var nowTime = PlayerInfoUtil.GetTime(timestampString);
 
             int dayPast = (nowTime.Date - oldTime.Date).Days;
@@ -118,12 +117,12 @@ namespace Assets.Scripts.Utils
         {
             int firstFop = PlayerPrefs.GetInt("FirstOpenPlanet", 0);
 
-            int temp = PlayerPrefs.GetInt("ExiteBeforeFop", 0);
+            int exiteBeforeFop = PlayerPrefs.GetInt("ExiteBeforeFop", 0);
 
             int beforeFop = PlayerPrefs.GetInt("FopEnvQueque", 0);
 
 
-            if (firstFop == 0 && temp == 0)
+            if (firstFop == 0 && exiteBeforeFop == 0)
             {
                 EventTracker.Instance().LogEvent("ExiteBeforeFop");
                 PlayerPrefs.SetInt("ExiteBeforeFop", 1);

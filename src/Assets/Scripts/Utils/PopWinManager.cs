@@ -53,14 +53,14 @@ namespace Assets.Scripts.Utils
         /// </summary>
         public int GetWindCount()
         {
-            int num = 0;
+            int count = 0;
             if (windStack != null)
-                num = windStack.Count;
+                count = windStack.Count;
             if (aboveShow)
             {
-                ++num;
+                ++count;
             }
-            return num;
+            return count;
         }
 
         /// <summary>
