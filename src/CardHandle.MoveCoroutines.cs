@@ -19,12 +19,12 @@ public partial class CardHandle : MonoBehaviour
 	private IEnumerator SubAndMainCardAnimEnumerator()
 	{
 		SetShadowActivity(true);
-		var num = 0.8f;
+		var moveTime = 0.8f;
 		var waitForSeconds = new WaitForSeconds(0.04f);
 		var index = splitUpperAndSubIndex;
 		while (index < splitSubAndMainIndex + 1)
 		{
-			allNodes[index].Trans.DOLocalMove(subHeadPos, num, false);
+			allNodes[index].Trans.DOLocalMove(subHeadPos, moveTime, false);
 			yield return waitForSeconds;
 			checked { index++; }
 		}
@@ -71,17 +71,17 @@ public partial class CardHandle : MonoBehaviour
 	/// </summary>
 	private IEnumerator TurnCardEnumerator(int InIndex, bool InIsTurnBackcard)
 	{
-		var num = 0.2f;
+		var halfTurnTime = 0.2f;
 		SetShadowCanvasEnable(true);
 		var node = allNodes[InIndex];
-		var waitForSeconds = new WaitForSeconds(num);
+		var waitForSeconds = new WaitForSeconds(halfTurnTime);
 		var localEulerAngles = node.Trans.localEulerAngles;
-		node.Trans.DORotate(localEulerAngles + Vector3.up * 90f, num, RotateMode.Fast);
+		node.Trans.DORotate(localEulerAngles + Vector3.up * 90f, halfTurnTime, RotateMode.Fast);
 		yield return waitForSeconds;
 		// TurnNode may return a different node, so the second half must use the returned one, not
 		// the old reference.
 		node = TurnNode(InIndex, InIsTurnBackcard);
-		node.Trans.DORotate(localEulerAngles, num, RotateMode.Fast);
+		node.Trans.DORotate(localEulerAngles, halfTurnTime, RotateMode.Fast);
 		yield return waitForSeconds;
 		if (InIsTurnBackcard)
 		{
@@ -128,7 +128,7 @@ public partial class CardHandle : MonoBehaviour
 
 	private IEnumerator MoveUpperToMainHeadEnumerator(CardNode InNode)
 	{
-		var num = 0.3f;
+		var moveTime = 0.3f;
 		SetShadowCanvasEnable(true);
 		if (isUseTooltipProps)
 		{
@@ -144,22 +144,22 @@ public partial class CardHandle : MonoBehaviour
 		// turn, the direction taken from the side they come from.
 		if (Mathf.Abs(localPosition.x - mainHeadPos.x) < 132f)
 		{
-			trans.DOLocalMove(mainHeadPos, num)
+			trans.DOLocalMove(mainHeadPos, moveTime)
 				.SetEase(Ease.InBack);
 		}
 		else
 		{
-			var num2 = localPosition.x < mainHeadPos.x ? -360 : 360;
-			trans.DOLocalMove(mainHeadPos, num)
+			var spinAngle = localPosition.x < mainHeadPos.x ? -360 : 360;
+			trans.DOLocalMove(mainHeadPos, moveTime)
 				.SetEase(Ease.InBack);
-			trans.DOLocalRotate(Vector3.forward * num2, num, RotateMode.FastBeyond360);
+			trans.DOLocalRotate(Vector3.forward * spinAngle, moveTime, RotateMode.FastBeyond360);
 		}
 
 		ResetTheRelationship(InNode);
 		// Waits only half the 0.3s tween, then snaps the transform to the stored main-head layout,
 		// so the move is cut short by the snap.
-		num *= 0.5f;
-		yield return new WaitForSeconds(num);
+		moveTime *= 0.5f;
+		yield return new WaitForSeconds(moveTime);
 		yield return new WaitForEndOfFrame();
 		var cardInfo = allCardInfos[mainCardInfosHead];
 		trans.localPosition = cardInfo.LocalPosition;
@@ -177,8 +177,8 @@ public partial class CardHandle : MonoBehaviour
 	private IEnumerator ClearSecondEliminationCardEnumerator(CardNode InNode)
 	{
 		SetShadowActivity(true);
-		var num = 0.6f;
-		var waitForSeconds = new WaitForSeconds(num);
+		var flyTime = 0.6f;
+		var waitForSeconds = new WaitForSeconds(flyTime);
 		var achievementData =
 			DynamicData.GetInstance().GetAchievementDataByIndex(6);
 		if (achievementData != null)
@@ -189,8 +189,8 @@ public partial class CardHandle : MonoBehaviour
 
 		var index = StackPop();
 		var cardNode = allNodes[index];
-		cardNode.Trans.DOLocalMove(InNode.Trans.localPosition, num);
-		cardNode.Trans.DOLocalRotate(Vector3.forward * 390f, num, RotateMode.FastBeyond360)
+		cardNode.Trans.DOLocalMove(InNode.Trans.localPosition, flyTime);
+		cardNode.Trans.DOLocalRotate(Vector3.forward * 390f, flyTime, RotateMode.FastBeyond360)
 			.SetEase(Ease.InCubic);
 		yield return waitForSeconds;
 		poolItems[InNode.Index].ChangeType(CardType.Normal);
@@ -212,8 +212,8 @@ public partial class CardHandle : MonoBehaviour
 			localPosition.y += 200f;
 		}
 
-		cardNode.Trans.DOLocalMove(localPosition, num);
-		cardNode.Trans.DOLocalRotate(Vector3.forward * 720f, num, RotateMode.FastBeyond360);
+		cardNode.Trans.DOLocalMove(localPosition, flyTime);
+		cardNode.Trans.DOLocalRotate(Vector3.forward * 720f, flyTime, RotateMode.FastBeyond360);
 		yield return waitForSeconds;
 		BackGameObjectToPool(index);
 		// With the main stack empty, a sub card is moved up to become the new head.
@@ -271,16 +271,16 @@ public partial class CardHandle : MonoBehaviour
 	{
 		Pause(true);
 		SetShadowActivity(true);
-		var num = 0.15f;
-		var waitForSeconds = new WaitForSeconds(num);
+		var dealTime = 0.15f;
+		var waitForSeconds = new WaitForSeconds(dealTime);
 		yield return waitForSeconds;
 		// New cards are appended after every existing info and go on top of what is left of the
 		// sub pile: the first of them links to the old head.
 		var nextIndex = subCardInfosHead;
 		subCardInfosHead = allCardInfos.Count;
 		var i = subCardInfosHead;
-		var num2 = 0;
-		while (num2 < InAddCount)
+		var dealt = 0;
+		while (dealt < InAddCount)
 		{
 			allCardInfos.Add(
 				new CardInfo(false, CardType.Normal, allCardInfos[splitUpperAndSubIndex]));
@@ -298,18 +298,18 @@ public partial class CardHandle : MonoBehaviour
 			nextIndex = i;
 			allNodes[i].Trans.DOLocalPath(
 				path,
-				num,
+				dealTime,
 				PathType.Linear,
 				PathMode.Full3D,
 				10);
-			allNodes[i].Trans.DOLocalRotate(Vector3.zero, num);
+			allNodes[i].Trans.DOLocalRotate(Vector3.zero, dealTime);
 			AudioManager.Instance.PlaySound(AudioName.CardFlip);
 			yield return waitForSeconds;
 			checked
 			{
 				usableCardNum++;
 				i++;
-				num2++;
+				dealt++;
 			}
 		}
 
@@ -329,7 +329,7 @@ public partial class CardHandle : MonoBehaviour
 
 	private IEnumerator MoveHeadToSubEnumerator()
 	{
-		var num = 0.3f;
+		var halfTurnTime = 0.3f;
 		SetShadowActivity(true);
 		AudioManager.Instance.PlaySound(AudioName.CoinsBuyBTN);
 		checked { usableCardNum++; }
@@ -341,15 +341,15 @@ public partial class CardHandle : MonoBehaviour
 		// The card travels to the midpoint between main and sub heads while turning edge-on, then
 		// on to the sub head.
 		var x = (mainHeadPos.x + subHeadPos.x) * 0.5f;
-		var waitForSeconds = new WaitForSeconds(num);
-		rectTransform.DORotate(Vector3.up * 90f, num, RotateMode.FastBeyond360);
-		rectTransform.DOLocalMoveX(x, num);
+		var waitForSeconds = new WaitForSeconds(halfTurnTime);
+		rectTransform.DORotate(Vector3.up * 90f, halfTurnTime, RotateMode.FastBeyond360);
+		rectTransform.DOLocalMoveX(x, halfTurnTime);
 		yield return waitForSeconds;
 		var cardNode = TurnNode(index, false);
 		rectTransform = cardNode.RectTrans;
 		rectTransform.SetParent(subParent);
-		rectTransform.DORotate(Vector3.zero, num, RotateMode.FastBeyond360);
-		rectTransform.DOLocalMoveX(subHeadPos.x, num);
+		rectTransform.DORotate(Vector3.zero, halfTurnTime, RotateMode.FastBeyond360);
+		rectTransform.DOLocalMoveX(subHeadPos.x, halfTurnTime);
 		yield return waitForSeconds;
 		Framework.Tools.Utility.ResetPivot(rectTransform, Vector2.one * 0.5f);
 		if (isUseTooltipProps)
@@ -369,43 +369,43 @@ public partial class CardHandle : MonoBehaviour
 
 	private IEnumerator MoveHeadToUpperEnumerator()
 	{
-		var num = 0.25f;
+		var moveTime = 0.25f;
 		SetShadowActivity(true);
 		var index = StackPop();
 		var cardInfo = allCardInfos[index];
 		var node = allNodes[index];
 		if (cardInfo.SubNodes != null)
 		{
-			var index2 = 0;
-			while (index2 < cardInfo.SubNodes.Count)
+			var i = 0;
+			while (i < cardInfo.SubNodes.Count)
 			{
-				if (allCardInfos[cardInfo.SubNodes[index2]].IsShow)
+				if (allCardInfos[cardInfo.SubNodes[i]].IsShow)
 				{
 					if (isNotUseShowAllCardProps)
 					{
-						StartCoroutine(TurnCardEnumerator(cardInfo.SubNodes[index2], false));
+						StartCoroutine(TurnCardEnumerator(cardInfo.SubNodes[i], false));
 					}
 					else
 					{
-						allNodes[cardInfo.SubNodes[index2]].PlayAnim(AnimClip.None, false);
-						allNodes[cardInfo.SubNodes[index2]].SetTooltipHighLightActive(false);
+						allNodes[cardInfo.SubNodes[i]].PlayAnim(AnimClip.None, false);
+						allNodes[cardInfo.SubNodes[i]].SetTooltipHighLightActive(false);
 					}
 				}
 
 				// Puts the card back above its sub cards and removes them from the exposed
 				// front-card set.
-				allCardInfos[cardInfo.SubNodes[index2]].UpperNodes.Add(index);
-				frontUpperCardDict.Remove(cardInfo.SubNodes[index2]);
+				allCardInfos[cardInfo.SubNodes[i]].UpperNodes.Add(index);
+				frontUpperCardDict.Remove(cardInfo.SubNodes[i]);
 				checked
 				{
-					index2++;
+					i++;
 				}
 			}
 		}
 
-		node.RectTrans.DORotateQuaternion(cardInfo.LocalRotation, num)
+		node.RectTrans.DORotateQuaternion(cardInfo.LocalRotation, moveTime)
 			.SetEase(Ease.InQuart);
-		node.RectTrans.DOLocalMove(cardInfo.LocalPosition, num)
+		node.RectTrans.DOLocalMove(cardInfo.LocalPosition, moveTime)
 			.SetEase(Ease.InBack)
 			.OnComplete(delegate
 			{
@@ -414,7 +414,7 @@ public partial class CardHandle : MonoBehaviour
 				node.RaycastEnable = true;
 			});
 		AddUpperCard(index);
-		yield return new WaitForSeconds(num);
+		yield return new WaitForSeconds(moveTime);
 		if (isUseTooltipProps)
 		{
 			AddTooltipHighLight();
@@ -427,14 +427,14 @@ public partial class CardHandle : MonoBehaviour
 	private IEnumerator BombTimerEnumerator(int InTime, Image InImg)
 	{
 		var waitForSeconds = new WaitForSeconds(1f);
-		var num = 1f;
+		var fill = 1f;
 		// The fill drops by 1/InTime each second, e.g. InTime 5 goes 1, 0.8, 0.6, 0.4, 0.2, then
 		// empty.
-		var num2 = num / InTime;
-		while (num > 0f && isBombUseful)
+		var fillStep = fill / InTime;
+		while (fill > 0f && isBombUseful)
 		{
-			InImg.fillAmount = num;
-			num -= num2;
+			InImg.fillAmount = fill;
+			fill -= fillStep;
 			yield return waitForSeconds;
 		}
 
