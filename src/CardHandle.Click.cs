@@ -71,8 +71,8 @@ public partial class CardHandle : MonoBehaviour
                             // AddScore has already raised ContinueTime, so the first match in a
                             // streak plays Streaks1 + 1. Any streak that would pass Streaks10 is
                             // clamped to Streaks10.
-                            AudioName tmpName = (AudioName)((int)AudioName.Streaks1 + (int)ContinueTime);
-                            if ((int)tmpName > (int)AudioName.Streaks10)
+                            AudioName tmpName = AudioName.Streaks1 + ContinueTime;
+                            if (tmpName > AudioName.Streaks10)
                             {
                                 tmpName = AudioName.Streaks10;
                             }
@@ -101,8 +101,8 @@ public partial class CardHandle : MonoBehaviour
                             DynamicData.GetInstance().UpdateAchievementData(data, true);
                             ShowCardAnimation(InNode.Index);
 
-                            AudioName tmpName = (AudioName)((int)AudioName.Streaks1 + (int)ContinueTime);
-                            if ((int)tmpName > (int)AudioName.Streaks10)
+                            AudioName tmpName = AudioName.Streaks1 + ContinueTime;
+                            if (tmpName > AudioName.Streaks10)
                             {
                                 tmpName = AudioName.Streaks10;
                             }
@@ -204,8 +204,8 @@ public partial class CardHandle : MonoBehaviour
                                 DynamicData.GetInstance().UpdateAchievementData(data, true);
                             }
 
-                            AudioName tmpName = (AudioName)((int)AudioName.Streaks1 + (int)ContinueTime);
-                            if ((int)tmpName > (int)AudioName.Streaks10)
+                            AudioName tmpName = AudioName.Streaks1 + ContinueTime;
+                            if (tmpName > AudioName.Streaks10)
                             {
                                 tmpName = AudioName.Streaks10;
                             }
@@ -802,7 +802,7 @@ public partial class CardHandle : MonoBehaviour
         var timeCost = (float)System.Math.Round(resultTimeSpan.TotalSeconds, 2);
         if (Assets.PeltaLor.FireBaseManager.LoginManager.UserId != null)
         {
-          Level LastPlayedLevelInfo = Framework.SQLite3.StaticData.GetInstance().GetLevelById((int)LocalDynamicData.GetInstance().CurrentLevel);
+          Level LastPlayedLevelInfo = Framework.SQLite3.StaticData.GetInstance().GetLevelById(LocalDynamicData.GetInstance().CurrentLevel);
           int star = Framework.SQLite3.StaticData.GetInstance().GetLevelStar(LastPlayedLevelInfo,trueScore);
           Assets.PeltaLor.utils.PeltaLorLog.Instance.GpLogGameTime(""+timeCost, LocalDynamicData.GetInstance().CurrentLevel,1 ,leftCardNum,0, trueScore, star);
         }
@@ -861,7 +861,7 @@ public partial class CardHandle : MonoBehaviour
             // ContinueTime is pushed before it rises, so SubScore can pop it and subtract the same
             // amount. For example, base 10 + 2 × 5 = 20.
             continueTimeStack.Push(ContinueTime);
-            trueScore += currentLevelData.CardRemoveBasePoint + (int)ContinueTime * currentLevelData.StreakPointInterval;
+            trueScore += currentLevelData.CardRemoveBasePoint + ContinueTime * currentLevelData.StreakPointInterval;
             ContinueTime++;
         }
         else
@@ -875,7 +875,7 @@ public partial class CardHandle : MonoBehaviour
     {
         // Every call needs a matching AddScore(true) push. Pop on an empty stack throws.
         ContinueTime = continueTimeStack.Pop();
-        trueScore -= (currentLevelData.CardRemoveBasePoint + (int)ContinueTime * currentLevelData.StreakPointInterval);
+        trueScore -= (currentLevelData.CardRemoveBasePoint + ContinueTime * currentLevelData.StreakPointInterval);
         mainUI.ChangeScore(trueScore);
     }
 
