@@ -50,9 +50,9 @@ public partial class CardHandle : MonoBehaviour
             // The price grows by CostInterval with each card already added, and CostThreshold caps
             // it. For example, cost 10, interval 5, two adds and threshold 18 give 20, which is
             // capped to 18.
-            int num = currentLevelData.ExtraCardCost + addCardTimes * currentLevelData.CostInterval;
-            num = num <= currentLevelData.CostThreshold ? num : currentLevelData.CostThreshold;
-            moreCardCosText.text = num.ToString();
+            int tmpCost = currentLevelData.ExtraCardCost + addCardTimes * currentLevelData.CostInterval;
+            tmpCost = tmpCost <= currentLevelData.CostThreshold ? tmpCost : currentLevelData.CostThreshold;
+            moreCardCosText.text = tmpCost.ToString();
         }
         moreCardGameObj.SetActive(InActivity);
         endGameObj.SetActive(InActivity);

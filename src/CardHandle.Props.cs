@@ -312,15 +312,15 @@ public partial class CardHandle : MonoBehaviour
         int _tmpResultCount = 0;
         // Only cards still tracked as upper cards are checked. The type is set to Normal at once,
         // while the node becomes Normal only when the animation ends.
-        foreach (KeyValuePair<int, int> itor in allUpperCardDict)
+        foreach (KeyValuePair<int, int> pair in allUpperCardDict)
         {
-            if (allCardInfos[itor.Key].Type == CardType.SecondElimination)
+            if (allCardInfos[pair.Key].Type == CardType.SecondElimination)
             {
-                poolItems[itor.Key].ChangeType(CardType.Normal);
+                poolItems[pair.Key].ChangeType(CardType.Normal);
                 AudioManager.Instance.PlaySound(AudioName.JellyHit);
-                allNodes[itor.Key].PlayAnim(AnimClip.SecondDisappear, false, (entry) =>
+                allNodes[pair.Key].PlayAnim(AnimClip.SecondDisappear, false, (entry) =>
                 {
-                    allNodes[itor.Key].ChangeToNormal();
+                    allNodes[pair.Key].ChangeToNormal();
                 });
                 _tmpResultCount++;
             }
@@ -338,11 +338,11 @@ public partial class CardHandle : MonoBehaviour
     private void ClearUpAllMatchCards()
     {
         var matchResult = new List<int>();
-        foreach (var itor in propDict)
+        foreach (var pair in propDict)
         {
-            if (itor.Value == CardType.MatchFrontElimination || itor.Value == CardType.MatchBackElimination)
+            if (pair.Value == CardType.MatchFrontElimination || pair.Value == CardType.MatchBackElimination)
             {
-                matchResult.Add(itor.Key);
+                matchResult.Add(pair.Key);
             }
         }
         int _tmpClearUpCount = 0;
@@ -373,11 +373,11 @@ public partial class CardHandle : MonoBehaviour
     private void ClearUpAllSecondMatchCards()
     {
         var matchResult = new List<int>();
-        foreach (var itor in propDict)
+        foreach (var pair in propDict)
         {
-            if (itor.Value == CardType.SecondMatchFrontElimination || itor.Value == CardType.SecondMatchBackElimination)
+            if (pair.Value == CardType.SecondMatchFrontElimination || pair.Value == CardType.SecondMatchBackElimination)
             {
-                matchResult.Add(itor.Key);
+                matchResult.Add(pair.Key);
             }
         }
         int _tmpClearUpCount = 0;
@@ -478,17 +478,17 @@ public partial class CardHandle : MonoBehaviour
     {
         int result = -1;
         CardInfo _tmpInfo;
-        foreach (KeyValuePair<int, CardType> itor in propDict)
+        foreach (KeyValuePair<int, CardType> pair in propDict)
         {
-            _tmpInfo = allCardInfos[itor.Key];
+            _tmpInfo = allCardInfos[pair.Key];
             if (_tmpInfo.IsShow)
             {
                 if (_tmpInfo.UpperNodes == null || _tmpInfo.UpperNodes.Count == 0)
                 {
                     if (CardUtility.IsMatch(InType, _tmpInfo.Type))
                     {
-                        result = itor.Key;
-                        if (itor.Value != CardType.SecondMatchFrontElimination)
+                        result = pair.Key;
+                        if (pair.Value != CardType.SecondMatchFrontElimination)
                         {
                             _tmpInfo.IsShow = false;
                         }
@@ -579,9 +579,9 @@ public partial class CardHandle : MonoBehaviour
                 // A card stays on the board while any card in propDict can still match it,
                 // including cards that are covered or face down. Only a card with no possible
                 // partner is removed.
-                foreach (KeyValuePair<int, CardType> itor in propDict)
+                foreach (KeyValuePair<int, CardType> pair in propDict)
                 {
-                    if (CardUtility.IsMatch(allCardInfos[InIndex].Type, itor.Value))
+                    if (CardUtility.IsMatch(allCardInfos[InIndex].Type, pair.Value))
                     {
                         return;
                     }
@@ -596,15 +596,15 @@ public partial class CardHandle : MonoBehaviour
     private void CheckAllMatchProps()
     {
         var keyToRemoves = new List<int>();
-        foreach (KeyValuePair<int, CardType> itor in propDict)
+        foreach (KeyValuePair<int, CardType> pair in propDict)
         {
             // Only visible, uncovered cards are checked. The match search below still looks at
             // every entry in propDict.
-            if (allCardInfos[itor.Key].IsShow)
+            if (allCardInfos[pair.Key].IsShow)
             {
-                if (allCardInfos[itor.Key].UpperNodes == null || allCardInfos[itor.Key].UpperNodes.Count == 0)
+                if (allCardInfos[pair.Key].UpperNodes == null || allCardInfos[pair.Key].UpperNodes.Count == 0)
                 {
-                    keyToRemoves.Add(itor.Key);
+                    keyToRemoves.Add(pair.Key);
                 }
             }
         }
@@ -620,9 +620,9 @@ public partial class CardHandle : MonoBehaviour
             else
             {
                 bool _tmpNull = true;
-                foreach (KeyValuePair<int, CardType> itor in propDict)
+                foreach (KeyValuePair<int, CardType> pair in propDict)
                 {
-                    if (CardUtility.IsMatch(allCardInfos[keyToRemoves[i]].Type, itor.Value))
+                    if (CardUtility.IsMatch(allCardInfos[keyToRemoves[i]].Type, pair.Value))
                     {
                         _tmpNull = false;
                         break;
@@ -958,14 +958,14 @@ public partial class CardHandle : MonoBehaviour
         int _tmpRawardNum;
         if (InBonus.ID == 1)
         {
-            int num = 50 + (int)(currentLevelData.StageCostGold * 0.1f);
-            // For example, with StageCostGold 1000: num is 150. With a count of 1 the reward is
-            // 150 - 30 = 120. It never goes below half of num (75). A single-color streak then
+            int baseReward = 50 + (int)(currentLevelData.StageCostGold * 0.1f);
+            // For example, with StageCostGold 1000: baseReward is 150. With a count of 1 the reward is
+            // 150 - 30 = 120. It never goes below half of baseReward (75). A single-color streak then
             // doubles it to 240.
-            _tmpRawardNum = num - (0 == _tmpCount ? 0 : (int)(num * Mathf.Pow(0.2f, _tmpCount)));
+            _tmpRawardNum = baseReward - (0 == _tmpCount ? 0 : (int)(baseReward * Mathf.Pow(0.2f, _tmpCount)));
 
-            num = (int)(num * 0.5f);
-            _tmpRawardNum = _tmpRawardNum <= num ? num : _tmpRawardNum;
+            baseReward = (int)(baseReward * 0.5f);
+            _tmpRawardNum = _tmpRawardNum <= baseReward ? baseReward : _tmpRawardNum;
         }
         else
         {
