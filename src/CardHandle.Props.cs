@@ -243,7 +243,7 @@ public partial class CardHandle : MonoBehaviour
         }
     }
 
-    public void IsGoldUIActive(bool InActive)
+    public void SetGoldUIActive(bool InActive)
     {
         // Only real changes are passed to Pause, so repeated calls with the same value do not
         // unbalance the pause counter.
@@ -254,7 +254,7 @@ public partial class CardHandle : MonoBehaviour
         }
     }
 
-    public void IsUIActive(bool InActive)
+    public void SetUIActive(bool InActive)
     {
         if (isUIOpened != InActive)
         {

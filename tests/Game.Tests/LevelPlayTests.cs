@@ -553,11 +553,11 @@ namespace Game.Tests
         {
             Deal(10010011);
             Wait(2);
-            H.IsUIActive(true);
+            H.SetUIActive(true);
             int left = H.LeftTime;
             Wait(3);
             Assert.Equal(left, H.LeftTime);
-            H.IsUIActive(false);
+            H.SetUIActive(false);
             Wait(3);
             Assert.True(H.LeftTime < left);
             Click("TopRight/Exit");

@@ -1340,7 +1340,7 @@ namespace Assets.Scripts.UIController
             // Only in play, where CardHandle exists, is the card handler told that the gold UI is
             // open.
             if (null != CardHandle.Instance) {
-                CardHandle.Instance.IsGoldUIActive(true);
+                CardHandle.Instance.SetGoldUIActive(true);
             }
             OpenWind(ref shop, "prefab/UI/Shop");
             // ShopController.Instance must exist by now. OpenWind activates the shop, which is

@@ -601,7 +601,7 @@ namespace Assets.Scripts.UIController
                 PopWinManager.Instance.HideWind(gameObject, false);
                 if (null != CardHandle.Instance)
                 {
-                    CardHandle.Instance.IsGoldUIActive(false);
+                    CardHandle.Instance.SetGoldUIActive(false);
                 }
                 if (windback != null)
                 {

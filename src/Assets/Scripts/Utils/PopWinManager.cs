@@ -86,7 +86,7 @@ namespace Assets.Scripts.Utils
             }
             if (null != CardHandle.Instance && windStack.Count == 0)
             {
-                CardHandle.Instance.IsUIActive(false);
+                CardHandle.Instance.SetUIActive(false);
             }
             return gObj;
     	}
@@ -96,7 +96,7 @@ namespace Assets.Scripts.Utils
             windStack.Push(InGameObject);
             if (null != CardHandle.Instance)
             {
-                CardHandle.Instance.IsUIActive(true);
+                CardHandle.Instance.SetUIActive(true);
             }
     	}
 
