@@ -435,10 +435,10 @@ namespace Card.UI {
     /// up the new target by itself, so no second coroutine is started in the same direction.
     /// </summary>
     public void ChangeScore(int InScore) {
-      var gtr = InScore > trueScore;
+      var isHigher = InScore > trueScore;
       trueScore = InScore;
 
-      if (gtr) {
+      if (isHigher) {
         if (!isAddScoreAnimPlaying) {
           // 数值滚动动画
           StartCoroutine(AddScoreEnumerator());
@@ -454,12 +454,12 @@ namespace Card.UI {
 
     private IEnumerator AddScoreEnumerator() {
       isAddScoreAnimPlaying = true;
-      var count = 7;
+      var step = 7;
       var waitSecond = new WaitForSeconds(0.01f);
       // Rolls up by 7 each 0.01 s, then snaps to the exact value. For example, 0 to 50 shows 7, 14
       // … 49, then 50.
-      while (trueScore - displayScore > count) {
-        displayScore += count;
+      while (trueScore - displayScore > step) {
+        displayScore += step;
         DisplayScore(displayScore);
         yield return waitSecond;
       }
@@ -471,11 +471,11 @@ namespace Card.UI {
 
     private IEnumerator SubScoreEnumerator() {
       isSubScoreAnimPlaying = true;
-      var count = 5;
+      var step = 5;
       var waitSecond = new WaitForSeconds(0.01f);
       // Rolls down by 5 each step, then snaps to the exact value.
-      while (displayScore - trueScore > count) {
-        displayScore -= count;
+      while (displayScore - trueScore > step) {
+        displayScore -= step;
         DisplayScore(displayScore);
         yield return waitSecond;
       }
@@ -1200,7 +1200,7 @@ namespace Card.UI {
     public void AddRewardType(CardSuit InSuit) {
       // Suit values below 2 use the red tip, the rest use black.
       tipStack.Push(UGUITools.AddChild(
-        (int) InSuit < 2 ? redTipObj : blackTipObj, rewardTipParent));
+        InSuit < CardSuit.Spade ? redTipObj : blackTipObj, rewardTipParent));
     }
 
     public void SubRewardTip() {
