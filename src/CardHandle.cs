@@ -400,12 +400,12 @@ public partial class CardHandle : MonoBehaviour {
             // An empty side pile while upper cards remain is the stuck state. Bombs are removed
             // and the end-game and extra-card buttons are shown; otherwise those buttons are
             // hidden.
-            bool temp = _usableCardNum == 0 && allUpperCardDict.Count > 0;
-            if (temp)
+            bool isStuck = _usableCardNum == 0 && allUpperCardDict.Count > 0;
+            if (isStuck)
             {
                 RemoveAllBomb();
             }
-            SetEndGameAndMoreCardBtnActivity(temp);
+            SetEndGameAndMoreCardBtnActivity(isStuck);
             dynamicTrigger.UpdateTrigger();
             if(null != OnSubCardCountChange)
                 OnSubCardCountChange(value);
@@ -854,17 +854,17 @@ public partial class CardHandle : MonoBehaviour {
                 splitSubAndMainIndex = cardInfoCollection.SubHeadIndex + usableCardNum;
                 var failPropIDs = GetFailCard();
                 //增补卡牌数+神牌数+信封(失败的道具卡牌)
-                int tmpInt = (null != failPropIDs ? failPropIDs.Count : 0) + autoAddCardCount + currentLevelData.JokerCardNum;
+                int tmpInsertCount = (null != failPropIDs ? failPropIDs.Count : 0) + autoAddCardCount + currentLevelData.JokerCardNum;
                 // Insert positions are drawn from splitUpperAndSubIndex + 5 to
                 // splitSubAndMainIndex - 3, which keeps them away from both ends of the side pile.
                 // No positions are drawn when nothing is inserted.
-                int[] indexArray = (0 != tmpInt) ? Utility.RandomIndex(splitUpperAndSubIndex + 5,splitSubAndMainIndex - 3, tmpInt) : null;
-                splitSubAndMainIndex += tmpInt;
+                int[] indexArray = (0 != tmpInsertCount) ? Utility.RandomIndex(splitUpperAndSubIndex + 5,splitSubAndMainIndex - 3, tmpInsertCount) : null;
+                splitSubAndMainIndex += tmpInsertCount;
                 // The side head is the last side index. Continuing the example with 3 inserts, the
                 // split becomes 63 and the head 62.
                 subCardInfosHead = splitSubAndMainIndex - 1;
                 subCardInfosTail = cardInfoCollection.SubHeadIndex;
-                mainCardInfosHead = cardInfoCollection.MainCardInfoIndex + usableCardNum + tmpInt - 1;
+                mainCardInfosHead = cardInfoCollection.MainCardInfoIndex + usableCardNum + tmpInsertCount - 1;
                 mainCardStack = new Stack<int>();
                 //炸弹堆
                 if(null != bombCoroutine)
@@ -884,12 +884,12 @@ public partial class CardHandle : MonoBehaviour {
                 int tmpLen = tmp.Length;
                 if (tmpLen > 0)
                 {
-                    int[] timeInts = new int[tmpLen];
+                    int[] starScores = new int[tmpLen];
                     for (int i = 0; i < tmpLen; i++)
                     {
-                        timeInts[i] = Convert.ToInt32(tmp[i]);
+                        starScores[i] = Convert.ToInt32(tmp[i]);
                     }
-                    mainUI.InitScore(timeInts);
+                    mainUI.InitScore(starScores);
                 }
                 trueScore = 0;
                 tmpGold = 0;
@@ -919,7 +919,7 @@ public partial class CardHandle : MonoBehaviour {
                 // the new level's collections.
                 CreateNode(cardInfoCollection.CardInfos, indexArray, failPropIDs, cardInfoCollection.DealCards, giftIndex, cardInfoCollection.FrontCardCount);
                 // The stock count takes in the inserted cards too, as every draw lowers it.
-                usableCardNum += tmpInt;
+                usableCardNum += tmpInsertCount;
                 // Reward state is built once per handle and only cleared on later plays.
                 if (isRewardInited)
                 {
