@@ -24,22 +24,22 @@ public class CardPools : MonoSingleton<CardPools> {
         trans.localPosition = Vector3.one * 500;
         pools = new Dictionary<CardType, Queue<CardPoolItem>>(100);
 
-        UnityEngine.Object obj1 = Resources.Load("Prefab/Card/CardFront");
+        UnityEngine.Object cardFrontObj = Resources.Load("Prefab/Card/CardFront");
         // Indexed by (int)CardType in NewGameObject, so this order must match the enum; the first
         // twelve entries share the front prefab.
         cardObjects = new UnityEngine.Object[] {
-            obj1,
-            obj1,
-            obj1,
-            obj1,
-            obj1,
-            obj1,
-            obj1,
-            obj1,
-            obj1,
-            obj1,
-            obj1,
-            obj1,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
+            cardFrontObj,
             Resources.Load("Prefab/Card/CardBack"),
             Resources.Load("Prefab/Card/TooltipHighLight"),
             Resources.Load("FX/Streak"),

@@ -106,9 +106,9 @@ public class GameObjectPools : MonoSingleton<GameObjectPools> {
         List<ObjectType> removes = new List<ObjectType>(poolDict.Count);
         foreach (KeyValuePair<ObjectType, Dictionary<string, Queue<PoolItem>>> item in poolDict) {
             if (item.Key != InType) {
-                foreach (KeyValuePair<string, Queue<PoolItem>> item2 in item.Value) {
-                    while (item2.Value.Count > 0) {
-                        Destroy(item2.Value.Dequeue().GameObj);
+                foreach (KeyValuePair<string, Queue<PoolItem>> pathQueue in item.Value) {
+                    while (pathQueue.Value.Count > 0) {
+                        Destroy(pathQueue.Value.Dequeue().GameObj);
                     }
                 }
 
