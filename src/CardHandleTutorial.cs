@@ -422,7 +422,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
             // Non-zero types other than the second-elimination kinds get -100; the rest take the
             // next icon index. This throws if more cards need an icon than the table holds.
             allNodes[i].Init(i,
-                0 != (int)allCardInfos[i].Type && allCardInfos[i].Type != CardType.SecondElimination &&
+                allCardInfos[i].Type != CardType.Normal && allCardInfos[i].Type != CardType.SecondElimination &&
                 allCardInfos[i].Type != CardType.SecondMatchFrontElimination
                     ? -100
                     : propIconIndices[pIndex++], allCardInfos[i], this); // 这里需要加上相应的道具卡图标矫正值
@@ -675,11 +675,11 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                         else
                         {
                             float time = 0.6f;
-                            Vector3 vector3 = Vector3.forward * 30f;
+                            Vector3 shakeStrength = Vector3.forward * 30f;
                             // A wrong card shakes, and its rotation is restored when the shake
                             // ends.
                             InNode.RaycastEnable = false;
-                            InNode.Trans.DOShakeRotation(time, vector3, 12, 100f).OnComplete(() =>
+                            InNode.Trans.DOShakeRotation(time, shakeStrength, 12, 100f).OnComplete(() =>
                             {
                                 InNode.Trans.localRotation = InNode.Info.LocalRotation;
                                 InNode.RaycastEnable = true;
@@ -791,19 +791,19 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
     {
         SetShadowActivity(true);
 
-        float pre = 0.15f;
+        float halfTurnTime = 0.15f;
 
         CardNodeTutorial node = allNodes[InIndex];
-        WaitForSeconds wait = new WaitForSeconds(pre);
+        WaitForSeconds wait = new WaitForSeconds(halfTurnTime);
         Vector3 angle = node.Trans.localEulerAngles;
 
         node.Trans.DORotate(
             angle + Vector3.up * 90,
-            pre);
+            halfTurnTime);
         yield return wait;
         // TurnNode swaps in a new object halfway through the flip, while the card is edge-on.
         node = TurnNode(InIndex);
-        node.Trans.DORotate(angle, pre);
+        node.Trans.DORotate(angle, halfTurnTime);
         yield return wait;
 
         // False is used by undo: the card is being turned back face down and must not be
@@ -919,9 +919,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         }
         else
         {
-            float factor = trans.localPosition.x >= target.x ? 360 : -360;
+            float spinAngle = trans.localPosition.x >= target.x ? 360 : -360;
             trans.DOLocalMove(target, preTime).SetEase(Ease.InBack);
-            trans.DOLocalRotate(Vector3.forward * factor, preTime, RotateMode.FastBeyond360);
+            trans.DOLocalRotate(Vector3.forward * spinAngle, preTime, RotateMode.FastBeyond360);
         }
 
         preTime *= 0.5f;
@@ -943,8 +943,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
     private IEnumerator ClearSecondEliminationCardEnumerator(CardNodeTutorial InNode)
     {
         SetShadowActivity(true);
-        float factor = 0.6f;
-        WaitForSeconds wait = new WaitForSeconds(factor);
+        float flyTime = 0.6f;
+        WaitForSeconds wait = new WaitForSeconds(flyTime);
         AchievementData soulCountAchievementData = Framework.SQLite3.DynamicData.GetInstance().GetAchievementDataByIndex(6);
         soulCountAchievementData.Count += 1;
         Framework.SQLite3.DynamicData.GetInstance().UpdateAchievementData(soulCountAchievementData, true);
@@ -955,9 +955,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         // screen.
         int popIndex = StackPop(); // 获得当前主牌堆顶部索引
         CardNodeTutorial node = allNodes[popIndex];
-        node.Trans.DOLocalMove(InNode.transform.localPosition, factor);
+        node.Trans.DOLocalMove(InNode.transform.localPosition, flyTime);
         node.Trans
-            .DOLocalRotate(Vector3.forward * 390f, factor, RotateMode.FastBeyond360)
+            .DOLocalRotate(Vector3.forward * 390f, flyTime, RotateMode.FastBeyond360)
             .SetEase(Ease.InCubic);
 
         yield return wait;
@@ -990,8 +990,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
             endPos.y = endPos.y + 200;
         }
 
-        node.Trans.DOLocalMove(endPos, factor);
-        node.Trans.DOLocalRotate(Vector3.forward * 720, factor, RotateMode.FastBeyond360);
+        node.Trans.DOLocalMove(endPos, flyTime);
+        node.Trans.DOLocalRotate(Vector3.forward * 720, flyTime, RotateMode.FastBeyond360);
 
         yield return wait;
 
@@ -1024,8 +1024,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
     // 显示tooltip，tooltip尾部的固定显示
     private void ShowTooltip()
     {
-        float factor = 0.5f;
-        Vector3 vector3 = Vector3.forward * 45f;
+        float shakeTime = 0.5f;
+        Vector3 shakeStrength = Vector3.forward * 45f;
         if (mainCardStack.Count > 0)
         {
             int preIndex = mainCardStack.Peek();
@@ -1040,35 +1040,35 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                         //Cardnode store current card node trans
                         //Temp to store ref of current card node
                         CardNodeTutorial temp = allNodes[keyValuePair.Key];
-                        temp.Trans.DOShakeRotation(factor, vector3, 10, 90f).OnComplete(()=>{temp.Trans.localRotation = temp.Info.LocalRotation; });
+                        temp.Trans.DOShakeRotation(shakeTime, shakeStrength, 10, 90f).OnComplete(()=>{temp.Trans.localRotation = temp.Info.LocalRotation; });
                     }
                 }
             }
         }
 
-        foreach (KeyValuePair<int, CardType> keyValuePair1 in propDict)
+        foreach (KeyValuePair<int, CardType> leftPair in propDict)
         {
-            if (allCardInfos[keyValuePair1.Key].IsShow)
+            if (allCardInfos[leftPair.Key].IsShow)
             {
-                if (null == allCardInfos[keyValuePair1.Key].UpperNodes ||
-                    0 == allCardInfos[keyValuePair1.Key].UpperNodes.Count)
+                if (null == allCardInfos[leftPair.Key].UpperNodes ||
+                    0 == allCardInfos[leftPair.Key].UpperNodes.Count)
                 {
                     // Shakes both cards of each uncovered, face-up prop pair, so a pair is shaken
                     // once from each side.
-                    foreach (KeyValuePair<int, CardType> keyValuePair2 in propDict)
+                    foreach (KeyValuePair<int, CardType> rightPair in propDict)
                     {
-                        if (keyValuePair1.Key != keyValuePair2.Key && allCardInfos[keyValuePair2.Key].IsShow)
+                        if (leftPair.Key != rightPair.Key && allCardInfos[rightPair.Key].IsShow)
                         {
-                            if (null == allCardInfos[keyValuePair2.Key].UpperNodes ||
-                                0 == allCardInfos[keyValuePair2.Key].UpperNodes.Count)
+                            if (null == allCardInfos[rightPair.Key].UpperNodes ||
+                                0 == allCardInfos[rightPair.Key].UpperNodes.Count)
                             {
-                                if (CardUtility.IsMatch(allCardInfos[keyValuePair1.Key].Type,
-                                    allCardInfos[keyValuePair2.Key].Type))
+                                if (CardUtility.IsMatch(allCardInfos[leftPair.Key].Type,
+                                    allCardInfos[rightPair.Key].Type))
                                 {
-                                    CardNodeTutorial tempI = allNodes[keyValuePair1.Key];
-                                    tempI.Trans.DOShakeRotation(factor, vector3, 10, 90f).OnComplete(()=>{tempI.Trans.localRotation = tempI.Info.LocalRotation; });
-                                    CardNodeTutorial tempJ = allNodes[keyValuePair2.Key];
-                                    tempJ.Trans.DOShakeRotation(factor, vector3, 10, 90f).OnComplete(()=>{tempJ.Trans.localRotation = tempJ.Info.LocalRotation; });
+                                    CardNodeTutorial tempI = allNodes[leftPair.Key];
+                                    tempI.Trans.DOShakeRotation(shakeTime, shakeStrength, 10, 90f).OnComplete(()=>{tempI.Trans.localRotation = tempI.Info.LocalRotation; });
+                                    CardNodeTutorial tempJ = allNodes[rightPair.Key];
+                                    tempJ.Trans.DOShakeRotation(shakeTime, shakeStrength, 10, 90f).OnComplete(()=>{tempJ.Trans.localRotation = tempJ.Info.LocalRotation; });
                                 }
                             }
                         }
@@ -1188,8 +1188,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
     {
         Pause(true);
         SetShadowActivity(true);
-        float factor = 0.3f;
-        WaitForSeconds wait = new WaitForSeconds(factor);
+        float dealTime = 0.3f;
+        WaitForSeconds wait = new WaitForSeconds(dealTime);
         int[] cards = shuffle.GetCards(InAddCount);
         int maxCardsIndex = allCardInfos.Count;
 
@@ -1203,8 +1203,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                 Vector3.one, new Quaternion(0, 0, 0.7f, 0.7f), int.MaxValue));
             allNodes.Add(poolItems[maxCardsIndex].TutorialNode);
             allNodes[maxCardsIndex].Init(maxCardsIndex, cards[preValue], allCardInfos[maxCardsIndex], this);
-            allNodes[maxCardsIndex].Trans.DOLocalPath(path, factor, PathType.Linear, PathMode.Full3D, 10);
-            allNodes[maxCardsIndex].Trans.DOLocalRotate(Vector3.zero, factor);
+            allNodes[maxCardsIndex].Trans.DOLocalPath(path, dealTime, PathType.Linear, PathMode.Full3D, 10);
+            allNodes[maxCardsIndex].Trans.DOLocalRotate(Vector3.zero, dealTime);
             AudioManager.Instance.PlaySound(AudioName.CardFlip);
             yield return wait;
 
@@ -1246,7 +1246,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
     private IEnumerator MoveHeadToSubEnumerator()
     {
         SetShadowActivity(true);
-        float factor = 0.25f;
+        float halfTurnTime = 0.25f;
         
         AudioManager.Instance.PlaySound(AudioName.CoinsBuyBTN);
         // Undoing a draw returns it to the stock count. This happens even for non-Normal cards,
@@ -1258,9 +1258,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         // Changes the pivot so the card flips around one edge while it travels to the midpoint.
         trans.ResetPivot(Vector2.up * 0.5f);
         float middleX = (mainHeadPos.x + subHeadPos.x) * 0.5f;
-        WaitForSeconds wait = new WaitForSeconds(factor);
-        trans.DORotate(Vector3.up * 90f, factor, RotateMode.FastBeyond360);
-        trans.DOLocalMoveX(middleX, factor);
+        WaitForSeconds wait = new WaitForSeconds(halfTurnTime);
+        trans.DORotate(Vector3.up * 90f, halfTurnTime, RotateMode.FastBeyond360);
+        trans.DOLocalMoveX(middleX, halfTurnTime);
 
         yield return wait;
 
@@ -1268,8 +1268,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
 
         trans = node.RectTrans;
         trans.SetParent(subParent);
-        trans.DORotate(Vector3.zero, factor, RotateMode.FastBeyond360);
-        trans.DOLocalMoveX(subHeadPos.x, factor);
+        trans.DORotate(Vector3.zero, halfTurnTime, RotateMode.FastBeyond360);
+        trans.DOLocalMoveX(subHeadPos.x, halfTurnTime);
 
         yield return wait;
 
@@ -1506,12 +1506,12 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
     private IEnumerator MoveAndRotateTransEnumerator(int InIndex)
     {
         CardNodeTutorial node = allNodes[InIndex];
-        float factor = 0.15f;
+        float halfTurnTime = 0.15f;
         RectTransform rect = node.RectTrans;
         rect.ResetPivot(new Vector2(1f, 0.5f));
-        WaitForSeconds wait = new WaitForSeconds(factor);
-        rect.DOLocalMoveX((mainHeadPos.x + subHeadPos.x) * 0.5f, factor);
-        rect.DORotate(Vector3.down * 90, factor);
+        WaitForSeconds wait = new WaitForSeconds(halfTurnTime);
+        rect.DOLocalMoveX((mainHeadPos.x + subHeadPos.x) * 0.5f, halfTurnTime);
+        rect.DORotate(Vector3.down * 90, halfTurnTime);
         yield return wait;
         node = TurnNode(InIndex);
 
@@ -1519,8 +1519,8 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
         rect.SetParent(mainParent);
         rect.SetAsLastSibling();
         rect.pivot = new Vector2(0f, 0.5f); // left pivot
-        rect.DOLocalMoveX(mainHeadPos.x - 66, factor);
-        rect.DORotate(Vector3.zero, factor);
+        rect.DOLocalMoveX(mainHeadPos.x - 66, halfTurnTime);
+        rect.DORotate(Vector3.zero, halfTurnTime);
 
         yield return wait;
 
@@ -1539,10 +1539,10 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
             // Splits the stock into InCount equal bands and picks one slot in each. For example
             // tail 10, head 22, 3 cards gives width 4, so the bands are [10,13), [14,17)... Range
             // with int arguments excludes its upper end.
-            int factor = (InHeadIndex - InTailIndex) / InCount;
+            int bandWidth = (InHeadIndex - InTailIndex) / InCount;
             for (int i = 0; i < InCount; i++)
             {
-                resultArray[i] = UnityEngine.Random.Range(InTailIndex + i * factor, InTailIndex + (i + 1) * factor - 1);
+                resultArray[i] = UnityEngine.Random.Range(InTailIndex + i * bandWidth, InTailIndex + (i + 1) * bandWidth - 1);
                 for (int j = 0; j < i; j++)
                 {
                     if (resultArray[j] == resultArray[i])
@@ -1718,9 +1718,9 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
             else
             {
                 bool result = true;
-                foreach (KeyValuePair<int, CardType> keyValuePair2 in propDict)
+                foreach (KeyValuePair<int, CardType> pair in propDict)
                 {
-                    if (CardUtility.IsMatch(allCardInfos[indices[i]].Type, keyValuePair2.Value))
+                    if (CardUtility.IsMatch(allCardInfos[indices[i]].Type, pair.Value))
                     {
                         result = false;
                         break;
@@ -1778,7 +1778,7 @@ public class CardHandleTutorial : MonoSingleton<CardHandleTutorial>
                 {
                     // Only Normal (0) and SecondElimination faces show a suit and rank that need
                     // restyling.
-                    if (0 == (int)allCardInfos[i].Type || allCardInfos[i].Type == CardType.SecondElimination)
+                    if (allCardInfos[i].Type == CardType.Normal || allCardInfos[i].Type == CardType.SecondElimination)
                     {
                         allNodes[i].SetDetails(Type);
                     }
