@@ -14,8 +14,7 @@ public class CardAnim : MonoBehaviour {
             // Needs an active object named exactly "Traget"; Find returns null otherwise and this
             // line throws.
             var p = CalcutePos(GameObject.Find("Traget").transform.localPosition);
-            var path_p = p;
-            path = CardUtility.CalculateThirdOrderBezierPathCard(20,path_p);
+            path = CardUtility.CalculateThirdOrderBezierPathCard(20,p);
             // Snaps to the first path point so the tween starts off-screen, not from where the
             // card stands.
             transform.localPosition = path[0];
