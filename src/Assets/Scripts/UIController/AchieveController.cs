@@ -83,7 +83,7 @@ namespace Assets.Scripts.UIController
         public void Init()
         {
             // The achievement data at index 2 is the one whose Count InitAchiCount refreshes.
-            achiData = DynamicData.GetInstance().GetAchievementDataByIndex(2);
+            achiData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.AchievementCount);
             isMoving = false;
             InitAchiCount();
             InitAchiList(currentTab);
@@ -113,7 +113,7 @@ namespace Assets.Scripts.UIController
         /// </summary>
         void InitAchiCount()
         {
-            achiData = DynamicData.GetInstance().GetAchievementDataByIndex(2);
+            achiData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.AchievementCount);
 
             if (achiData != null)
             {

@@ -1,4 +1,5 @@
 using Assets.PeltaLor.Analysis;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using Framework.SQLite3;
 using UnityEngine;
@@ -50,7 +51,7 @@ namespace Assets.Scripts.UIController
             textHint.text = string.Empty;
             inputName.text = Player.Instance.Name;
             textTip.text = string.Empty;
-            renameTime = DynamicData.GetInstance().GetAchievementDataByIndex(21);
+            renameTime = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.RenameTime);
             // Cost grows linearly with the rename count in achievement slot 21 and is capped: base
             // 100, interval 50 and 3 prior renames give 250, unless LimitThreshold is lower.
             cost = Mathf.Min(nameCost.Cost + renameTime.Count * nameCost.Interval, nameCost.LimitThreshold);

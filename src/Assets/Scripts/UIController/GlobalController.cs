@@ -324,7 +324,7 @@ namespace Assets.Scripts.UIController
             // A level of 0 is replaced with a starting ID before the split, so the first planet
             // counts as unlocked.
             if (Player.Instance.Level == 0)
-                Player.Instance.Level = 10010001;
+                Player.Instance.Level = Constants.LEVEL_1;
             // The level ID carries the planet in its upper digits and the level within the planet
             // in its last four. For 10010001, this gives levelInPlanet 1 and planetLevel 10010000.
             // A planet is unlocked when its ID does not exceed that value.

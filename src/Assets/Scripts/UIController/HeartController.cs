@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using Framework.SQLite3;
 using Framework.Tools;
@@ -65,7 +66,7 @@ namespace Assets.Scripts.UIController
 			string Status;
 			if (Player.Instance.Gold >= heartInfo.ActualNeedNum) {
 				// A player already at 5 lives cannot buy more; the button is re-enabled at once.
-				if (Player.Instance.Life == 5) {
+				if (Player.Instance.Life == Constants.HEART_MAX) {
 					MainFrontController.Instance.PopNeedNotLive ();
 					// Every branch that does not start the coroutine must re-enable clicks here.
 					clickAble = true;
@@ -91,7 +92,7 @@ namespace Assets.Scripts.UIController
 			MonoSingleton<AudioManager>.Instance.PlaySound(AudioName.BTNClick);
 			string Status;
 			if (Player.Instance.Gold >= fullheartInfo.ActualNeedNum) {
-				if (Player.Instance.Life == 5) {
+				if (Player.Instance.Life == Constants.HEART_MAX) {
 					MainFrontController.Instance.PopNeedNotLive ();
 					clickAble = true;
 					Status = "PopNeedNotLive";
@@ -123,7 +124,7 @@ namespace Assets.Scripts.UIController
 			else
 				Player.Instance.Life = Player.Instance.MaxLife;
 			// Counts life purchases toward the achievement stored at index 22.
-			AchievementData everAchievementData = DynamicData.GetInstance ().GetAchievementDataByIndex (22);
+			AchievementData everAchievementData = DynamicData.GetInstance ().GetAchievementDataByIndex ((int)Constants.AchieveInfo.PurchaseHeart);
 			everAchievementData.Count += 1;
 			DynamicData.GetInstance ().UpdateAchievementData (everAchievementData, true);
 			clickAble = true;

@@ -8,6 +8,7 @@ using Framework.SQLite3;
 using System.Resources;
 using Framework.Tools;
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using Assets.PeltaLor.Analysis;
 namespace Assets.Scripts.UIController
@@ -240,7 +241,7 @@ namespace Assets.Scripts.UIController
                         {
                             // Level 0 is replaced with a default so the region math below has a
                             // valid value; this also writes back to the player.
-                            Player.Instance.Level = 10010001;
+                            Player.Instance.Level = Constants.LEVEL_1;
                         }
                         // Level splits into a planet base and a level within it. Example: 10010001
                         // gives region 1 and base 10000000; the task is playable once that base
@@ -360,7 +361,7 @@ namespace Assets.Scripts.UIController
         {
             // Item 30000001 marks the bonus gift as granted; a count of 0 means it is still due.
             // GainFestivalGifts decides whether all boxes qualify.
-            ItemData santaData = DynamicData.GetInstance().GetItemData(30000001);
+            ItemData santaData = DynamicData.GetInstance().GetItemData(Constants.ITEM_SANTA);
             if (DynamicData.GetInstance().GainFestivalGifts() && santaData != null && santaData.Count == 0)
             {
                 ChristmasEvent santaEvents = StaticData.GetInstance().GetChristmasEventSanta();
@@ -384,7 +385,7 @@ namespace Assets.Scripts.UIController
 
             // Marks the bonus as granted so later checks skip it. It is set only after the wait,
             // so closing the window during those 3.5 s skips the grant until the next check.
-            DynamicData.GetInstance().UpdateItemData(30000001, 1,true);
+            DynamicData.GetInstance().UpdateItemData(Constants.ITEM_SANTA, 1,true);
             MainFrontController.Instance.StopFestReset();
         }
 
@@ -413,7 +414,7 @@ namespace Assets.Scripts.UIController
                // ResetCostCur 20000001 is handled here; other currencies do nothing on this path.
                if (LocalDynamicData.GetInstance().ResetHintShow == 1)
                 {
-                    if (christmasEvent.ResetCostCur == 20000001)
+                    if (christmasEvent.ResetCostCur == Constants.ITEM_GOLD)
                     {
                         if (Player.Instance.Gold >= christmasEvent.ResetCost)
                         {

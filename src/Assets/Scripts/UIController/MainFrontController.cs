@@ -188,7 +188,7 @@ namespace Assets.Scripts.UIController
 
         public void Start()
         {
-            borderTop.GetComponent<ScrollView.TopScrollController>().ChangeItem(1, true);
+            borderTop.GetComponent<ScrollView.TopScrollController>().ChangeItem((int)Constants.TopItem.Mail, true);
             //判断邮件状态
             CheckEmailState();
         }
@@ -213,11 +213,11 @@ namespace Assets.Scripts.UIController
         public void StartLoad()
         {
             // 获取最新关卡数据
-            if (LocalDynamicData.GetInstance().CurrentLevel < 10010001) {
-                LocalDynamicData.GetInstance().CurrentLevel = 10010001;
+            if (LocalDynamicData.GetInstance().CurrentLevel < Constants.LEVEL_1) {
+                LocalDynamicData.GetInstance().CurrentLevel = Constants.LEVEL_1;
             }
-            if (Player.Instance.Level < 10010001) {
-                Player.Instance.Level = 10010001;
+            if (Player.Instance.Level < Constants.LEVEL_1) {
+                Player.Instance.Level = Constants.LEVEL_1;
             }
             // This stops every running countdown on this component. The isCountSale, isShopSale
             // and isCountDown guards are cleared right after, because the coroutines that would
@@ -338,12 +338,12 @@ namespace Assets.Scripts.UIController
                         }
                     }
                 }
-                borderTop.GetComponent<ScrollView.TopScrollController>().ChangeItem(2, true);
+                borderTop.GetComponent<ScrollView.TopScrollController>().ChangeItem((int)Constants.TopItem.Holiday, true);
 
             }
             else if (curTime >= endTime && curTime <= lastTime)
             {
-                borderTop.GetComponent<ScrollView.TopScrollController>().ShowItems(new int[] {2});
+                borderTop.GetComponent<ScrollView.TopScrollController>().ShowItems(new int[] {(int)Constants.TopItem.Holiday});
                 Player.Instance.FestivalTime = "close soon";
             }
             else
@@ -463,7 +463,7 @@ namespace Assets.Scripts.UIController
                 {
                     // An entry time older than StartTime marks a window not yet seen. Setting it
                     // to now makes the pop-up fire once per sale window.
-                    if (Player.Instance.Level <= 10020012 && curTime > startTime && curTime < endTime && enterTime < startTime)
+                    if (Player.Instance.Level <= Constants.LEVEL_2_12 && curTime > startTime && curTime < endTime && enterTime < startTime)
                     {
                         enterTime = curTime;
                         Player.Instance.SaleActiveTime = enterTime + string.Empty;
@@ -681,7 +681,7 @@ namespace Assets.Scripts.UIController
 
         public void ShowHolidayIcon(bool isActive)
         {
-            Instance.SetTopIconActive(2, isActive);
+            Instance.SetTopIconActive((int)Constants.TopItem.Holiday, isActive);
         }
 
         /// <summary>
@@ -781,7 +781,7 @@ namespace Assets.Scripts.UIController
                     isShow = true;
                 }
             }
-            Instance.SetTopIconActive(1, isShow);
+            Instance.SetTopIconActive((int)Constants.TopItem.Mail, isShow);
         }
 
         /// <summary>
@@ -796,7 +796,7 @@ namespace Assets.Scripts.UIController
             }
             else
             { 
-                Instance.SetTopIconActive(1, true);
+                Instance.SetTopIconActive((int)Constants.TopItem.Mail, true);
                 JudgeDayFirstLogin();
             }
         }
@@ -944,8 +944,8 @@ namespace Assets.Scripts.UIController
                 {
                     // Setting IconId fires UpdatePhoto again through the Player callback with the
                     // new id. The sprite set just below is applied once more by that call.
-                    Player.Instance.IconId = 20400002;
-                    Item queryItem = StaticData.GetInstance().GetItemById(20400002);
+                    Player.Instance.IconId = Constants.ICONID_DEFAULT;
+                    Item queryItem = StaticData.GetInstance().GetItemById(Constants.ICONID_DEFAULT);
                     if (queryItem != null) {
                         topFace.sprite = Resources.Load("Texture/figure/" + queryItem.Icon, typeof(Sprite)) as Sprite; 
                     }
@@ -1522,7 +1522,7 @@ namespace Assets.Scripts.UIController
             // nothing is shared.
             if (Facebook.Unity.FB.IsLoggedIn)
             {
-				AchievementData achieveData = DynamicData.GetInstance().GetAchievementDataByIndex(4);
+				AchievementData achieveData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.ScoreAll);
 				if (achieveData != null)
 				{
 					string shareTitle = "Score:" + achieveData.Count + " ,Come to Join this fantastic journey!";
@@ -1861,7 +1861,7 @@ namespace Assets.Scripts.UIController
             // CAN_SHOW_AD must be 1. Any other value shows the no-ad panel.
             if (PlayerPrefs.GetInt("CAN_SHOW_AD", 0) == 1)
             {
-                if (PlayerPrefs.GetInt("AD_PLAY_COUNT", 0) >= PlayerPrefs.GetInt("REMOTE_ADD_OFFSET", 5))
+                if (PlayerPrefs.GetInt("AD_PLAY_COUNT", 0) >= PlayerPrefs.GetInt("REMOTE_ADD_OFFSET", Constants.AD_PLAY_OFFSET))
                 {
                     Debug.Log("已经超过每日播放次数限制");
                     OnSatelliteClick(true);
@@ -1897,7 +1897,7 @@ namespace Assets.Scripts.UIController
                 // Skipped or failed results are only logged.
                 case ShowResult.Finished:
                     Debug.Log("Ad Finished. Rewarding player...");
-                    Player.Instance.Gold += 1000;
+                    Player.Instance.Gold += Constants.AD_REWARD_GOLD;
                     AdSuc();
                     break;
                 default:
@@ -1915,7 +1915,7 @@ namespace Assets.Scripts.UIController
             // of the day.
             int playCount = PlayerPrefs.GetInt("AD_PLAY_COUNT", 0) + 1;
             PlayerPrefs.SetInt("AD_PLAY_COUNT", playCount);
-            AchievementData adsData = DynamicData.GetInstance().GetAchievementDataByIndex(17);
+            AchievementData adsData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.WatchAdCount);
             adsData.Count += 1;
             DynamicData.GetInstance().UpdateAchievementData(adsData, true);
             if (adCallback != null)
@@ -2079,7 +2079,7 @@ namespace Assets.Scripts.UIController
         private void FbUserNameCallback(string fbname)
         {
 
-            AchievementData feedback = DynamicData.GetInstance().GetAchievementDataByIndex(21);
+            AchievementData feedback = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.RenameTime);
             // The Facebook name replaces the player name only while achievement 21 has a count
             // below 1 and the name is not empty.
             if (feedback != null && feedback.Count < 1 && !string.Empty.Equals(fbname))

@@ -55,7 +55,7 @@ namespace Assets.Scripts.UIController  {
             bgGuang2 = itemTrans.Find("bg_guang/bg_guang2").GetComponent<Image>();
             // Width of the screen in units of a 1080-high reference, so a 1920x1080 screen gives
             // 1920 and a 2340x1080 screen gives 2340.
-            realWidth = Screen.width * 1080f / Screen.height;
+            realWidth = Screen.width * Constants.BASE_HEIGHT / Screen.height;
             // The scroll content is 3840 minus the visible width, so scrolling can span the full
             // 3840-wide map and no further; a 1920-wide view gives a 1920-wide content panel.
             itemTrans.GetComponent<RectTransform>().sizeDelta = new Vector2(3840 - realWidth, 1080);
@@ -567,7 +567,7 @@ namespace Assets.Scripts.UIController  {
                 // spare width; at realWidth 1920 the clamp is 0.
                 vtPanel.x = 300 - postionNew.x;
 
-                float maxOffset = (1920 - realWidth) / 2f;
+                float maxOffset = (Constants.BASE_WIDTH - realWidth) / 2f;
                 if(postionNew.x < 0 && vtPanel.x > maxOffset) {
                     vtPanel.x = maxOffset;
                 } else if(postionNew.x > 0 && vtPanel.x < -maxOffset) {

@@ -71,7 +71,7 @@ public class SuccessController : MonoBehaviour
         /// </summary>
         void changePlanet()
         {
-            AchievementData data = DynamicData.GetInstance().GetAchievementDataByIndex(0);
+            AchievementData data = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.PlanetCount);
             if (data != null)
             {
                 data.Count = LocalDynamicData.GetInstance().GetCurrentPlanetIndex() + 1;

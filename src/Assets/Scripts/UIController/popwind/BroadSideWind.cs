@@ -1,3 +1,4 @@
+using Assets.Scripts.define;
 using DG.Tweening;
 using Framework.SQLite3;
 using UnityEngine;
@@ -71,7 +72,7 @@ namespace Assets.Scripts.UIController.popwind
 			// any other value opens the reset window instead.
 			if (Assets.Scripts.Data.LocalDynamicData.GetInstance().ResetHintShow == 1)
 			{
-				if (christmasEvent.ResetCostCur == 20000001)
+				if (christmasEvent.ResetCostCur == Constants.ITEM_GOLD)
 				{
 					if (Player.Instance.Gold >= christmasEvent.ResetCost)
 					{

@@ -632,7 +632,7 @@ namespace Assets.Scripts.UIController.popwind
 		/// </summary>
 		private void ReceiveDailyGift(int index, Item item, bool isNewUser = false)
 		{
-			if (Player.Instance.Level > 10010001)
+			if (Player.Instance.Level > Constants.LEVEL_1)
 				isNewUser = false;
 			if (Player.Instance.DailyId == index + 1)
 			{
@@ -661,7 +661,7 @@ namespace Assets.Scripts.UIController.popwind
 			long.TryParse(Player.Instance.DailyTime, out preTime);
 			// A player who never claimed and is at or below that level is still sent on the planet
 			// jump when closing the window.
-			if (preTime <= 0 && Player.Instance.Level <= 10010001)
+			if (preTime <= 0 && Player.Instance.Level <= Constants.LEVEL_1)
 				StartCoroutine(MainFrontController.Instance.JumpPlanet());
 		}
 
