@@ -21,7 +21,7 @@ namespace Assets.Scripts.UIController
         private ScrollRect scroller;
         private Transform panel;
         private GameObject itemChapter0;
-        private int role;
+        private int centredId;
         private int currentId;
         private int preId;
         private Transform mapCanvas;
@@ -66,7 +66,7 @@ namespace Assets.Scripts.UIController
         {
             // The planets are raised unless the screen returns straight into the map, where they
             // must stay lowered behind it.
-            bool puts = true;
+            bool raisePlanets = true;
             if (Constants.enter_new_planet)
             {
                 Constants.enter_new_planet = false;
@@ -87,12 +87,12 @@ namespace Assets.Scripts.UIController
             }
             else if (MainFrontController.Instance.IsMap)
             {
-                puts = false;
+                raisePlanets = false;
                 ShowMap();
                 MainFrontController.Instance.IsMap = false;
             }
 
-            if (puts)
+            if (raisePlanets)
             {
                 for (int i = 0; i < panel.childCount; i++)
                 {
@@ -175,25 +175,25 @@ namespace Assets.Scripts.UIController
             for (int i = 0; i < panel.childCount; i++)
             {
                 // The first planet whose window contains value.x becomes the candidate. If none
-                // matches, role keeps its previous value.
+                // matches, centredId keeps its previous value.
                 if (value.x >= (1f / count) * i - deltaX && value.x < (1f / count) * i + deltaX)
                 {
-                    role = i;
+                    centredId = i;
                     break;
                 }
             }
             // The frame where the centred planet changes only updates currentId. Scaling resumes
             // on the next scroll event, using the new centre.
-            if (role != currentId)
+            if (centredId != currentId)
             {
-                currentId = role;
+                currentId = centredId;
                 return;
             }
             // Offset from the current slot in half-slot units. With 5 planets (count 4, deltaX
-            // 0.125) and value.x 0.3, j = (0.3 - 0.25) / 0.125 / 2 = 0.2, so k = 0.2, and the
+            // 0.125) and value.x 0.3, offset = (0.3 - 0.25) / 0.125 / 2 = 0.2, so progress = 0.2, and the
             // transition is 20% of the way to the next layout.
-            float j = (value.x - (1f / count) * currentId) / deltaX / 2;
-            float k = Math.Abs(j) % 1f;
+            float offset = (value.x - (1f / count) * currentId) / deltaX / 2;
+            float progress = Math.Abs(offset) % 1f;
             for (int i = 0; i < panel.childCount; i++)
             {
                 Transform child = panel.GetChild(i);
@@ -201,10 +201,10 @@ namespace Assets.Scripts.UIController
                 if (currentId == i)
                 {
                     // The centred planet moves from the low, large slot (posY3, scale 0.9) toward
-                    // the neighbour slot (posY2, scale 0.6) as k grows. These values match what
+                    // the neighbour slot (posY2, scale 0.6) as progress grows. These values match what
                     // ChangeChapterScale tweens to.
-                    child.transform.localPosition = Vector3.Lerp(new Vector3(v.x, posY3, v.z), new Vector3(v.x, posY2, v.z), k);
-                    child.transform.Find("root").localScale = Vector3.Lerp(0.9f * Vector3.one, 0.6f * Vector3.one, k);
+                    child.transform.localPosition = Vector3.Lerp(new Vector3(v.x, posY3, v.z), new Vector3(v.x, posY2, v.z), progress);
+                    child.transform.Find("root").localScale = Vector3.Lerp(0.9f * Vector3.one, 0.6f * Vector3.one, progress);
                     continue;
                 }
 
@@ -213,30 +213,30 @@ namespace Assets.Scripts.UIController
                     // A negative product means this neighbour is on the side the scroll is moving
                     // away from. It recedes toward the far row (posY1, 0.4), while the other
                     // neighbour grows toward the centre.
-                    if ((i - currentId) * j < 0)
+                    if ((i - currentId) * offset < 0)
                     {
-                        child.transform.localPosition = Vector3.Lerp(new Vector3(v.x, posY2, v.z), new Vector3(v.x, posY1, v.z), k);
-                        child.transform.Find("root").localScale = Vector3.Lerp(0.6f * Vector3.one, 0.4f * Vector3.one, k);
+                        child.transform.localPosition = Vector3.Lerp(new Vector3(v.x, posY2, v.z), new Vector3(v.x, posY1, v.z), progress);
+                        child.transform.Find("root").localScale = Vector3.Lerp(0.6f * Vector3.one, 0.4f * Vector3.one, progress);
                     }
                     else
                     {
-                        child.transform.localPosition = Vector3.Lerp(new Vector3(v.x, posY2, v.z), new Vector3(v.x, posY3, v.z), k);
-                        child.transform.Find("root").localScale = Vector3.Lerp(0.6f * Vector3.one, 0.9f * Vector3.one, k);
+                        child.transform.localPosition = Vector3.Lerp(new Vector3(v.x, posY2, v.z), new Vector3(v.x, posY3, v.z), progress);
+                        child.transform.Find("root").localScale = Vector3.Lerp(0.6f * Vector3.one, 0.9f * Vector3.one, progress);
                     }
                     continue;
                 }
 
                 // Planets two or more slots away on the receding side stay pinned at the far row.
                 // On the approaching side they rise toward the neighbour slot.
-                if ((i - currentId) * j < 0)
+                if ((i - currentId) * offset < 0)
                 {
                     child.transform.localPosition = new Vector3(child.transform.localPosition.x, posY1, child.transform.localPosition.z);
                     child.transform.Find("root").localScale = 0.4f * Vector3.one;
                 }
                 else
                 {
-                    child.transform.localPosition = Vector3.Lerp(new Vector3(v.x, posY1, v.z), new Vector3(v.x, posY2, v.z), k);
-                    child.transform.Find("root").localScale = Vector3.Lerp(0.4f * Vector3.one, 0.6f * Vector3.one, k);
+                    child.transform.localPosition = Vector3.Lerp(new Vector3(v.x, posY1, v.z), new Vector3(v.x, posY2, v.z), progress);
+                    child.transform.Find("root").localScale = Vector3.Lerp(0.4f * Vector3.one, 0.6f * Vector3.one, progress);
                 }
             }
         }
@@ -279,13 +279,13 @@ namespace Assets.Scripts.UIController
 				}
 				else
                 {
-					int num = 0;
+					int stars = 0;
 					levels = StaticData.GetInstance().GetLevelsByPlanetId(i);
 					for (int j = 0; j < levels.Count; j++)
 					{
-						num += StaticData.GetInstance().GetLevelStarBylevel(levels[j]);
+						stars += StaticData.GetInstance().GetLevelStarBylevel(levels[j]);
 					}
-					InitPlanetItem(i, levels.Count, num);
+					InitPlanetItem(i, levels.Count, stars);
 				}
 			}
 
@@ -299,7 +299,6 @@ namespace Assets.Scripts.UIController
 
         private void InitPlanetItem(int planetIndex, int count, int currentStars)
         {
-            int index = planetIndex;
             GameObject item = Instantiate(itemChapter0);
             item.transform.SetParent(panel, false);
             ItemPlanet itemPlanet = item.GetComponent<ItemPlanet>();
@@ -309,7 +308,7 @@ namespace Assets.Scripts.UIController
             {
                 LogUtils.LogFirstEvent("FirstOpenPlanet");
                 Utils.LogUtils.FopAfterExite();
-				OnItemBallClick(index);
+				OnItemBallClick(planetIndex);
             });
         }
 
@@ -330,8 +329,7 @@ namespace Assets.Scripts.UIController
             // A planet is unlocked when its ID does not exceed that value.
             int levelInPlanet = Player.Instance.Level % 10000;
             int planetLevel = Player.Instance.Level - levelInPlanet;
-            bool isUnlock = planetList[currentId].ID <= planetLevel;
-            return isUnlock;
+            return planetList[currentId].ID <= planetLevel;
         }
 
         private void OnItemBallClick(int index)
@@ -356,8 +354,7 @@ namespace Assets.Scripts.UIController
                     // level is set to the last level of that planet.
                     if (currentId != LocalDynamicData.GetInstance().GetCurrentPlanetIndex())
                     {
-                        int level = StaticData.GetInstance().GetLastLevelByPlanetId(planetList[currentId].ID);
-                        LocalDynamicData.GetInstance().CurrentLevel = level;
+                        LocalDynamicData.GetInstance().CurrentLevel = StaticData.GetInstance().GetLastLevelByPlanetId(planetList[currentId].ID);
                     }
                     MoveToMap();
                 }
@@ -431,9 +428,9 @@ namespace Assets.Scripts.UIController
         {
             // preId starts at 0, so the first call measures distance from planet 0 and switches
             // the highlight off there.
-            int x = Math.Abs(index - preId);
-            if (x == 0)
-                x = 1;
+            int slots = Math.Abs(index - preId);
+            if (slots == 0)
+                slots = 1;
             currentId = index;
             if (preId != index)
             {
@@ -446,11 +443,11 @@ namespace Assets.Scripts.UIController
             // left. The duration scales with the number of slots travelled, with a minimum of one.
             // For example, jumping from 0 to 3 takes 3 * MoveSpeed. SetUpdate(true) runs the tween
             // on unscaled time, so Time.timeScale does not stop it.
-            panel.DOLocalMoveX(-900 - currentId * 600, MoveSpeed * x)
+            panel.DOLocalMoveX(-900 - currentId * 600, MoveSpeed * slots)
                 .SetEase(Ease.Linear)
                 .SetAutoKill(true)
                 .SetUpdate(true);
-            return MoveSpeed * x;
+            return MoveSpeed * slots;
         }
         public void MovePanelEnter(int index)
         {

@@ -421,13 +421,13 @@ namespace Assets.Scripts.UIController
             // Shows the gold rising in ten steps of a tenth of the amount (at least 1), 0.05 s
             // apart; the real Gold is only written once at the end. Example: gold = 100 gives step
             // 10, so the display shows +10, +20 … +100, and then Gold += 100.
-            int j = gold;
-            int i = Mathf.Max(1, (int)(gold * 0.1f));
+            int remaining = gold;
+            int step = Mathf.Max(1, (int)(gold * 0.1f));
             WaitForSeconds w = new WaitForSeconds(0.05f);
-            while (j > 0)
+            while (remaining > 0)
             {
-                j -= i;
-                Player.Instance.ShowGoldOnly(Player.Instance.Gold + gold - j);
+                remaining -= step;
+                Player.Instance.ShowGoldOnly(Player.Instance.Gold + gold - remaining);
                 yield return w;
             }
             Player.Instance.Gold += gold;
@@ -652,8 +652,8 @@ namespace Assets.Scripts.UIController
                             if (festival != null)
                             {
                                 if (festival.IsFinish == 0) {
-                                    int num = DynamicData.GetInstance().GetItemData (eventList [i].ToolID).Count;
-                                    if(num >= eventList[i].NeedToolNum){
+                                    int toolCount = DynamicData.GetInstance().GetItemData (eventList [i].ToolID).Count;
+                                    if(toolCount >= eventList[i].NeedToolNum){
                                         isShow = true;
                                         break;
                                     }                              
