@@ -46,15 +46,13 @@ namespace Assets.Scripts.UIController.popwind
 			// here.
 			Sprite sprite = Resources.Load("Texture/UI/" + StaticData.GetInstance().GetItemById(inChristmasEvent.ToolID).Icon, typeof(Sprite)) as Sprite;
 			imageTool.sprite = sprite;
-			RectTransform component = imageTool.gameObject.GetComponent<RectTransform>();
-			Rect textureRect = sprite.textureRect;
-			component.sizeDelta = textureRect.size;
+			imageTool.gameObject.GetComponent<RectTransform>().sizeDelta = sprite.textureRect.size;
 			Vector3 localPosition = root.localPosition;
-			float x = root.GetComponent<RectTransform>().sizeDelta.x;
+			float width = root.GetComponent<RectTransform>().sizeDelta.x;
 			// Parks the panel fully off the left edge before animating: its right edge sits at
 			// -960. For a 400 wide root, start x is -1160 and the tween ends at -760.
-			root.localPosition = new Vector3(-x / 2f - 960f, localPosition.y, localPosition.z);
-			root.DOLocalMoveX(x / 2f - 960f, 0.5f, false);
+			root.localPosition = new Vector3(-width / 2f - 960f, localPosition.y, localPosition.z);
+			root.DOLocalMoveX(width / 2f - 960f, 0.5f, false);
 			// Auto-hide runs by method name, so renaming HideBroadSide silently stops the
 			// slide-out.
 			Invoke("HideBroadSide", 3f);
@@ -62,8 +60,8 @@ namespace Assets.Scripts.UIController.popwind
 
 		public void HideBroadSide()
 		{
-			float x = root.GetComponent<RectTransform>().sizeDelta.x;
-			root.DOLocalMoveX(-x / 2f - 960f, 0.5f, false);
+			float width = root.GetComponent<RectTransform>().sizeDelta.x;
+			root.DOLocalMoveX(-width / 2f - 960f, 0.5f, false);
 		}
 
 		public void OnResetClick()
@@ -79,9 +77,9 @@ namespace Assets.Scripts.UIController.popwind
 						Player.Instance.Gold -= christmasEvent.ResetCost;
 						// Only Levels and State are copied from the fresh festival, so the
 						// existing record keeps its identity when it is updated.
-						Festival festival = DynamicData.GetInstance().CreateFestival(christmasEvent);
-						this.festival.Levels = festival.Levels;
-						this.festival.State = festival.State;
+						Festival freshFestival = DynamicData.GetInstance().CreateFestival(christmasEvent);
+						this.festival.Levels = freshFestival.Levels;
+						this.festival.State = freshFestival.State;
 						DynamicData.GetInstance().Update(this.festival);
 					}
 					else

@@ -54,33 +54,33 @@ namespace Assets.Scripts.UIController.popwind
 
         private void InitBundlePanel(string[] rewardId, string[] rewardNum)
         {
-			int num = 0;
-			while (num < rewardId.Length)
+			int index = 0;
+			while (index < rewardId.Length)
 			{
-				Transform val = Instantiate(itemCollect0).transform;
-				val.SetParent(bundlePanel, worldPositionStays: false);
+				Transform entry = Instantiate(itemCollect0).transform;
+				entry.SetParent(bundlePanel, worldPositionStays: false);
 				// Each id must parse as an int; a non-numeric entry throws and stops the rest of
 				// the list.
-				Item itemById = StaticData.GetInstance().GetItemById(int.Parse(rewardId[num]));
+				Item itemById = StaticData.GetInstance().GetItemById(int.Parse(rewardId[index]));
 				// These id ranges use card art at card proportions; 204xxxxx ids use figure art;
 				// everything else uses UI art at the gold size.
 				if (itemById.ID == 20300001 || itemById.ID == 20300002 || (itemById.ID >= 20500001 && itemById.ID < 20600000))
 				{
-					val.Find("Image").GetComponent<Image>().sprite = (Resources.Load("Texture/Card/" + itemById.Icon, typeof(Sprite)) as Sprite);
-					val.Find("Image").GetComponent<RectTransform>().sizeDelta = cardSize;
+					entry.Find("Image").GetComponent<Image>().sprite = (Resources.Load("Texture/Card/" + itemById.Icon, typeof(Sprite)) as Sprite);
+					entry.Find("Image").GetComponent<RectTransform>().sizeDelta = cardSize;
 				}
 				else if (itemById.ID >= 20400001 && itemById.ID < 20500000)
 				{
-					val.Find("Image").GetComponent<Image>().sprite = (Resources.Load("Texture/figure/" + itemById.Icon, typeof(Sprite)) as Sprite);
-					val.Find("Image").GetComponent<RectTransform>().sizeDelta = goldSize;
+					entry.Find("Image").GetComponent<Image>().sprite = (Resources.Load("Texture/figure/" + itemById.Icon, typeof(Sprite)) as Sprite);
+					entry.Find("Image").GetComponent<RectTransform>().sizeDelta = goldSize;
 				}
 				else
 				{
-					val.Find("Image").GetComponent<Image>().sprite = (Resources.Load("Texture/UI/" + itemById.Icon, typeof(Sprite)) as Sprite);
-					val.Find("Image").GetComponent<RectTransform>().sizeDelta = goldSize;
+					entry.Find("Image").GetComponent<Image>().sprite = (Resources.Load("Texture/UI/" + itemById.Icon, typeof(Sprite)) as Sprite);
+					entry.Find("Image").GetComponent<RectTransform>().sizeDelta = goldSize;
 				}
-				val.Find("Text_count").GetComponent<Text>().text = "x" + rewardNum[num];
-				num++;
+				entry.Find("Text_count").GetComponent<Text>().text = "x" + rewardNum[index];
+				index++;
 			}
 			Vector2 sizeDelta = bundlePanel.GetComponent<RectTransform>().sizeDelta;
 			// Each entry is given 192 units of width, so 4 rewards make the panel 768 wide;

@@ -199,8 +199,7 @@ namespace Assets.Scripts.UIController.popwind
 						// Both sides are timestamps from TimeUtil. For example, a mail claimed
 						// eight days ago compares below the cutoff from seven days ago and is
 						// deleted.
-						DateTime _date = DateTime.Now.AddDays(-7.0);
-						long beforeSevenDaysTime = TimeUtil.GetTimeStampByDate(_date);
+						long beforeSevenDaysTime = TimeUtil.GetTimeStampByDate(DateTime.Now.AddDays(-7.0));
 						if (beforeSevenDaysTime > long.Parse(emails[i].ReceiveTime))
 						{
 							Debug.Log("deleteEmails presonal");
@@ -249,15 +248,15 @@ namespace Assets.Scripts.UIController.popwind
 			DynamicData.GetInstance().Delete(inEmail);
 			if(inEmail.EmailKey != null && Player.Instance.HasEmailKey(inEmail.EmailKey))
 			{
-				string s = Player.Instance.EmailKey;
-				Debug.Log(s);
-				s = ("|" + s + "|").Replace("|" + inEmail.EmailKey + "|", "|").TrimEnd('|');
-				while (s.Length > 0 && s[0].Equals('|'))
+				string keys = Player.Instance.EmailKey;
+				Debug.Log(keys);
+				keys = ("|" + keys + "|").Replace("|" + inEmail.EmailKey + "|", "|").TrimEnd('|');
+				while (keys.Length > 0 && keys[0].Equals('|'))
 				{
-					s = s.Remove(0, 1);
+					keys = keys.Remove(0, 1);
 				}
-				Player.Instance.EmailKey = s;
-				Debug.Log(s);
+				Player.Instance.EmailKey = keys;
+				Debug.Log(keys);
 			}
 		}
 		
@@ -306,8 +305,8 @@ namespace Assets.Scripts.UIController.popwind
 			emails = DynamicData.GetInstance().GetEmailDatas();
 
 			int globalCount = globalEmails.Count;
-			int cardCount = emails.Count;
-			int totalCount = globalCount + cardCount;
+			int personalCount = emails.Count;
+			int totalCount = globalCount + personalCount;
 			List<EmailStruct> notClaimedList = new List<EmailStruct>(totalCount);
 			List<EmailStruct> claimedList = new List<EmailStruct>(totalCount);
 
@@ -325,7 +324,7 @@ namespace Assets.Scripts.UIController.popwind
 				}
 			}
 
-			for (int j = 0;j<cardCount;++j)
+			for (int j = 0;j<personalCount;++j)
 			{
 				if (string.IsNullOrEmpty(emails[j].ReceiveTime))
 				{

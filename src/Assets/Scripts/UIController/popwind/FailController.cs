@@ -81,8 +81,8 @@ namespace Assets.Scripts.UIController.popwind
 			// When a success was recorded, closing moves the current level on to the next one
 			// before entering the map.
 			if (Constants.everSuccess) {
-				Level level = StaticData.GetInstance ().GetNextLevel (LocalDynamicData.GetInstance ().CurrentLevel);
-				LocalDynamicData.GetInstance ().CurrentLevel = level.ID;
+				Level nextLevel = StaticData.GetInstance ().GetNextLevel (LocalDynamicData.GetInstance ().CurrentLevel);
+				LocalDynamicData.GetInstance ().CurrentLevel = nextLevel.ID;
 			}
 			PopWinManager.Instance.HideWind (gameObject);
 			MainFrontController.Instance.EnterMap ();

@@ -86,18 +86,18 @@ namespace Assets.Scripts.UIController.popwind
 			// RewardID or the count lookup goes out of range.
 			string[] itemsNum = info.RewardNum.Split ('|');
 			for (int i = 0; i < itemsID.Length; i++) {
-				Transform temp = Instantiate (itemFb0).transform;
-				temp.SetParent (bundlePanel, false);
+				Transform entry = Instantiate (itemFb0).transform;
+				entry.SetParent (bundlePanel, false);
 				Item item = StaticData.GetInstance ().GetItemById (int.Parse(itemsID [i]));
 				// These item ids use card art and card size; all others use UI art at gold size.
 				if (item.ID == 20300001 || item.ID == 20300002 || item.ID >= 20500001) {
-					temp.Find ("Image").GetComponent<Image> ().sprite = Resources.Load ("Texture/Card/" + item.Icon, typeof(Sprite)) as Sprite;
-					temp.Find ("Image").GetComponent<RectTransform> ().sizeDelta = cardSize;
+					entry.Find ("Image").GetComponent<Image> ().sprite = Resources.Load ("Texture/Card/" + item.Icon, typeof(Sprite)) as Sprite;
+					entry.Find ("Image").GetComponent<RectTransform> ().sizeDelta = cardSize;
 				} else {
-					temp.Find ("Image").GetComponent<Image> ().sprite = Resources.Load ("Texture/UI/" + item.Icon, typeof(Sprite)) as Sprite;
-					temp.Find ("Image").GetComponent<RectTransform> ().sizeDelta = goldSize;
+					entry.Find ("Image").GetComponent<Image> ().sprite = Resources.Load ("Texture/UI/" + item.Icon, typeof(Sprite)) as Sprite;
+					entry.Find ("Image").GetComponent<RectTransform> ().sizeDelta = goldSize;
 				}
-				temp.Find ("Text_count").GetComponent<Text> ().text = "x" + itemsNum [i];
+				entry.Find ("Text_count").GetComponent<Text> ().text = "x" + itemsNum [i];
 			}
 			Vector2 panelSize = bundlePanel.GetComponent <RectTransform> ().sizeDelta;
 			// Each item takes 234 units with 17 trimmed from the last, e.g. 3 items give 3*234-17
@@ -146,11 +146,11 @@ namespace Assets.Scripts.UIController.popwind
 			StartCoroutine(HttpUtils.Detect("http://console.firebase.google.com",101,2));
 		}
 		//网络检测返回事件
-		void NetDetectUtils_PingPass (bool arg1, int arg2)
+		void NetDetectUtils_PingPass (bool passed, int tag)
 		{
 			//链接Fb
-			if (arg2 == 101) {
-				if (arg1) {
+			if (tag == 101) {
+				if (passed) {
 					isFbRequest = true;
 					LoginController.Instance.BindFacebook ();
 
