@@ -163,11 +163,11 @@ namespace Assets.Scripts.UIController
                 }
             }
             //得到panel的长度
-            Vector2 pos = panel.GetComponent<RectTransform>().sizeDelta;
+            Vector2 size = panel.GetComponent<RectTransform>().sizeDelta;
             // The height counts every achievement in the tab, including ones skipped for lacking
             // saved data; 10 achievements give 1850.
-            pos.y = achievements.Count * _itemHeight;
-            panel.GetComponent<RectTransform>().sizeDelta = pos;
+            size.y = achievements.Count * _itemHeight;
+            panel.GetComponent<RectTransform>().sizeDelta = size;
 
             //为了解决上下按钮点击时屏幕滚动不移动
             if (isMove)

@@ -55,11 +55,11 @@ namespace Assets.Scripts.UIController
         {
             Debug.Log("OnEmail");
             string to = "feedback@support.example";
-            string text = MyEscapeURL("Solitaire TriPeaks FEEDBACK/SUGGESTION");
+            string subject = MyEscapeURL("Solitaire TriPeaks FEEDBACK/SUGGESTION");
             // The device, OS, version and user ID footer lets support identify the sender without
             // asking.
-            string text2 = MyEscapeURL("Please Enter your message here\n\n\n\n________\n\nPlease Do Not Modify This\n\nModel: " + SystemInfo.deviceModel + "\n\nOS: " + SystemInfo.operatingSystem + "\n\nVersion: " + Application.version + "\n\nID: " + LoginManager.UserId + "\n\n________");
-            Application.OpenURL(string.Concat("mailto:", to, "?subject=", text, "&body=", text2));
+            string body = MyEscapeURL("Please Enter your message here\n\n\n\n________\n\nPlease Do Not Modify This\n\nModel: " + SystemInfo.deviceModel + "\n\nOS: " + SystemInfo.operatingSystem + "\n\nVersion: " + Application.version + "\n\nID: " + LoginManager.UserId + "\n\n________");
+            Application.OpenURL(string.Concat("mailto:", to, "?subject=", subject, "&body=", body));
         }
 
         private string MyEscapeURL(string url)

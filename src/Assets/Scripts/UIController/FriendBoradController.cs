@@ -55,7 +55,7 @@ namespace Assets.Scripts.UIController
 		public void InitFriendsList(){
 			panel.clearPanel ();
 			friendsList = DynamicData.GetInstance ().GetFriendAll ();
-			int j = 0;
+			int listed = 0;
 			for (int i = 0; i < friendsList.Count; i++) {
 				// Skips friends already invited, those without a Facebook id, and the player's own
 				// id.
@@ -63,18 +63,18 @@ namespace Assets.Scripts.UIController
 					continue;
 				}
 				// The check runs before adding, so at most 31 entries are listed.
-				if (j > 30) {
+				if (listed > 30) {
 					break;
 				}
-				GameObject temp = Instantiate (itemFriend0);
-				temp.transform.SetParent (panel, false);
-				temp.transform.GetComponent <ItemFriend> ().initItem (friendsList [i]);
-				ImageUtil.Instance.SetHeadImage (friendsList [i].fb_id, temp.transform.Find ("Image_user").GetComponent <Image> ());
-				j++;
+				GameObject friendItem = Instantiate (itemFriend0);
+				friendItem.transform.SetParent (panel, false);
+				friendItem.transform.GetComponent <ItemFriend> ().initItem (friendsList [i]);
+				ImageUtil.Instance.SetHeadImage (friendsList [i].fb_id, friendItem.transform.Find ("Image_user").GetComponent <Image> ());
+				listed++;
 			}
 			Vector2 panelSize = panel.GetComponent<RectTransform> ().sizeDelta;
 			// Two entries per row, 160 high each; 5 entries give ceil(2.5)*160 = 480.
-			panelSize.y = Mathf.Ceil (j * 1f / 2) * 160;
+			panelSize.y = Mathf.Ceil (listed * 1f / 2) * 160;
 			panel.GetComponent <RectTransform> ().sizeDelta = panelSize;
 		}
 
@@ -103,15 +103,15 @@ namespace Assets.Scripts.UIController
 		{
 			// The tick's current state decides the new selection, so each tap toggles all entries
 			// together.
-			bool temp = IconCheckall.gameObject.activeSelf;
-			IconCheckall.gameObject.SetActive (!temp);
+			bool wasChecked = IconCheckall.gameObject.activeSelf;
+			IconCheckall.gameObject.SetActive (!wasChecked);
 			for (int i = 0; i < panel.childCount; i++) {
 				ItemFriend itemFriend = panel.GetChild (i).transform.GetComponent<ItemFriend> ();
 				if (itemFriend != null) {
-					itemFriend.changeSelect (!temp);
+					itemFriend.changeSelect (!wasChecked);
 				}
 			}
-			IconCheckall.gameObject.SetActive (!temp);
+			IconCheckall.gameObject.SetActive (!wasChecked);
 		}
 		public void OnFacebookClose()
 		{

@@ -22,8 +22,7 @@ namespace Assets.Scripts.UIController
 			transform.Find ("RightBtn").GetComponent <Button> ().onClick.AddListener (()=>OnPageChangeClick(1));
 			pages = new List<GameObject> ();
 			for (int i = 0; i < 4; i++) {
-				GameObject temp = transform.Find ("Page_" + (i + 1)).gameObject;
-				pages.Add (temp);
+				pages.Add (transform.Find ("Page_" + (i + 1)).gameObject);
 			}
 		}
 

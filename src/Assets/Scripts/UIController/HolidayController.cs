@@ -78,8 +78,8 @@ namespace Assets.Scripts.UIController
 
         void Start()
         {
-            var helpBtnTt = this.transform.Find("animator/TaskPanel/Button_help").GetComponent<Button>();
-            helpBtnTt.onClick.AddListener(() =>
+            var helpButton = this.transform.Find("animator/TaskPanel/Button_help").GetComponent<Button>();
+            helpButton.onClick.AddListener(() =>
             {
                 MainFrontController.Instance.PopHolidayTask(null);
             });
@@ -147,14 +147,14 @@ namespace Assets.Scripts.UIController
             giftCount = 0;
             Utility.clearPanel(panel);
             GameObject go;
-            int sn;
+            int setCount;
             int finNumber = 0;
             for (int i = 0; i < christmasEvents.Count; i++)
             {
                 int index = i;
                 ChristmasEvent christmasEvent = christmasEvents[i];
                 Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(christmasEvent.Planet);
-                sn = 0;
+                setCount = 0;
                 if (festival == null)
                 {
                     // First visit to a planet's task creates and stores its record, so later
@@ -162,9 +162,9 @@ namespace Assets.Scripts.UIController
                     festival = DynamicData.GetInstance().CreateFestival(christmasEvent);
                     DynamicData.GetInstance().Insert(festival);
                 }
-                // State is a '|'-separated list; sn counts non-zero numeric entries. When every
-                // entry is non-zero (sn == list.Length) the task shows only the reset button.
-                // Example: "1|0|2" gives sn 2 of 3.
+                // State is a '|'-separated list; setCount counts non-zero numeric entries. When every
+                // entry is non-zero (setCount == list.Length) the task shows only the reset button.
+                // Example: "1|0|2" gives setCount 2 of 3.
                 string[] list = festival.State.Split('|');
                 for (int j = 0; j < list.Length; j++)
                 {
@@ -173,12 +173,12 @@ namespace Assets.Scripts.UIController
                     {
                         if (result != 0)
                         {
-                            sn++;
+                            setCount++;
                         }
                     }                
                 }
                 ItemData data = DynamicData.GetInstance().GetItemData(christmasEvents[i].ToolID);
-                int num = data.Count;
+                int toolCount = data.Count;
                 go = Instantiate(itemTask0);
                 go.name = "GoldItem" + i;
                 go.transform.SetParent(panel, false);
@@ -188,11 +188,11 @@ namespace Assets.Scripts.UIController
                 {
                     go.transform.Find("event_icon").GetComponent<RectTransform>().sizeDelta = sprite.textureRect.size;
                 }
-                go.transform.Find("Text_process").GetComponent<Text>().text = num + "/" + christmasEvents[i].NeedToolNum;
-                go.transform.Find("Button_reset/Text_process").GetComponent<Text>().text = num + "/" + christmasEvents[i].NeedToolNum;
+                go.transform.Find("Text_process").GetComponent<Text>().text = toolCount + "/" + christmasEvents[i].NeedToolNum;
+                go.transform.Find("Button_reset/Text_process").GetComponent<Text>().text = toolCount + "/" + christmasEvents[i].NeedToolNum;
                 go.transform.Find("Button_reset/Text_cost").GetComponent<Text>().text = string.Empty + christmasEvents[i].ResetCost;
                 // Task complete: play and reset buttons are hidden regardless of timers.
-                if (num >= christmasEvents[i].NeedToolNum)
+                if (toolCount >= christmasEvents[i].NeedToolNum)
                 {
                     go.transform.Find("Button_reset").gameObject.SetActive(false);
                     go.transform.Find("Button_go").gameObject.SetActive(false);
@@ -286,7 +286,7 @@ namespace Assets.Scripts.UIController
 
                         // Every state entry is set, yet the item count is short, so only a paid
                         // reset is offered.
-                        if (sn == list.Length)
+                        if (setCount == list.Length)
                         {
                             go.transform.Find("Button_reset").gameObject.SetActive(true);
                             go.transform.Find("Button_go").gameObject.SetActive(false);
@@ -331,10 +331,10 @@ namespace Assets.Scripts.UIController
 
             Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(christmasEvent.Planet);
             ItemData data = DynamicData.GetInstance().GetItemData(christmasEvent.ToolID);
-            int num = data.Count;
+            int toolCount = data.Count;
             // Guards against double claims: rewards go out only when the items suffice and the box
             // is still unopened, and IsFinish is saved right after claiming.
-            if (num >= christmasEvent.NeedToolNum && festival.IsFinish == 0)
+            if (toolCount >= christmasEvent.NeedToolNum && festival.IsFinish == 0)
             {
                 string[] rewardIds = christmasEvent.RewardID.Split('|');
                 string[] rewardNums = christmasEvent.RewardNum.Split('|');

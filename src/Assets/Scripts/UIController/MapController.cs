@@ -174,10 +174,10 @@ namespace Assets.Scripts.UIController  {
                 bgGuang.color = nColor;
                 bgGuang2.color = nColor;
 
-                SkeletonAnimation ske = bgSelect.GetComponent<SkeletonAnimation>();
-                ske.skeletonDataAsset = Resources.Load("Spine/BGselect/BGselect_" + planetData.resId + "/SkeletonData", typeof(SkeletonDataAsset)) as SkeletonDataAsset;
-                ske.Initialize(true);
-                ske.AnimationName = "animation";
+                SkeletonAnimation bgSkeleton = bgSelect.GetComponent<SkeletonAnimation>();
+                bgSkeleton.skeletonDataAsset = Resources.Load("Spine/BGselect/BGselect_" + planetData.resId + "/SkeletonData", typeof(SkeletonDataAsset)) as SkeletonDataAsset;
+                bgSkeleton.Initialize(true);
+                bgSkeleton.AnimationName = "animation";
                                 
                 bool isEventFinished = false;
                 string[] levelEvents = null;
@@ -551,8 +551,7 @@ namespace Assets.Scripts.UIController  {
             } else if(vtRe.z > 180 && zRotate > maxDegree) {
                 zRotate = maxDegree;
             }
-            Vector3 vtNew = new Vector3(vtRe.x, vtRe.y, zRotate);
-            panelItem.localRotation = Quaternion.Euler(vtNew);
+            panelItem.localRotation = Quaternion.Euler(new Vector3(vtRe.x, vtRe.y, zRotate));
         }
 
         /// <summary>

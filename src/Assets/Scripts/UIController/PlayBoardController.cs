@@ -55,7 +55,7 @@ namespace Assets.Scripts.UIController
             tools = StaticData.GetInstance().GetLevelTools(levelId);
             // All stars are hidden before the level's stars are shown. Otherwise a higher count
             // left from an earlier level would stay visible.
-            Close();
+            HideStars();
             level = StaticData.GetInstance().GetLevelById(levelId);
             if (level == null)
             {
@@ -202,7 +202,7 @@ namespace Assets.Scripts.UIController
             MainFrontController.Instance.EnterGame();
         }
 
-        void Close()
+        void HideStars()
         {
             // Stars must hold at least three entries.
             for (int i = 0; i < 3; i++)

@@ -119,13 +119,12 @@ public class SuccessController : MonoBehaviour
             int currenLevel = LocalDynamicData.GetInstance().CurrentLevel;
             currenLv = currenLevel;
             level = StaticData.GetInstance().GetLevelById(currenLevel);
-            int HandGold = inHandGold;
 
             // Shows the ID modulo 10000 as the level number, so 20015 displays as "LEVEL 15".
             successTextLevel.text = "LEVEL " + currenLevel % 10000;
             successTextCompletion.text = string.Empty + level.GoldReward;
-            successTextStreaks.text = string.Empty + HandGold;
-            successTextAll.text = string.Empty + (level.GoldReward + HandGold);
+            successTextStreaks.text = string.Empty + inHandGold;
+            successTextAll.text = string.Empty + (level.GoldReward + inHandGold);
             Text StageCoIn = transform.Find("animator/root/Level_Info/Button_Replay/Text").GetComponent<Text>();
             StageCoIn.text = level.StageCostGold + string.Empty;
             // Only the level reward is added here. The streak gold is shown in the total but not
@@ -280,8 +279,7 @@ public class SuccessController : MonoBehaviour
         {
             // Moves to the level after the current one. This assumes GetNextLevel returns a
             // non-null level.
-            int NextLevelID = StaticData.GetInstance().GetNextLevel(LocalDynamicData.GetInstance().CurrentLevel).ID;
-            LocalDynamicData.GetInstance().CurrentLevel = NextLevelID;
+            LocalDynamicData.GetInstance().CurrentLevel = StaticData.GetInstance().GetNextLevel(LocalDynamicData.GetInstance().CurrentLevel).ID;
             PopWinManager.Instance.HideWind(gameObject, false);
             MainFrontController.Instance.EnterMap();
         }
