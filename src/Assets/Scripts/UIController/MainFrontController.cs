@@ -1636,10 +1636,10 @@ namespace Assets.Scripts.UIController
         {
             isTopMask = true;
             OpenWind(ref subReward, "prefab/UI/SubReward");
-            SubRewardController smrc = subReward.GetComponent<SubRewardController>();
-            if (null == smrc)
-                smrc = subReward.AddComponent<SubRewardController>();
-            smrc.Init(coins);
+            SubRewardController controller = subReward.GetComponent<SubRewardController>();
+            if (null == controller)
+                controller = subReward.AddComponent<SubRewardController>();
+            controller.Init(coins);
             isTopMask = false;
         }
 
