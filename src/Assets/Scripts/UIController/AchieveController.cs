@@ -83,7 +83,7 @@ namespace Assets.Scripts.UIController
         public void Init()
         {
             // The achievement data at index 2 is the one whose Count InitAchiCount refreshes.
-            achiData = DynamicData.GetInstance().GetAchievementDataByIndex(2);
+            achiData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.AchievementCount);
             isMoving = false;
             InitAchiCount();
             InitAchiList(currentTab);
@@ -113,7 +113,7 @@ namespace Assets.Scripts.UIController
         /// </summary>
         void InitAchiCount()
         {
-            achiData = DynamicData.GetInstance().GetAchievementDataByIndex(2);
+            achiData = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.AchievementCount);
 
             if (achiData != null)
             {
@@ -163,11 +163,11 @@ namespace Assets.Scripts.UIController
                 }
             }
             //得到panel的长度
-            Vector2 pos = panel.GetComponent<RectTransform>().sizeDelta;
+            Vector2 size = panel.GetComponent<RectTransform>().sizeDelta;
             // The height counts every achievement in the tab, including ones skipped for lacking
             // saved data; 10 achievements give 1850.
-            pos.y = achievements.Count * _itemHeight;
-            panel.GetComponent<RectTransform>().sizeDelta = pos;
+            size.y = achievements.Count * _itemHeight;
+            panel.GetComponent<RectTransform>().sizeDelta = size;
 
             //为了解决上下按钮点击时屏幕滚动不移动
             if (isMove)

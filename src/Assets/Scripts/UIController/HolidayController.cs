@@ -8,6 +8,7 @@ using Framework.SQLite3;
 using System.Resources;
 using Framework.Tools;
 using Assets.Scripts.Data;
+using Assets.Scripts.define;
 using Assets.Scripts.Utils;
 using Assets.PeltaLor.Analysis;
 namespace Assets.Scripts.UIController
@@ -77,8 +78,8 @@ namespace Assets.Scripts.UIController
 
         void Start()
         {
-            var helpBtnTt = this.transform.Find("animator/TaskPanel/Button_help").GetComponent<Button>();
-            helpBtnTt.onClick.AddListener(() =>
+            var helpButton = this.transform.Find("animator/TaskPanel/Button_help").GetComponent<Button>();
+            helpButton.onClick.AddListener(() =>
             {
                 MainFrontController.Instance.PopHolidayTask(null);
             });
@@ -146,14 +147,14 @@ namespace Assets.Scripts.UIController
             giftCount = 0;
             Utility.clearPanel(panel);
             GameObject go;
-            int sn;
+            int setCount;
             int finNumber = 0;
             for (int i = 0; i < christmasEvents.Count; i++)
             {
                 int index = i;
                 ChristmasEvent christmasEvent = christmasEvents[i];
                 Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(christmasEvent.Planet);
-                sn = 0;
+                setCount = 0;
                 if (festival == null)
                 {
                     // First visit to a planet's task creates and stores its record, so later
@@ -161,9 +162,9 @@ namespace Assets.Scripts.UIController
                     festival = DynamicData.GetInstance().CreateFestival(christmasEvent);
                     DynamicData.GetInstance().Insert(festival);
                 }
-                // State is a '|'-separated list; sn counts non-zero numeric entries. When every
-                // entry is non-zero (sn == list.Length) the task shows only the reset button.
-                // Example: "1|0|2" gives sn 2 of 3.
+                // State is a '|'-separated list; setCount counts non-zero numeric entries. When every
+                // entry is non-zero (setCount == list.Length) the task shows only the reset button.
+                // Example: "1|0|2" gives setCount 2 of 3.
                 string[] list = festival.State.Split('|');
                 for (int j = 0; j < list.Length; j++)
                 {
@@ -172,12 +173,12 @@ namespace Assets.Scripts.UIController
                     {
                         if (result != 0)
                         {
-                            sn++;
+                            setCount++;
                         }
                     }                
                 }
                 ItemData data = DynamicData.GetInstance().GetItemData(christmasEvents[i].ToolID);
-                int num = data.Count;
+                int toolCount = data.Count;
                 go = Instantiate(itemTask0);
                 go.name = "GoldItem" + i;
                 go.transform.SetParent(panel, false);
@@ -187,11 +188,11 @@ namespace Assets.Scripts.UIController
                 {
                     go.transform.Find("event_icon").GetComponent<RectTransform>().sizeDelta = sprite.textureRect.size;
                 }
-                go.transform.Find("Text_process").GetComponent<Text>().text = num + "/" + christmasEvents[i].NeedToolNum;
-                go.transform.Find("Button_reset/Text_process").GetComponent<Text>().text = num + "/" + christmasEvents[i].NeedToolNum;
+                go.transform.Find("Text_process").GetComponent<Text>().text = toolCount + "/" + christmasEvents[i].NeedToolNum;
+                go.transform.Find("Button_reset/Text_process").GetComponent<Text>().text = toolCount + "/" + christmasEvents[i].NeedToolNum;
                 go.transform.Find("Button_reset/Text_cost").GetComponent<Text>().text = string.Empty + christmasEvents[i].ResetCost;
                 // Task complete: play and reset buttons are hidden regardless of timers.
-                if (num >= christmasEvents[i].NeedToolNum)
+                if (toolCount >= christmasEvents[i].NeedToolNum)
                 {
                     go.transform.Find("Button_reset").gameObject.SetActive(false);
                     go.transform.Find("Button_go").gameObject.SetActive(false);
@@ -240,7 +241,7 @@ namespace Assets.Scripts.UIController
                         {
                             // Level 0 is replaced with a default so the region math below has a
                             // valid value; this also writes back to the player.
-                            Player.Instance.Level = 10010001;
+                            Player.Instance.Level = Constants.LEVEL_1;
                         }
                         // Level splits into a planet base and a level within it. Example: 10010001
                         // gives region 1 and base 10000000; the task is playable once that base
@@ -285,7 +286,7 @@ namespace Assets.Scripts.UIController
 
                         // Every state entry is set, yet the item count is short, so only a paid
                         // reset is offered.
-                        if (sn == list.Length)
+                        if (setCount == list.Length)
                         {
                             go.transform.Find("Button_reset").gameObject.SetActive(true);
                             go.transform.Find("Button_go").gameObject.SetActive(false);
@@ -330,10 +331,10 @@ namespace Assets.Scripts.UIController
 
             Festival festival = DynamicData.GetInstance().GetFestivalByPlanet(christmasEvent.Planet);
             ItemData data = DynamicData.GetInstance().GetItemData(christmasEvent.ToolID);
-            int num = data.Count;
+            int toolCount = data.Count;
             // Guards against double claims: rewards go out only when the items suffice and the box
             // is still unopened, and IsFinish is saved right after claiming.
-            if (num >= christmasEvent.NeedToolNum && festival.IsFinish == 0)
+            if (toolCount >= christmasEvent.NeedToolNum && festival.IsFinish == 0)
             {
                 string[] rewardIds = christmasEvent.RewardID.Split('|');
                 string[] rewardNums = christmasEvent.RewardNum.Split('|');
@@ -360,7 +361,7 @@ namespace Assets.Scripts.UIController
         {
             // Item 30000001 marks the bonus gift as granted; a count of 0 means it is still due.
             // GainFestivalGifts decides whether all boxes qualify.
-            ItemData santaData = DynamicData.GetInstance().GetItemData(30000001);
+            ItemData santaData = DynamicData.GetInstance().GetItemData(Constants.ITEM_SANTA);
             if (DynamicData.GetInstance().GainFestivalGifts() && santaData != null && santaData.Count == 0)
             {
                 ChristmasEvent santaEvents = StaticData.GetInstance().GetChristmasEventSanta();
@@ -384,7 +385,7 @@ namespace Assets.Scripts.UIController
 
             // Marks the bonus as granted so later checks skip it. It is set only after the wait,
             // so closing the window during those 3.5 s skips the grant until the next check.
-            DynamicData.GetInstance().UpdateItemData(30000001, 1,true);
+            DynamicData.GetInstance().UpdateItemData(Constants.ITEM_SANTA, 1,true);
             MainFrontController.Instance.StopFestReset();
         }
 
@@ -413,7 +414,7 @@ namespace Assets.Scripts.UIController
                // ResetCostCur 20000001 is handled here; other currencies do nothing on this path.
                if (LocalDynamicData.GetInstance().ResetHintShow == 1)
                 {
-                    if (christmasEvent.ResetCostCur == 20000001)
+                    if (christmasEvent.ResetCostCur == Constants.ITEM_GOLD)
                     {
                         if (Player.Instance.Gold >= christmasEvent.ResetCost)
                         {
