@@ -843,11 +843,11 @@ public partial class CardHandle : MonoBehaviour
     private int StopTime()
     {
         int widgetReserverTime = 0;
-        // The default TimerState means the timer never started, so 0 is returned and nothing is
+        // Unused means the timer never started, so 0 is returned and nothing is
         // stopped.
-        if (default(CardHandle.TimerState) != timerState)
+        if (timerState != TimerState.Unused)
         {
-            this.timerState = CardHandle.TimerState.Stoped;
+            this.timerState = TimerState.Stoped;
             widgetReserverTime = this.mainUI.StopTime();
             this.mainUI.SetIceTimerActive(false);
         }

@@ -26,7 +26,7 @@ public partial class CardHandle : MonoBehaviour
 		{
 			allNodes[index].Trans.DOLocalMove(subHeadPos, moveTime, false);
 			yield return waitForSeconds;
-			checked { index++; }
+			index++;
 		}
 		// Each move lasts 0.8s and the last one starts at the end of the stagger, so this wait
 		// lets every card land before the next step.
@@ -107,7 +107,7 @@ public partial class CardHandle : MonoBehaviour
 		}
 
 		SetShadowActivity(true);
-		checked { usableCardNum--; }
+		usableCardNum--;
 		yield return StartCoroutine(MoveAndRotateTransEnumerator(subCardInfosHead, true));
 		StackPush(subCardInfosHead);
 		yield return null;
@@ -183,7 +183,7 @@ public partial class CardHandle : MonoBehaviour
 			DynamicData.GetInstance().GetAchievementDataByIndex(6);
 		if (achievementData != null)
 		{
-			checked { achievementData.Count++; }
+			achievementData.Count++;
 			DynamicData.GetInstance().UpdateAchievementData(achievementData, true);
 		}
 
@@ -305,12 +305,9 @@ public partial class CardHandle : MonoBehaviour
 			allNodes[i].Trans.DOLocalRotate(Vector3.zero, dealTime);
 			AudioManager.Instance.PlaySound(AudioName.CardFlip);
 			yield return waitForSeconds;
-			checked
-			{
-				usableCardNum++;
-				i++;
-				dealt++;
-			}
+			usableCardNum++;
+			i++;
+			dealt++;
 		}
 
 		// After adding N cards the head points at the last of them, e.g. start 40 and N 3 gives
@@ -332,7 +329,7 @@ public partial class CardHandle : MonoBehaviour
 		var halfTurnTime = 0.3f;
 		SetShadowActivity(true);
 		AudioManager.Instance.PlaySound(AudioName.CoinsBuyBTN);
-		checked { usableCardNum++; }
+		usableCardNum++;
 		var index = StackPop();
 		var rectTransform = allNodes[index].RectTrans;
 		// The pivot moves to the left edge for the flip so the card turns about its side, and is
@@ -396,10 +393,7 @@ public partial class CardHandle : MonoBehaviour
 				// front-card set.
 				allCardInfos[cardInfo.SubNodes[i]].UpperNodes.Add(index);
 				frontUpperCardDict.Remove(cardInfo.SubNodes[i]);
-				checked
-				{
-					i++;
-				}
+				i++;
 			}
 		}
 
