@@ -17,7 +17,7 @@ namespace Assets.Scripts.UIController
     {
         public void OnQuitNoClick()
         {
-            PopWinManager.Instance.HideWind(base.gameObject, isAbove: false);
+            PopWinManager.Instance.HideWind(gameObject, isAbove: false);
         }
 
         public void OnHelpClick()

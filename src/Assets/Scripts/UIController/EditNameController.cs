@@ -47,7 +47,7 @@ namespace Assets.Scripts.UIController
 
         public void Init()
         {
-            buttonGray.SetActive(value: true);
+            buttonGray.SetActive(true);
             textHint.text = string.Empty;
             inputName.text = Player.Instance.Name;
             textTip.text = string.Empty;
@@ -104,7 +104,7 @@ namespace Assets.Scripts.UIController
 
         private void OnWinClose()
         {
-            PopWinManager.Instance.HideWind(base.gameObject, isAbove: false);
+            PopWinManager.Instance.HideWind(gameObject, isAbove: false);
         }
     }
 }

@@ -2079,10 +2079,10 @@ namespace Assets.Scripts.UIController
         private void FbUserNameCallback(string fbname)
         {
 
-            AchievementData feedback = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.RenameTime);
+            AchievementData renameTime = DynamicData.GetInstance().GetAchievementDataByIndex((int)Constants.AchieveInfo.RenameTime);
             // The Facebook name replaces the player name only while achievement 21 has a count
             // below 1 and the name is not empty.
-            if (feedback != null && feedback.Count < 1 && !string.Empty.Equals(fbname))
+            if (renameTime != null && renameTime.Count < 1 && !string.Empty.Equals(fbname))
             {
                 FriendData friend = DynamicData.GetInstance().GetFriendDataByIndex(0);
                 friend.name = fbname;

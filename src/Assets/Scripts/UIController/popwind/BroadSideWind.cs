@@ -27,7 +27,7 @@ namespace Assets.Scripts.UIController.popwind
 
 		private void Awake()
 		{
-			root = base.transform.Find("root");
+			root = transform.Find("root");
 			buttonReset = root.Find("Button_reset").GetComponent<Button>();
 			buttonReset.onClick.AddListener(OnResetClick);
 			textGold = root.Find("Button_reset/Text_coin").GetComponent<Text>();

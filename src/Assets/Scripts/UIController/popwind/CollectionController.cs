@@ -100,7 +100,7 @@ namespace Assets.Scripts.UIController.popwind
 		{
 			CancelInvoke("OnCloseClick");
 			mask.SetActive(false);
-			PopWinManager.Instance.HideWind(base.gameObject, isAbove: true);
+			PopWinManager.Instance.HideWind(gameObject, isAbove: true);
 			if (closeCallback != null)
 			{
 				closeCallback();
