@@ -290,19 +290,19 @@ namespace Framework.SQLite3
                 stars += tempStar;
                 score += highScores[i].highscore;
             }
-            AchievementData data1 = GetAchievementDataByIndex(1);
-            if (data1 != null)
+            AchievementData starData = GetAchievementDataByIndex((int)Constants.AchieveInfo.StarCount);
+            if (starData != null)
             {
-                data1.Count = stars;
+                starData.Count = stars;
 
-                UpdateAchievementData(data1);
+                UpdateAchievementData(starData);
             }
-            AchievementData data4 = GetAchievementDataByIndex(4);
-            if (data4 != null)
+            AchievementData scoreData = GetAchievementDataByIndex((int)Constants.AchieveInfo.ScoreAll);
+            if (scoreData != null)
             {
-                data4.Count = score;
+                scoreData.Count = score;
 
-                UpdateAchievementData(data4);
+                UpdateAchievementData(scoreData);
             }
         }
         #endregion
